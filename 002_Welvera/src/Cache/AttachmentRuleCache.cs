@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using Welvera.Models;
+
+namespace Welvera.Cache
+{
+    /// <summary>
+    /// Rules keyed by the string form of their id, so at most one rule per id is held.
+    /// </summary>
+    public class AttachmentRuleCache
+    {
+        private Dictionary<string, AttachmentRule> rules = new Dictionary<string, AttachmentRule>();
+
+        public int Count
+        {
+            get { return rules.Count; } 
+        }
+        
+        public void Clear()
+        {
+            lock (rules)
+            {
+                rules.Clear();
+            }
+        }
+
+        /// <summary>
+        /// A rule whose id is already present replaces the earlier entry.
+        /// </summary>
+        public void add(AttachmentRule em)
+        {
+            if (rules.ContainsKey(em.id.ToString()))
+            {
+                rules.Remove(em.id.ToString());
+            }
+            rules.Add(em.id.ToString(), em);
+        }
+
+        public AttachmentRule get(String key)
+        {
+            if (rules.ContainsKey(key))
+            {
+                return rules[key];
+            }
+            return null;
+        }
+
+        public bool remove(String key)
+        {
+            return rules.ContainsKey(key) && rules.Remove(key);
+        }
+
+        /// <summary>
+        /// Returns the live dictionary, so callers see later changes and must not modify it while
+        /// others use the cache.
+        /// </summary>
+        public Dictionary<string, AttachmentRule> getAll()
+        {
+            return rules;
+        }
+
+        public AttachmentRule getById(String ids)
+        {
+            // Throws FormatException when the key is not a whole number.
+            long id = long.Parse(ids);
+            foreach (KeyValuePair<string, AttachmentRule> pair in rules)
+            {
+                if (pair.Value.id == id)
+                {
+                    return pair.Value;
+                }
+            }
+            return null;
+        }
+    
+    }
+}

@@ -1,0 +1,157 @@
+using System;
+using System.ServiceModel;
+using Welvera.Utils;
+
+namespace Welvera.ShellCommunication {
+    public class ShellClient
+    {        
+        public ShellClient() {
+        }
+
+        /// <summary>
+        /// Opens a fresh channel for every call. Any failure is logged to the Application event log
+        /// and turns into null, so callers treat null and empty alike as "no answer".
+        /// </summary>
+        private string process(string str) {
+            IShellMessage channel = null;
+            try {
+                var cf = new ChannelFactory<IShellMessage>(new NetTcpBinding(), new EndpointAddress("net.tcp://localhost:8000"));
+                channel = cf.CreateChannel();
+                string res = channel.proccess(str);
+                return res;
+            }
+            catch (Exception e) {
+                // Creating an event source needs administrative rights; without them this handler
+                // itself throws out of process.
+                string source = "Welvera";
+                if (!System.Diagnostics.EventLog.SourceExists(source))
+                {
+                    System.Diagnostics.EventLog.CreateEventSource(source, "Application");
+                }
+                System.Diagnostics.EventLog.WriteEntry(source, e.ToString(), System.Diagnostics.EventLogEntryType.Error);
+
+                return null;
+            }
+            finally
+            {
+                // Closing a faulted channel throws, so a faulted channel is left as it is rather
+                // than closed here.
+                if (channel != null)
+                if (((ICommunicationObject)channel).State != CommunicationState.Faulted)
+                {
+                    ((ICommunicationObject)channel).Close();
+                }
+            }
+             
+        }
+
+        /// <summary>
+        /// True only when the application answers the "connect" probe with message "true". A
+        /// refused connection, an empty reply or an undecodable reply all give false.
+        /// </summary>
+        public bool isConnected() {
+            try {
+                ShellAction a = new ShellAction();
+                a.action = "connect";
+                a.message = "connect";
+
+                String res = process(a.toJson());
+                if (String.IsNullOrEmpty(res)) return false;
+
+                ShellAction sr = JSONUtils.decode<ShellAction>(res);
+                if (sr == null) return false;
+                // A reply whose message is null throws here and is caught below, which also yields
+                // false.
+                if (!sr.message.Equals("true")) return false;
+
+                return true;
+            }
+            catch (Exception e) {
+                string source = "Welvera";
+                if (!System.Diagnostics.EventLog.SourceExists(source))
+                {
+                    System.Diagnostics.EventLog.CreateEventSource(source, "Application");
+                }
+                System.Diagnostics.EventLog.WriteEntry(source, e.ToString(), System.Diagnostics.EventLogEntryType.Error);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Asks the application whether path lies under its managed folder. The server compares by
+        /// plain string prefix, so the answer depends on the exact form of path.
+        /// </summary>
+        public bool isWelveraFolder(string path) {
+            try {
+                ShellAction a = new ShellAction();
+                a.action = "folder";
+                a.message = path;
+
+                String res = process(a.toJson());
+                if (String.IsNullOrEmpty(res)) return false;
+
+                ShellAction sr = JSONUtils.decode<ShellAction>(res);
+                if (sr == null) return false;
+                if (!sr.message.Equals("true")) return false;
+
+                return true;
+            }
+            catch (Exception e) {
+                string source = "Welvera";
+                if (!System.Diagnostics.EventLog.SourceExists(source))
+                {
+                    System.Diagnostics.EventLog.CreateEventSource(source, "Application");
+                }
+                System.Diagnostics.EventLog.WriteEntry(source, e.ToString(), System.Diagnostics.EventLogEntryType.Error);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Succeeds only when getAction returns a reply, meaning the server answered with message
+        /// "true".
+        /// </summary>
+        public bool execute(string action, string path) {
+            ShellAction res = getAction(action, path);
+            if (res == null) return false;
+            return true;
+        }
+
+        /// <summary>
+        /// Sends any action with path as its argument. Only a reply whose message is exactly "true"
+        /// is returned; anything else becomes null.
+        /// </summary>
+        public ShellAction getAction(string action, string path) {
+            try {
+                ShellAction a = new ShellAction();
+                a.action = action;
+                a.message = path;
+
+                String res = process(a.toJson());
+                if (String.IsNullOrEmpty(res)) return null;
+                // Every non-empty raw reply is written to the event log with Error type before it
+                // is decoded.
+                string source = "Welvera";
+                if (!System.Diagnostics.EventLog.SourceExists(source))
+                {
+                    System.Diagnostics.EventLog.CreateEventSource(source, "Application");
+                }
+                System.Diagnostics.EventLog.WriteEntry(source, res, System.Diagnostics.EventLogEntryType.Error);
+                ShellAction sr = JSONUtils.decode<ShellAction>(res);
+                if (sr == null) return null;
+                if (!sr.message.Equals("true")) return null;
+
+                return sr;
+            }
+            catch (Exception e) {
+                string source = "Welvera";
+                if (!System.Diagnostics.EventLog.SourceExists(source))
+                {
+                    System.Diagnostics.EventLog.CreateEventSource(source, "Application");
+                }
+                System.Diagnostics.EventLog.WriteEntry(source, e.ToString(), System.Diagnostics.EventLogEntryType.Error);
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,147 @@
+using System;
+using System.ServiceModel;
+using Welvera.Utils;
+using ShellCommunication;
+
+namespace Welvera.ShellCommunication{
+    [ServiceContract]
+	public interface IShellMessage {
+		[OperationContract]
+        string proccess(string name);
+	}
+
+    public class ShellServer : IShellMessage{
+        /// <summary>
+        /// Root of the managed folder. While it is null or empty, every "folder" query answers
+        /// "false".
+        /// </summary>
+        public static String welveraFolder { get; set; }
+        public delegate String GetVersions(String message);
+        /// <summary>
+        /// Must be assigned before a "versions" request arrives. While it is null, invoking it
+        /// throws, the catch below logs it, and the caller gets an empty string.
+        /// </summary>
+        public static GetVersions VersionsCallback = null;
+        
+        public static event EventHandler<CallbackEventArgs> EmailContentCallback;
+        /// <summary>
+        /// These Fire methods do nothing when no handler is subscribed, so requests for those
+        /// actions are silently dropped.
+        /// </summary>
+        internal void FireEmailContentCallback(string message)
+        {
+            if (EmailContentCallback == null)
+                return;
+            EmailContentCallback(this, new CallbackEventArgs(message));
+        }
+
+        public static event EventHandler<CallbackEventArgs> FileVersionsCallback;
+        internal void FireFileVersionsCallback(string message)
+        {
+            if (FileVersionsCallback == null)
+                return;
+            FileVersionsCallback(this, new CallbackEventArgs(message));
+        }
+
+        public static event EventHandler<CallbackEventArgs> ForwardToCallback;
+        internal void FireForwardToCallback(string message)
+        {
+            if (ForwardToCallback == null)
+                return;
+            ForwardToCallback(this, new CallbackEventArgs(message));
+        }
+
+        public static event EventHandler<CallbackEventArgs> ReplyCallback;
+        internal void FireReplyCallback(string message)
+        {
+            if (ReplyCallback == null)
+                return;
+            ReplyCallback(this, new CallbackEventArgs(message));
+        }
+
+        public static event EventHandler<CallbackEventArgs> ForwardCallback;
+        internal void FireForwardCallback(string message)
+        {
+            if (ForwardCallback == null)
+                return;
+            ForwardCallback(this, new CallbackEventArgs(message));
+        }
+
+        /// <summary>
+        /// Returns JSON for "connect", "folder" and "versions". Every other action, including an
+        /// unknown one, only fires its event and returns an empty string, which the client reads as
+        /// failure.
+        /// </summary>
+        public String proccess(String msg) {
+            try {
+                ShellAction a = JSONUtils.decode<ShellAction>(msg);
+                // A request that cannot be decoded gets an empty reply instead of an error.
+                if (a == null) return "";
+
+                if("connect".Equals(a.action)){
+                    ShellAction m = new ShellAction();
+                    m.action = "connect";
+                    m.message = "true";
+                    return m.toJson();
+                }
+
+                if("folder".Equals(a.action)){
+                    ShellAction m = new ShellAction();
+                    m.action = "folder";
+                    if (String.IsNullOrEmpty(welveraFolder)) {
+                        m.message = "false";
+                        return m.toJson();
+                    }
+
+                    // Plain prefix match using the current culture: with welveraFolder "C:\Data",
+                    // "C:\Database\x" also matches. A null path throws and ends in an empty reply.
+                    if (a.message.StartsWith(welveraFolder)){
+                        m.message = "true";
+                    }
+                    else {
+                        m.message = "false";
+                    }
+                    return m.toJson();
+                }
+                if ("versions".Equals(a.action))
+                {
+                    // The callback's return value goes back to the client unchanged. For the
+                    // client to accept it, it must decode to a ShellAction whose message is
+                    // "true".
+                    return VersionsCallback(a.message);
+                }
+                if ("file_versions".Equals(a.action))
+                {
+                    FireFileVersionsCallback(a.message);
+                }
+                else if ("email_content".Equals(a.action))
+                {
+                    FireEmailContentCallback(a.message);
+                }
+                else if ("email_forward".Equals(a.action))
+                {
+                    FireForwardCallback(a.message);
+                }
+                else if ("email_reply".Equals(a.action))
+                {
+                    FireReplyCallback(a.message);
+                }
+                else if ("forward_to".Equals(a.action))
+                {
+                    FireForwardToCallback(a.message);
+                }
+
+                return "";
+            }
+            catch (Exception e) {
+                string source = "Welvera";
+                if (!System.Diagnostics.EventLog.SourceExists(source))
+                {
+                    System.Diagnostics.EventLog.CreateEventSource(source, "Application");
+                }
+                System.Diagnostics.EventLog.WriteEntry(source, e.ToString(), System.Diagnostics.EventLogEntryType.Error);
+                return "";
+            }
+        }
+    }
+}
