@@ -1,4 +1,3 @@
-using DotNetOpenAuth.OAuth2;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System.IO;

@@ -1,7 +1,6 @@
 using System;
 using System.ServiceModel;
 using Welvera.Utils;
-using ShellCommunication;
 
 namespace Welvera.ShellCommunication{
     [ServiceContract]

@@ -15,7 +15,6 @@ using Newtonsoft.Json;
 using Welvera.Models;
 using log4net;
 using log4net.Config;
-using WelveraCustomComponents;
 
 namespace Welvera.DB
 {

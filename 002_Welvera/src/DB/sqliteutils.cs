@@ -20,10 +20,7 @@ using System.Reflection;
 using Welvera.DB;
 using System.Xml.XPath;
 using System.Security.Cryptography.X509Certificates;
-using DotNetOpenAuth.OAuth2;
-using Welvera.Controller;
 using Welvera.HTTPClient;
-using WelveraCustomComponents;
 using log4net;
 
 

@@ -1,5 +1,3 @@
-using DotNetOpenAuth.OAuth2;
-using Welvera.Controller;
 using System.Collections.Specialized;
 using System.Net;
 using System.Text;

@@ -7,7 +7,6 @@ using Welvera.Pool;
 using Welvera.NotifyIcon;
 using System.Windows.Forms;
 using System.IO;
-using Welvera.Net;
 using System.Data.SQLite;
 using Welvera.Imap;
 using System.Xml.XPath;
@@ -15,9 +14,6 @@ using System.Web.Handlers;
 using System.Reflection;
 using log4net;
 using log4net.Core;
-using Welvera.Exceptions;
-using Welvera.Settings;
-using ShellCommunication;
 using System.Diagnostics;
 
 

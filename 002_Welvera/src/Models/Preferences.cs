@@ -5,9 +5,7 @@ using System.Reflection;
 using Welvera.Utils;
 using System.Web;
 using Newtonsoft.Json;
-using Welvera.Models.Converter;
 using Welvera.Models;
-using ShellCommunication.Rpc;
 using IWshRuntimeLibrary;
 using File = System.IO.File;
 

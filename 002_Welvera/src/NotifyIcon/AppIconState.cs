@@ -11,6 +11,9 @@ namespace Welvera.NotifyIcon
         InvalidCredential,
         Synchronizing,
         Synchronized,
-        General
+        General,
+        Error_ReadOnlyFileSystem,
+        Default,
+        Normal
     }
 }

@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using CSharpAnalytics.AutoMeasurement;
+using static CSharpAnalytics.AutoMeasurement;
 using Welvera.Cache;
 using Welvera.Imap;
 using Welvera.Models;

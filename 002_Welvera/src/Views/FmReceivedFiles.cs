@@ -1,10 +1,7 @@
 using CSharpAnalytics;
 using Welvera.Cache;
-using Welvera.Email;
-using Welvera.Encryption;
 using Welvera.Models;
 using Welvera.Properties;
-using Welvera.SyncMailAndSocial;
 using Welvera.Utils;
 using Welvera.View.Custom;
 using System;

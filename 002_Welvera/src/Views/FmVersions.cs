@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using Welvera.Models;
 using System.Reflection;
 using Welvera.Imap;
-using CSharpAnalytics.AutoMeasurement;
+using static CSharpAnalytics.AutoMeasurement;
 using Welvera.Cache;
 using System.Threading.Tasks;
 

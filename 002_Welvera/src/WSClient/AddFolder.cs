@@ -2,7 +2,6 @@ using System;
 using Newtonsoft.Json.Linq;
 using Welvera.Models;
 using Welvera.Cache;
-using WelveraUtils;
 using Welvera.Utils;
 using log4net;
 using System.Reflection;

@@ -4,7 +4,6 @@ using log4net;
 
 namespace Welvera.WSClient
 {
-    public enum ActionType { SIGNUP, ACCESS_TOKEN, GET_USER_INFO, GET_FILES, UPDATE_FIELD, ADD_FOLDER, ADD_FILE, ADD_FAVORITE, MOVE_FILE, GET_MAILBOX, DEL_MAILBOX, GET_RECIPIENT }
 
     /// <summary>
     /// Base for one request and reply kind. Subclasses turn positional arguments into JSON and

@@ -3,7 +3,7 @@ using Welvera.Cache;
 using Welvera.Imap;
 using Welvera.Models;
 using Welvera.NotifyIcon;
-using Welvera.NotifyIcon.WelveraAppIcon;
+using static Welvera.NotifyIcon.WelveraAppIcon;
 using Welvera.Utils;
 using log4net;
 using Newtonsoft.Json.Linq;
@@ -151,12 +151,11 @@ namespace Welvera.WSClient {
 
                 try {
                     try {
-                        // A false return from Send is ignored while the socket still reports
-                        // alive. Only a "not connected" failure closes the socket.
-                        if (!webSocketClient.Send(str)) {
-                            if (!webSocketClient.IsAlive) {
-                                throw new Exception("The socket is not connected");
-                            }
+                        // Send does not report failure, so the socket's state is checked after it.
+                        // Only a "not connected" failure closes the socket.
+                        webSocketClient.Send(str);
+                        if (!webSocketClient.IsAlive) {
+                            throw new Exception("The socket is not connected");
                         }
                     } catch (Exception ex) {
                         String exStr = "The socket is not connected";

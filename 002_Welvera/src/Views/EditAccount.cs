@@ -1,0 +1,11 @@
+using System;
+using System.Windows.Forms;
+using Welvera.Models;
+
+namespace Welvera.Views
+{
+    public class EditAccount : Form
+    {
+        public EditAccount(EmailAddress acc) { throw new NotImplementedException(); }
+    }
+}
