@@ -93,7 +93,8 @@ namespace Welvera.Views {
             cListView.OnScrolledToEndOfList += cListView_OnScrolledToEndOfList;
             cListView.OnTextBoxSearchTextChanged += cListView_OnTextBoxSearchTextChanged;
             // The cache is read on a background thread so the constructor does not wait for it.
-            // Rows are added through ControlInvoke.
+            // Rows are added through ControlInvoke, which needs the window handle made first.
+            CreateHandle();
             new Thread(() =>  {
                 LoadData_callNotInFormsThread();
             }) { IsBackground = true, ApartmentState = ApartmentState.STA }.Start();
@@ -127,10 +128,10 @@ namespace Welvera.Views {
         }
 
         private bool cListView_AskIfMorePagesExists() {
-            // More pages are reported only while listPopulatedLastIndex is below allItems.Count -
-            // 1. Once the loop has run to the end, the index is Count + 1 and this returns false.
-            // allItems must already be loaded when this is called.
-            if (listPopulatedLastIndex >= allItems.Count - 1) {
+            // More pages are reported only while listPopulatedLastIndex is below allItems.Count,
+            // an item being left. Once the loop has run to the end, the index is Count + 1 and
+            // this returns false. allItems must already be loaded when this is called.
+            if (listPopulatedLastIndex >= allItems.Count) {
                 return false;
             } else {
                 return true;
@@ -271,11 +272,9 @@ namespace Welvera.Views {
                 // request returns without throwing.
                 DataCache.files.update(att);
                 att.CreateOrRemoveHardLinkInFavoriteFolder();
-
-                return true;
             }
 
-            return false;
+            return true;
         }
 
         private bool versions_Click(Object sender, ClickArgs e) {
@@ -627,8 +626,8 @@ namespace Welvera.Views {
             if (foundFilePathsWithMatchingContent_nullToNotUse != null) {
                 foreach (string searchInExternalFiles_filePath in foundFilePathsWithMatchingContent_nullToNotUse) {
                     // A content-search hit matches when its path equals this attachment's absolute
-                    // path, ignoring case.
-                    if (searchInExternalFiles_filePath.ToLower() == att.AbsolutPath().ToLower()) {
+                    // path, ignoring case, both as full paths (separators written either way).
+                    if (Path.GetFullPath(searchInExternalFiles_filePath).ToLower() == Path.GetFullPath(att.AbsolutPath()).ToLower()) {
                         return true;
                     }
                 }

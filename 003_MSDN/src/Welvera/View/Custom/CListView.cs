@@ -695,6 +695,13 @@ namespace Welvera.View.Custom
         /// </summary>
         private void dataGridView_Scroll(object sender, ScrollEventArgs e)
         {
+            // Mono's grid scrolls itself by pixels (wheel, arrow keys) and reports the offset in an
+            // event that is not marked vertical; the first row it now shows is what counts here.
+            if (e.ScrollOrientation != ScrollOrientation.VerticalScroll)
+            {
+                dataGridView.FirstDisplayedScrollingRowIndex = Math.Max(0, dataGridView.HitTest(1, 1).RowIndex);
+                e = new ScrollEventArgs(e.Type, dataGridView.FirstDisplayedScrollingRowIndex, ScrollOrientation.VerticalScroll);
+            }
             this.vScrollBar.Value = e.NewValue;
             paginationCode_OnScroll(e);
         }
