@@ -135,6 +135,14 @@ namespace Welvera.Tests
             DataCache.files.getById(34).deleted = true;
             File.Delete(DataCache.files.getById(33).AbsolutPath());
             File.AppendAllText(DataCache.files.getById(32).AbsolutPath(), " changed on disk");
+            Attachment photo = AddFile(35, "photo.png", "", 1700000000);
+            using (Bitmap red = new Bitmap(100, 50))
+            {
+                using (Graphics g = Graphics.FromImage(red))
+                    g.Clear(Color.Red);
+                red.Save(Path.GetFullPath(photo.AbsolutPath()), System.Drawing.Imaging.ImageFormat.Png);
+            }
+            photo.getCurrentVersion().fileChecksum = MD5Checksum.getMD5Checksum(photo.AbsolutPath());
 
             CListView list = OpenWindow(30);
             Assert.Equal(Enumerable.Range(2, 30).Reverse().Select(i => "file" + i + ".txt"), Names(list));
@@ -142,14 +150,18 @@ namespace Welvera.Tests
             Assert.Contains(" | txt | 10 B", first.Details);
             Assert.Equal("Files", first.Subject);
             Assert.Equal("Ann", first.Sender);
-            Assert.NotNull(first.Image);
 
             // Scrolling with the wheel to the last row, then releasing the mouse, loads the next page.
             DataGridView grid = Grid(list);
             for (int i = 0; i < 40; i++)
                 Call(grid, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 10, 10, -120));
-            PumpUntil(() => list.RowCount == 31);
-            Assert.Equal("file1.txt", Names(list).Last());
+            PumpUntil(() => list.RowCount == 32);
+            Assert.Equal(new[] { "file1.txt", "photo.png" }, Names(list).Skip(30));
+
+            // A picture's thumbnail is the picture itself, scaled to 72 pixels.
+            Bitmap thumbnail = (Bitmap)((CFileItemCommon)grid.Rows[31].Cells[0].Value).Image;
+            Assert.Equal(new Size(72, 36), thumbnail.Size);
+            Assert.Equal(Color.Red.ToArgb(), thumbnail.GetPixel(36, 18).ToArgb());
         }
 
         [Fact]
@@ -180,6 +192,9 @@ namespace Welvera.Tests
 
             Search(list, "april alice");
             Assert.Empty(Names(list));
+            // The window's once-a-second refresh of its state text leaves the message standing.
+            DateTime later = DateTime.Now.AddSeconds(1.5);
+            PumpUntil(() => DateTime.Now > later);
             Label noFiles = Field<Label>(list, "labelNoFilesFound");
             Assert.True(noFiles.Visible);
             Assert.Equal("No files found!", noFiles.Text);

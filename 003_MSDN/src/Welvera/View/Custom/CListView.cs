@@ -197,7 +197,7 @@ namespace Welvera.View.Custom
             if (extraTextToShowForUserIfNoFilesOnList != null)
                 labelNoFilesFound.Text = extraTextToShowForUserIfNoFilesOnList;
             else
-                labelNoFilesFound.Text = "";
+                labelNoFilesFound.Text = "No files found!";
         }
 
         public void RemoveAllRows()
@@ -696,11 +696,15 @@ namespace Welvera.View.Custom
         private void dataGridView_Scroll(object sender, ScrollEventArgs e)
         {
             // Mono's grid scrolls itself by pixels (wheel, arrow keys) and reports the offset in an
-            // event that is not marked vertical; the first row it now shows is what counts here.
+            // event not marked vertical, as it reports resizing too: only a change of the first row
+            // it shows counts here, as that row.
             if (e.ScrollOrientation != ScrollOrientation.VerticalScroll)
             {
-                dataGridView.FirstDisplayedScrollingRowIndex = Math.Max(0, dataGridView.HitTest(1, 1).RowIndex);
-                e = new ScrollEventArgs(e.Type, dataGridView.FirstDisplayedScrollingRowIndex, ScrollOrientation.VerticalScroll);
+                int firstRow = Math.Max(0, dataGridView.HitTest(1, 1).RowIndex);
+                if (firstRow == vScrollBar.Value)
+                    return;
+                dataGridView.FirstDisplayedScrollingRowIndex = firstRow;
+                e = new ScrollEventArgs(e.Type, firstRow, ScrollOrientation.VerticalScroll);
             }
             this.vScrollBar.Value = e.NewValue;
             paginationCode_OnScroll(e);
