@@ -48,21 +48,30 @@ namespace Welvera.Pool
 
         /// <summary>
         /// A logged-in connection: a free one, else a new one while fewer than maxNrConnections are
-        /// open, else the first one released. Null when a new connection cannot be made or
-        /// Program.pleaseExit is set.
+        /// open, else the first one released (also when a new one cannot be made while others are
+        /// open). Null when no connection can be made at all, or Program.pleaseExit is set.
         /// </summary>
         public IMAPConnection Get()
         {
+            bool openNew = true;
             while (!Program.pleaseExit)
             {
                 bool failed;
-                IMAPConnection c = TakeFree(true, out failed);
-                if (c != null || failed)
+                IMAPConnection c = TakeFree(openNew, out failed);
+                if (c != null)
                 {
                     return c;
                 }
                 lock (this)
                 {
+                    if (failed)
+                    {
+                        if (count == 0)
+                        {
+                            return null;
+                        }
+                        openNew = false;
+                    }
                     Monitor.Wait(this, 2000);
                 }
             }

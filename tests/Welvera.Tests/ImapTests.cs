@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using log4net.Appender;
+using MailKit;
+using MailKit.Net.Imap;
+using MimeKit;
+using Welvera.Cache;
+using Welvera.DB;
+using Welvera.Imap;
+using Welvera.Models;
+using Welvera.WSClient;
+using Xunit;
+
+namespace Welvera.Tests
+{
+    /// <summary>
+    /// Needs the loopback dovecot of tests/start-hosts.sh (any user, password "welvera-test"). Work
+    /// behind the licence check starts from Chilkat.Imap objects the test connects and logs in itself.
+    /// </summary>
+    public class ImapTests
+    {
+        private const string Host = "127.0.0.1";
+        private static readonly MemoryAppender log = StartLog();
+        private readonly string folder;
+        private readonly EmailAddress email;
+
+        private static MemoryAppender StartLog()
+        {
+            MemoryAppender appender = new MemoryAppender();
+            log4net.Config.BasicConfigurator.Configure(appender);
+            return appender;
+        }
+
+        public ImapTests()
+        {
+            Directory.CreateDirectory(Preferences.PathToSettingsFolder());
+            SQLiteCreateTables.getInstance();
+            folder = Path.Combine(Path.GetTempPath(), "welvera-imap-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            Program.preferences = new Preferences { folderLocation = folder };
+            // Not connected: requests are built and logged ("sending: ..."), then dropped.
+            typeof(Program).GetProperty("wsClient").SetValue(null, new WebSocketClient("ws://127.0.0.1:9/none"));
+            DataCache.files.Clear();
+            DataCache.emails.clear();
+            email = new EmailAddress { id = new Random().Next(1000, 1000000), email = "t" + Path.GetRandomFileName().Replace(".", "") + "@welvera.test", password = "welvera-test", imapName = Host, imapPort = 993 };
+            DataCache.emails.add(email);
+            foreach (Pools.PoolType type in new[] { Pools.PoolType.download, Pools.PoolType.searchAndDownload })
+            {
+                Pools.getPool(type).addEmail(email, type.ToString());
+                Pools.getPool(type).getConnection(email.id.ToString()).Release(Connected());
+            }
+            log.Clear();
+        }
+
+        /// <summary>
+        /// What IMAPConnection.Connect does after the licence check, done through the stand-in.
+        /// </summary>
+        private IMAPConnection Connected()
+        {
+            Chilkat.Imap imap = new Chilkat.Imap { Ssl = true, Port = 993, PeekMode = true };
+            Assert.True(imap.Connect(Host) && imap.Login(email.email, email.password), imap.LastErrorText);
+            return new IMAPConnection(email) { imap = imap };
+        }
+
+        private void Append(string mailbox, string subject, params (string name, string text)[] files)
+        {
+            MimeMessage message = new MimeMessage();
+            message.From.Add(new MailboxAddress("Ann Sender", "ann@example.org"));
+            message.To.Add(new MailboxAddress("Me", email.email));
+            message.Cc.Add(new MailboxAddress("", "carl@example.org"));
+            message.Subject = subject;
+            BodyBuilder body = new BodyBuilder { TextBody = "see attached" };
+            foreach (var file in files)
+            {
+                body.Attachments.Add(file.name, Encoding.UTF8.GetBytes(file.text));
+            }
+            message.Body = body.ToMessageBody();
+            using (ImapClient client = new ImapClient())
+            {
+                client.ServerCertificateValidationCallback = (s, c, h, e) => true;
+                client.Connect(Host, 993, true);
+                client.Authenticate(email.email, email.password);
+                IMailFolderCreate(client, mailbox).Append(message);
+                client.Disconnect(true);
+            }
+        }
+
+        private static IMailFolder IMailFolderCreate(ImapClient client, string mailbox)
+        {
+            if (mailbox == "INBOX")
+            {
+                return client.Inbox;
+            }
+            IMailFolder root = client.GetFolder(client.PersonalNamespaces[0]);
+            return root.GetSubfolders().FirstOrDefault(f => f.Name == mailbox) ?? root.Create(mailbox, true);
+        }
+
+        private static List<string> AddFileRequests()
+        {
+            return log.GetEvents().Select(e => e.RenderedMessage).Where(m => m.StartsWith("sending: ") && m.Contains("add_file")).ToList();
+        }
+
+        private string Text(params string[] parts)
+        {
+            return File.ReadAllText(Path.Combine(new[] { folder }.Concat(parts).ToArray()));
+        }
+
+        [Fact]
+        public void ScanSavesEveryAttachmentOnceAndGoesOnFromTheScannerRow()
+        {
+            Append("INBOX", "first", ("a.pdf", "A one"), ("b.txt", "B"));
+            Append("INBOX", "second", ("a.pdf", "A two"));
+            Append("Work", "work", ("d.doc", "D"));
+            Append("Trash", "thrown away", ("t.txt", "T"));
+
+            new ImapOperations().scan_synchronous(email);
+
+            Assert.Equal("A one", Text("a.pdf"));
+            Assert.Equal("B", Text("b.txt"));
+            Assert.Equal("D", Text("Work", "d.doc"));
+            Assert.False(Directory.Exists(Path.Combine(folder, "Trash")));
+            // The second a.pdf has another attachment's path: it is saved under a special name.
+            string renamed = Directory.GetFiles(folder).Select(Path.GetFileName).Single(n => n.StartsWith("a attached on "));
+            Assert.EndsWith("_2.pdf", renamed);
+            Assert.Equal("A two", Text(renamed));
+
+            Assert.Equal(4, DataCache.files.count(email.id));
+            List<Attachment> rows = SQLiteUtils.getAllAttachments().Where(a => a.emailId == email.id).ToList();
+            Assert.Equal(4, rows.Count);
+            AttachmentVersion work = rows.Single(a => a.name == "d.doc").versions.Single();
+            Assert.Equal("Work", work.emailFolder);
+            Assert.Equal(Utils.MD5Checksum.getMD5Checksum(Path.Combine(folder, "Work", "d.doc")), work.fileChecksum);
+            Assert.Equal(new[] { "FROM ann@example.org", "TO " + email.email, "CC carl@example.org" },
+                work.recipients.Select(r => r.type + " " + r.email));
+            Assert.Equal(4, AddFileRequests().Count);
+            Assert.Contains(AddFileRequests(), r => r.Contains("d.doc") && r.Contains("Work"));
+
+            // Rescans, even with nothing in memory, start after the last scanned mail.
+            log.Clear();
+            DataCache.files.Clear();
+            new ImapOperations().scan_synchronous(email);
+            Assert.Empty(AddFileRequests());
+            Append("INBOX", "third", ("e.txt", "E"));
+            new ImapOperations().scan_synchronous(email);
+            Assert.Equal("E", Text("e.txt"));
+            Assert.Single(AddFileRequests());
+        }
+
+        [Fact]
+        public void VersionsAreFoundByUidOrMessageIdAndDownloaded()
+        {
+            Append("INBOX", "old", ("r.pdf", "version one"));
+            Append("INBOX", "new", ("r.pdf", "version two"));
+            new ImapOperations().scan_synchronous(email);
+            Attachment older = DataCache.files.getAll().Single(a => a.getCurrentVersion().messageUid == 1);
+            Attachment newer = DataCache.files.getAll().Single(a => a != older);
+            AttachmentVersion first = older.getCurrentVersion();
+
+            Assert.Equal(first.messageId, IMAPUtils.search(first).GetHeaderField("Message-Id"));
+            first.messageUid = 99;
+            Assert.Equal(first.messageId, IMAPUtils.search(first).GetHeaderField("Message-Id"));
+
+            // An older version goes where it is asked to go.
+            string temp = Path.Combine(folder, "older.pdf");
+            Assert.True(new ImapOperations().DownloadFile_specificAttachmentVersion(first, temp));
+            Assert.Equal("version one", File.ReadAllText(temp));
+
+            // Downloading a known file writes it when missing, and replaces other content only when asked.
+            string path = newer.AbsolutPath();
+            File.Delete(path);
+            ImapOperations.DownloadFile_WhichExistsInDataCache(newer, 0, false);
+            Assert.Equal("version two", File.ReadAllText(path));
+            File.WriteAllText(path, "edited");
+            ImapOperations.DownloadFile_WhichExistsInDataCache(newer, 0, false);
+            Assert.Equal("edited", File.ReadAllText(path));
+            ImapOperations.DownloadFile_WhichExistsInDataCache(newer, 0, true);
+            Assert.Equal("version two", File.ReadAllText(path));
+        }
+
+        [Fact]
+        public void NewMailSeenByIdleIsDownloaded()
+        {
+            IMAPConnection watching = Connected();
+            watching.folder = "INBOX";
+            Assert.True(watching.imap.SelectMailbox("INBOX") && watching.imap.IdleStart());
+            IMAPPoolIdle idle = new IMAPPoolIdle();
+            Field<System.Collections.Concurrent.ConcurrentDictionary<string, EmailAddress>>(idle, "emails")[email.id.ToString()] = email;
+            Field<System.Collections.Concurrent.ConcurrentDictionary<string, IMAPConnection>>(idle, "pools")[email.id.ToString()] = watching;
+            MethodInfo tick = typeof(IMAPPoolIdle).GetMethod("timer_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            Append("INBOX", "arrived", ("new.pdf", "fresh"));
+            string path = Path.Combine(folder, "new.pdf");
+            for (int i = 0; i < 30 && !File.Exists(path); i++)
+            {
+                tick.Invoke(idle, new object[] { null });
+            }
+            Assert.Equal("fresh", File.ReadAllText(path));
+            Assert.Single(AddFileRequests());
+        }
+
+        private static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        [Fact]
+        public void TheLicenceCheckStopsConnectCheckAndSend()
+        {
+            Chilkat.Imap imap = new Chilkat.Imap();
+            Assert.False(imap.UnlockComponent("any code"));
+            Assert.Contains("licence", imap.LastErrorText);
+            Assert.False(new Chilkat.MailMan().UnlockComponent("any code"));
+
+            bool invalidPassword;
+            Assert.False(new IMAPConnection(email).Connect(false, out invalidPassword));
+            Assert.False(invalidPassword);
+            Assert.False(IMAPUtils.checkEmail(email, new EmailProtocol { imap = Host, imapPort = 993 }));
+            string file = Path.Combine(folder, "share.txt");
+            File.WriteAllText(file, "shared");
+            Assert.False(IMAPUtils.sendEmail(new List<Recipient>(), file, email));
+        }
+    }
+}
