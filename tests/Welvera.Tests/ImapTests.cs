@@ -224,5 +224,24 @@ namespace Welvera.Tests
             File.WriteAllText(file, "shared");
             Assert.False(IMAPUtils.sendEmail(new List<Recipient>(), file, email));
         }
+
+        [Fact]
+        public void AFileListWithNothingNewStillRecordsTheFinishedSync()
+        {
+            PropertyInfo appIcon = typeof(Program).GetProperty("appIcon");
+            appIcon.SetValue(null, Activator.CreateInstance(appIcon.PropertyType));
+            try
+            {
+                // The server's first page is empty, so no metadata came before the end.
+                new ImapOperations_DownloadAttachmentsForGetFilesCall().GetFilesCallEndedThatsAll(1700000000);
+                Assert.Equal(1700000000, Program.preferences.unixDateTimeWhenLastGetFilesWasFinishedFully);
+                Assert.True(Program.preferences.firstFullSynchronizationOfGetFilesWasMade);
+            }
+            finally
+            {
+                ((IDisposable)appIcon.GetValue(null)).Dispose();
+                appIcon.SetValue(null, null);
+            }
+        }
     }
 }

@@ -45,7 +45,7 @@ namespace Welvera.Imap
         List<Attachment> primaryListToDownload_useLockForDownloadLists = new List<Attachment>();
         List<Attachment> secondaryListToDownload_useLockForDownloadLists = new List<Attachment>();
 
-        Stopwatch t;
+        Stopwatch t = new Stopwatch();
         /// <summary>
         /// Reset to zero only when a new icon state is created, so the progress text counts across
         /// every batch until GetFilesCallEndedThatsAll releases that state.
