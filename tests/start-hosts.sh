@@ -57,6 +57,10 @@ service imap-login {
 }
 EOF
 
+# A dovecot the package started with its own configuration would hold the ports.
+if [ -f /run/dovecot/master.pid ] && kill -0 "$(cat /run/dovecot/master.pid)" 2>/dev/null; then
+    dovecot stop
+fi
 if [ -f "$run/master.pid" ] && kill -0 "$(cat "$run/master.pid")" 2>/dev/null; then
     dovecot -c "$conf" reload
 else

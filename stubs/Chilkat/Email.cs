@@ -57,9 +57,12 @@ namespace Chilkat
             set { textBody = value; }
         }
 
+        /// <summary>
+        /// The Date header's time (UTC); now when the mail has none.
+        /// </summary>
         public DateTime EmailDate
         {
-            get { return message.Date.UtcDateTime; }
+            get { return message.Headers[HeaderId.Date] != null ? message.Date.UtcDateTime : DateTime.UtcNow; }
         }
 
         /// <summary>
