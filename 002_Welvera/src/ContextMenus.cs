@@ -181,9 +181,9 @@ namespace Welvera
 		{
 			try
 			{
-				// Process.Start on a folder path opens it in Explorer. A null or missing folder
-				// throws, and the exception is ignored.
-				Process.Start(Program.preferences.folderLocation);
+				// Opening a folder path shows it in the file manager. A null folder throws, and
+				// the exception is ignored.
+				FileUtils.openWithShell(Program.preferences.folderLocation);
 			}
 			catch (Exception)
 			{

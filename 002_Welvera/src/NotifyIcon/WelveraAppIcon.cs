@@ -23,6 +23,11 @@ namespace Welvera.NotifyIcon
     {
         private const int timeIntervalToShowWelveraRecentFiles = 500;
         private IContainer components;
+        /// <summary>
+        /// Made on the thread that runs the tray. Mono's tray icon repaints there, so icon, text and
+        /// balloon changes from other threads are passed to it.
+        /// </summary>
+        private readonly Control uiThread = new Control();
 
         private static readonly ILog Logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -62,6 +67,7 @@ namespace Welvera.NotifyIcon
             _notification.BalloonTipClicked += _notification_BalloonTipClicked;
 
             components = new Container();
+            IntPtr uiThreadHandle = uiThread.Handle;
             _notification.BalloonTipIcon = ToolTipIcon.Info;
             _notification.BalloonTipTitle = "Welvera notification";
             _notification.ContextMenu = null;
@@ -131,7 +137,7 @@ namespace Welvera.NotifyIcon
                     timerForClick.Stop();
                     try
                     {
-                        Process.Start(Program.preferences.folderLocation);
+                        Utils.FileUtils.openWithShell(Program.preferences.folderLocation);
                     }
                     catch (Exception ex)
                     {
@@ -410,6 +416,11 @@ namespace Welvera.NotifyIcon
         }
         private void ChangeState(AppIconState iconState, string text)
         {
+            if (uiThread.InvokeRequired)
+            {
+                uiThread.BeginInvoke((Action)(() => ChangeState(iconState, text)));
+                return;
+            }
             State = iconState;
             if (text != null)
             {
@@ -445,6 +456,11 @@ namespace Welvera.NotifyIcon
         /// </summary>
         private void DisplayNotification(string title, string notification, int time)
         {
+            if (uiThread.InvokeRequired)
+            {
+                uiThread.BeginInvoke((Action)(() => DisplayNotification(title, notification, time)));
+                return;
+            }
             _notification.BalloonTipIcon = ToolTipIcon.Info;
             _notification.BalloonTipTitle = title;
             _notification.BalloonTipText = notification;
