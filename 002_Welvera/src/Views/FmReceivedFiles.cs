@@ -189,10 +189,10 @@ namespace Welvera.Views {
             if (l_path != null) {
                 AutoMeasurement.Client.TrackEvent("Item double click (open file)", "Usage Monitoring");
                 // The file opens through its shell association on a background thread, and any
-                // exception from Process.Start is ignored.
+                // exception from starting it is ignored.
                 new Thread(() =>  {
                     try {
-                        Process.Start(l_path);    
+                        FileUtils.openWithShell(l_path);    
                     } catch (Exception) { }
                 }) { IsBackground = true }.Start();
                 
