@@ -61,12 +61,12 @@ namespace Welvera.Tests
         {
             Attachment inbox = NewAttachment(1, 41, "a.pdf", (1, "<1@x>", "INBOX"));
             Attachment work = NewAttachment(2, 42, "a.pdf", (2, "<2@x>", "Work"));
-            Assert.Equal(Path.Combine(folder + "\\", "a.pdf"), inbox.AbsolutPath());
-            Assert.Equal(Path.Combine(Path.Combine(folder + "\\other@example.org\\", "Work"), "a.pdf"), work.AbsolutPath());
+            Assert.Equal(Path.Combine(folder, "a.pdf"), inbox.AbsolutPath());
+            Assert.Equal(Path.Combine(folder, "other@example.org", "Work", "a.pdf"), work.AbsolutPath());
             Assert.Null(NewAttachment(3, 77, "a.pdf", (3, "<3@x>", "INBOX")).AbsolutPath());
 
             SQLiteUtils.doublicateFileNames.SpecialFileName_Add_LetLocalDbKnowThatForThisAttachmentIsSpecialFileName(inbox, "a_1.pdf");
-            Assert.Equal(Path.Combine(folder + "\\", "a_1.pdf"), inbox.AbsolutPath());
+            Assert.Equal(Path.Combine(folder, "a_1.pdf"), inbox.AbsolutPath());
         }
 
         [Fact]

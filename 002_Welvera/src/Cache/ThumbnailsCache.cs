@@ -114,7 +114,7 @@ namespace Welvera.Cache {
             string extension = Path.GetExtension(path);
             if (FilesTypesCache.isImage(extension)) {
                 try {
-                    Image img = Image.FromFile(Path.GetFullPath(path));
+                    Image img = Image.FromFile(path);
                     double imageRatio = (double)thumbSize / img.Width;
                     double imageRatioHeight = (double)thumbSize / img.Height;
                     // The smaller ratio fits the longer side to 72 and keeps the aspect ratio. For

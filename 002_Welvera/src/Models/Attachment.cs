@@ -146,8 +146,8 @@ namespace Welvera.Models
 
         /// <summary>
         /// The local file of the current version: the account's folder, the mail folder unless it
-        /// is the inbox, and the file name, or the name the renaming table recorded for it. Null
-        /// when the account is unknown or there is no version.
+        /// is the inbox, and the file name, or the name the renaming table recorded for it; a full
+        /// path in this system's separators. Null when the account is unknown or there is no version.
         /// </summary>
         public string AbsolutPath()
         {
@@ -163,7 +163,7 @@ namespace Welvera.Models
                 folder = Path.Combine(folder, version.emailFolder);
             }
             string fileName = SQLiteUtils.doublicateFileNames.SpecialFileName_Get(this) ?? name;
-            return Path.Combine(folder, fileName);
+            return Path.GetFullPath(Path.Combine(folder, fileName));
         }
 
         /// <summary>

@@ -626,8 +626,8 @@ namespace Welvera.Views {
             if (foundFilePathsWithMatchingContent_nullToNotUse != null) {
                 foreach (string searchInExternalFiles_filePath in foundFilePathsWithMatchingContent_nullToNotUse) {
                     // A content-search hit matches when its path equals this attachment's absolute
-                    // path, ignoring case, both as full paths (separators written either way).
-                    if (Path.GetFullPath(searchInExternalFiles_filePath).ToLower() == Path.GetFullPath(att.AbsolutPath()).ToLower()) {
+                    // path, ignoring case.
+                    if (searchInExternalFiles_filePath.ToLower() == att.AbsolutPath().ToLower()) {
                         return true;
                     }
                 }
