@@ -124,7 +124,7 @@ namespace Welvera.Views
             // values are kept in fields because ThreadStart passes no arguments.
             bodySave_comboboxText = comboBoxImap.Text;
             if (string.IsNullOrWhiteSpace(bodySave_comboboxText))
-                bodySave_comboboxText = "";
+                bodySave_comboboxText = Resources.tCustomProviderName;
 
             // Save has no DialogResult of its own. None keeps the dialog open while the worker
             // runs; the worker sets OK only after the server accepts the mailbox.

@@ -85,7 +85,7 @@ namespace Welvera.Views
         /// </summary>
         public void callbackAccounts(Object state)
         {
-            lock (this)
+            lock (_eMailAccounts)
             {
                 var count = DataCache.emails.Count;
                 // The loading picture covers the grid while the cache holds no accounts and hides
@@ -891,6 +891,7 @@ namespace Welvera.Views
             {
                 components.Dispose();
             }
+            if (timerAccounts != null) timerAccounts.Dispose();
             base.Dispose(disposing);
         }
 
@@ -981,7 +982,6 @@ namespace Welvera.Views
             // 
             this.textBoxComputerName.BackColor = Color.FromArgb(249, 249, 249);
             this.textBoxComputerName.BorderStyle = BorderStyle.None;
-            this.textBoxComputerName.Enabled = false;
             this.textBoxComputerName.Location = new Point(105, 14);
             this.textBoxComputerName.Name = "textBoxComputerName";
             this.textBoxComputerName.Size = new Size(300, 13);

@@ -6,7 +6,8 @@ namespace Library.Forms
 {
     /// <summary>
     /// A BindingList that a grid can sort by a clicked column: the items are ordered by the value of
-    /// that property, ascending or descending.
+    /// that property, ascending or descending. Items added while sorted go to their sorted place, so
+    /// a list refilled item by item keeps the order the user chose.
     /// </summary>
     public class SortableBindingList<T> : BindingList<T>
     {
@@ -30,7 +31,23 @@ namespace Library.Forms
             sortProperty = prop;
             sortDirection = direction;
             isSorted = true;
-            OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
+            // Each row is reported changed rather than the list reset: a reset moves the grid's
+            // current cell, and Mono's grid scrolling to it from a header click froze every window.
+            for (int i = 0; i < items.Count; i++)
+                OnListChanged(new ListChangedEventArgs(ListChangedType.ItemChanged, i));
+        }
+
+        protected override void InsertItem(int index, T item)
+        {
+            if (isSorted)
+            {
+                int sign = sortDirection == ListSortDirection.Ascending ? 1 : -1;
+                object value = sortProperty.GetValue(item);
+                index = 0;
+                while (index < Count && sign * Comparer<object>.Default.Compare(sortProperty.GetValue(Items[index]), value) <= 0)
+                    index++;
+            }
+            base.InsertItem(index, item);
         }
 
         protected override void RemoveSortCore()
