@@ -93,7 +93,8 @@ namespace Welvera.Views {
             cListView.OnScrolledToEndOfList += cListView_OnScrolledToEndOfList;
             cListView.OnTextBoxSearchTextChanged += cListView_OnTextBoxSearchTextChanged;
             // The cache is read on a background thread so the constructor does not wait for it.
-            // Rows are added through ControlInvoke.
+            // Rows are added through ControlInvoke, which needs the window handle made first.
+            CreateHandle();
             new Thread(() =>  {
                 LoadData_callNotInFormsThread();
             }) { IsBackground = true, ApartmentState = ApartmentState.STA }.Start();
@@ -127,10 +128,10 @@ namespace Welvera.Views {
         }
 
         private bool cListView_AskIfMorePagesExists() {
-            // More pages are reported only while listPopulatedLastIndex is below allItems.Count -
-            // 1. Once the loop has run to the end, the index is Count + 1 and this returns false.
-            // allItems must already be loaded when this is called.
-            if (listPopulatedLastIndex >= allItems.Count - 1) {
+            // More pages are reported only while listPopulatedLastIndex is below allItems.Count,
+            // an item being left. Once the loop has run to the end, the index is Count + 1 and
+            // this returns false. allItems must already be loaded when this is called.
+            if (listPopulatedLastIndex >= allItems.Count) {
                 return false;
             } else {
                 return true;
@@ -188,10 +189,10 @@ namespace Welvera.Views {
             if (l_path != null) {
                 AutoMeasurement.Client.TrackEvent("Item double click (open file)", "Usage Monitoring");
                 // The file opens through its shell association on a background thread, and any
-                // exception from Process.Start is ignored.
+                // exception from starting it is ignored.
                 new Thread(() =>  {
                     try {
-                        Process.Start(l_path);    
+                        FileUtils.openWithShell(l_path);    
                     } catch (Exception) { }
                 }) { IsBackground = true }.Start();
                 
@@ -271,11 +272,9 @@ namespace Welvera.Views {
                 // request returns without throwing.
                 DataCache.files.update(att);
                 att.CreateOrRemoveHardLinkInFavoriteFolder();
-
-                return true;
             }
 
-            return false;
+            return true;
         }
 
         private bool versions_Click(Object sender, ClickArgs e) {
