@@ -92,7 +92,7 @@ namespace Welvera.ContextMenuExtension
                     // selections get only "Forward to...".
                     if (string.IsNullOrEmpty(path))
                     {
-                        bool enabled1 = FileUtils.isFile(path);
+                        bool enabled1 = paths.Count > 0 && paths.TrueForAll(FileUtils.isFile);
 
                         ToolStripMenuItem menuItem1 = new ToolStripMenuItem
                         {

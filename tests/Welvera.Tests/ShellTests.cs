@@ -102,12 +102,16 @@ namespace Welvera.Tests
         }
 
         [Fact]
-        public void SeveralFilesGetOnlyForwardToAsCreateMenuBuildsIt()
+        public void SeveralFilesGetForwardToWhichSendsTheList()
         {
             HostShellServer();
 
-            // With several paths, path stays null and Enabled comes from FileUtils.isFile(null).
-            Assert.Equal(new[] { "Just test of Welvera", "Forward to... (disabled)" }, Items(MenuFor(fileA, fileB)));
+            Assert.Equal(new[] { "Just test of Welvera", "Forward to... (disabled)" }, Items(MenuFor(fileA, folder)));
+            ContextMenuStrip menu = MenuFor(fileA, fileB);
+            Assert.Equal(new[] { "Just test of Welvera", "Forward to..." }, Items(menu));
+
+            menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Forward to...").PerformClick();
+            Assert.Equal(new[] { "forward_to " + JSONUtils.encode(new List<string> { fileA, fileB }) }, fired);
         }
 
         [Fact]
@@ -145,7 +149,7 @@ namespace Welvera.Tests
         }
 
         [Fact]
-        public void ShellClientProbesQueriesTheFolderAndRaisesAnEvent()
+        public void ShellClientProbesAndQueriesTheFolder()
         {
             HostShellServer();
             ShellClient client = new ShellClient();
@@ -153,10 +157,6 @@ namespace Welvera.Tests
             Assert.True(client.isConnected());
             Assert.True(client.isWelveraFolder(fileA));
             Assert.False(client.isWelveraFolder(Path.Combine(Path.GetTempPath(), "elsewhere.pdf")));
-
-            string paths = JSONUtils.encode(new List<string> { fileA, fileB });
-            client.execute("forward_to", paths);
-            Assert.Equal(new[] { "forward_to " + paths }, fired);
         }
     }
 }
