@@ -181,7 +181,7 @@ namespace WelveraServer
 
             protected override void OnOpen()
             {
-                Send(Message("connect", "00", "Connected successful", null));
+                Send(Message(null, "00", "Connected successful", null));
             }
 
             protected override void OnMessage(MessageEventArgs e)
@@ -212,15 +212,19 @@ namespace WelveraServer
 
         /// <summary>
         /// Every message goes out as "action|{json}": the client drops what precedes the first '|',
-        /// so the prefix keeps a '|' inside the JSON (a file name, a subject) from being cut.
+        /// so the prefix keeps a '|' inside the JSON (a file name, a subject) from being cut. The
+        /// greeting answers no action and has none.
         /// </summary>
         private static string Message(string action, string code, string message, JObject response)
         {
             JObject json = new JObject {
-                { "action", action.ToUpperInvariant() },
                 { "status", new JObject { { "code", code }, { "message", message } } },
                 { "response", response ?? new JObject() } };
-            return action + "|" + json.ToString(Formatting.None);
+            if (!String.IsNullOrEmpty(action))
+            {
+                json.AddFirst(new JProperty("action", action.ToUpperInvariant()));
+            }
+            return (action ?? "connect") + "|" + json.ToString(Formatting.None);
         }
 
         private string Handle(string sessionId, string data, List<KeyValuePair<string, string>> pushes)
@@ -778,18 +782,22 @@ namespace WelveraServer
             return new JObject { { "files", new JArray(deleted.Select(f => f.attachment["id"].ToString())) } };
         }
 
-        /// <summary>The addresses seen in the user's files, once each, filtered by id, name or email when given.</summary>
+        /// <summary>
+        /// The addresses seen in the user's files, once each (as first seen), filtered by id, name
+        /// or email when given.
+        /// </summary>
         private JObject GetRecipient(JObject req, long userId)
         {
             string name = (string)req["name"], email = (string)req["email"];
             long id = Long(req, "id");
-            IEnumerable<JObject> seen = UserFiles(userId).SelectMany(f => f.versions).SelectMany(v => ((JArray)v["recipients"]).Cast<JObject>())
+            IEnumerable<JObject> seen = UserFiles(userId).SelectMany(f => f.versions).OrderBy(v => (long)v["created"])
+                .SelectMany(v => ((JArray)v["recipients"]).Select(r => new JObject { { "id", r["id"] }, { "email", r["email"] }, { "name", r["name"] }, { "created", v["created"].ToString() } }))
                 .Where(r => !String.IsNullOrEmpty((string)r["email"]))
                 .GroupBy(r => ((string)r["email"]).ToLowerInvariant()).Select(g => g.First())
                 .Where(r => (id <= 0 || (long)r["id"] == id)
                     && (String.IsNullOrEmpty(name) || ((string)r["name"] ?? "").IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0)
                     && (String.IsNullOrEmpty(email) || ((string)r["email"]).IndexOf(email, StringComparison.OrdinalIgnoreCase) >= 0));
-            return new JObject { { "recipients", new JArray(seen.Select(r => new JObject { { "id", r["id"] }, { "email", r["email"] }, { "name", r["name"] }, { "created", Now().ToString() } })) } };
+            return new JObject { { "recipients", new JArray(seen) } };
         }
 
         /// <summary>The version's file now has a copy on the web.</summary>
