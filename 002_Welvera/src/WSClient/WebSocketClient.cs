@@ -783,10 +783,14 @@ namespace Welvera.WSClient {
                             }
                             DataCache.emails.add(address);
 
-                            iconStateRequestMailboxPass = new IconState();
-                            iconStateRequestMailboxPass.iconState = AppIconState.Synchronizing;
-                            iconStateRequestMailboxPass.additionalText_canBeNull = "Synchronizing settings...";
-                            Program.appIcon.AddState(iconStateRequestMailboxPass);
+                            // One state stands for the pending password requests: the first
+                            // GET_MAILBOX_PASS answer releases it, so a second would be left on.
+                            if (iconStateRequestMailboxPass == null) {
+                                iconStateRequestMailboxPass = new IconState();
+                                iconStateRequestMailboxPass.iconState = AppIconState.Synchronizing;
+                                iconStateRequestMailboxPass.additionalText_canBeNull = "Synchronizing settings...";
+                                Program.appIcon.AddState(iconStateRequestMailboxPass);
+                            }
 
                             requestGetMailboxPass(address);
                         }
