@@ -33,7 +33,6 @@ namespace Welvera.NotifyIcon
 
 
         private readonly System.Windows.Forms.NotifyIcon _notification;
-        private readonly SynchronizationContext uiThread;
 
         /// <summary>
         /// Starting a day back keeps the first press from counting as the second half of a double
@@ -64,7 +63,6 @@ namespace Welvera.NotifyIcon
         public WelveraAppIcon()
         {
             _notification = new System.Windows.Forms.NotifyIcon();
-            uiThread = SynchronizationContext.Current;
 
             _notification.BalloonTipClicked += _notification_BalloonTipClicked;
 
@@ -306,21 +304,15 @@ namespace Welvera.NotifyIcon
 
         /// <summary>
         /// With no states, the icon and tooltip fall back to the logo and the application name.
-        /// States change on worker threads; the icon is changed on the thread that made it, in the
-        /// same order, as Mono's NotifyIcon repaints there from the bitmap a change replaces.
         /// </summary>
         private void UpdateIconBasedOnListOfStates()
         {
             IconState topIconState = GetTopMostIconState();
 
             if (topIconState == null)
-                uiThread.Post(_ => ChangeState(AppIconState.General, null), null);
+                ChangeState(AppIconState.General, null);
             else
-            {
-                AppIconState iconState = topIconState.iconState;
-                string text = topIconState.additionalText_canBeNull;
-                uiThread.Post(_ => ChangeState(iconState, text), null);
-            }
+                ChangeState(topIconState.iconState, topIconState.additionalText_canBeNull);
         }
 
 		/// <summary>
