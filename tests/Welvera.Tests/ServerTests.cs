@@ -15,12 +15,12 @@ namespace Welvera.Tests
 {
     /// <summary>
     /// The WebSocket client against the server stand-in, started in this process on 127.0.0.1:8080
-    /// with its seed: user welvera@localhost / welvera-imap, mailboxes welvera@localhost (id 1,
+    /// with its seed: user welvera@localhost / welvera-test, mailboxes welvera@localhost (id 1,
     /// primary) and archive@localhost (id 2), 120 files.
     /// </summary>
     public class ServerTests : IDisposable
     {
-        private const string User = "welvera@localhost", Password = "welvera-imap";
+        private const string User = "welvera@localhost", Password = "welvera-test";
         private readonly WelveraServer.WelveraServer server = new WelveraServer.WelveraServer();
         private readonly List<WebSocketClient> clients = new List<WebSocketClient>();
         private readonly string folder = Path.Combine(Path.GetTempPath(), "welvera-server-" + Path.GetRandomFileName());
