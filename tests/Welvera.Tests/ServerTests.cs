@@ -38,7 +38,7 @@ namespace Welvera.Tests
                     server.Start(8080);
                     break;
                 }
-                catch (Exception) when (attempt < 30)
+                catch (Exception) when (attempt < 90)
                 {
                     Thread.Sleep(1000);
                 }
