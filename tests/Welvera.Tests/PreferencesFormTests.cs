@@ -42,16 +42,24 @@ namespace Welvera.Tests
                     server.Start(8080);
                     break;
                 }
-                catch (Exception) when (attempt < 60)
+                catch (Exception) when (attempt < 90)
                 {
                     Thread.Sleep(1000);
                 }
             }
-            Program.preferences = new Preferences { wsUrl = "ws://127.0.0.1:8080/bt-api-1.0/api", folderLocation = folder, computerName = "desk", username = User, password = "welvera-imap" };
+            Program.preferences = new Preferences { wsUrl = "ws://127.0.0.1:8080/bt-api-1.0/api", folderLocation = folder, computerName = "desk", username = User, password = "welvera-test" };
             typeof(Program).GetProperty("appIcon").SetValue(null, new WelveraAppIcon());
             DataCache.emails.clear();
             Program.loadSystemAuth();
-            WaitFor(() => DataCache.emails.Count == 2 && Directory.Exists(Path.Combine(folder, Archive)), "mailboxes fetched");
+            try
+            {
+                WaitFor(() => DataCache.emails.Count == 2 && DataCache.emails.getAll().Values.All(e => e.password != null) && Directory.Exists(Path.Combine(folder, Archive)), "mailboxes and passwords fetched");
+            }
+            catch
+            {
+                server.Stop();
+                throw;
+            }
 
             answering.Tick += (sender, e) => AnswerDialogs();
             answering.Start();
@@ -60,8 +68,8 @@ namespace Welvera.Tests
         public void Dispose()
         {
             answering.Dispose();
-            if (form != null && !form.IsDisposed)
-                form.Close();
+            if (form != null)
+                form.Dispose();
             Program.wsClient.close();
             server.Stop();
         }
@@ -175,7 +183,7 @@ namespace Welvera.Tests
                 Get<CheckBox>(form, "checkBoxLaunchAtStartup").Checked = launch;
                 Save("desk", folder);
                 Assert.Equal(launch, File.Exists(Preferences.PathToStartupShortcut()));
-                form.Close();
+                form.Dispose();
             }
         }
 
@@ -188,6 +196,14 @@ namespace Welvera.Tests
             Assert.Equal(new[] { "Archive", "Primary account" }, rows.Select(a => a.Description));
             Assert.All(rows, a => Assert.Equal("Local mail server", a.EmailProvider));
             Assert.All(rows, a => Assert.Equal("Active", a.Status));
+
+            // A second click on a column header sorts it descending; the two-second refresh keeps the order.
+            MethodInfo headerClick = typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.NonPublic | BindingFlags.Instance);
+            for (int click = 0; click < 2; click++)
+                headerClick.Invoke(Grid, new object[] { new DataGridViewCellMouseEventArgs(1, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)) });
+            DateTime refreshed = DateTime.Now.AddSeconds(2.5);
+            WaitFor(() => DateTime.Now > refreshed, "refreshed");
+            Assert.Equal(new[] { User, Archive }, Grid.Rows.Cast<DataGridViewRow>().Select(r => ((FormPreferences.EMailAccount)r.DataBoundItem).Email));
 
             SelectRow(User);
             Get<Button>(form, "buttonDeleteEmail").PerformClick();
@@ -226,14 +242,14 @@ namespace Welvera.Tests
             EmailAddress archive = DataCache.emails.get(Archive);
             new ContextMenus().ShowPreferences(archive);
             EditAccount editor = null;
-            WaitFor(() => (editor = Application.OpenForms.OfType<EditAccount>().FirstOrDefault()) != null, "editor opened");
+            WaitFor(() => (editor = Application.OpenForms.OfType<EditAccount>().FirstOrDefault(f => f.Visible)) != null, "editor opened");
 
             editor.Invoke((Action)(() =>
             {
                 editor.Controls.OfType<TextBox>().Single(t => t.PasswordChar == '*').Text = "new-secret";
                 editor.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick();
             }));
-            WaitFor(() => editor.IsDisposed || !editor.Visible, "editor closed");
+            WaitFor(() => !editor.Visible, "editor closed");
             Assert.Equal("new-secret", archive.password);
 
             archive.password = "stale";
@@ -255,8 +271,11 @@ namespace Welvera.Tests
 
             save.PerformClick();
             WaitFor(() => shown.Count == 1 && save.Enabled, "empty address refused");
-
             TextBox email = Get<TextBox>(add, "textBoxEmail");
+            email.Text = "someone@example.org";
+            save.PerformClick();
+            WaitFor(() => shown.Count == 2 && save.Enabled, "no provider refused");
+
             email.Text = "someone@gmail.com";
             typeof(AddAccount).GetMethod("textBoxEmail_Leave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(add, new object[] { add, EventArgs.Empty });
             Assert.Equal("Gmail", providers.Text);
@@ -264,12 +283,13 @@ namespace Welvera.Tests
             providers.SelectedItem = "Local mail server";
             email.Text = "new@localhost";
             save.PerformClick();
-            WaitFor(() => shown.Count == 2 && save.Enabled, "empty password refused");
+            WaitFor(() => shown.Count == 3 && save.Enabled, "empty password refused");
 
             Get<TextBox>(add, "textBoxPassword").Text = "new-pass";
             save.PerformClick();
-            WaitFor(() => shown.Count == 3 && save.Enabled, "licence check reached");
-            Assert.Equal(new[] { "Please fill in your email address.", "Please fill in your email password.",
+            WaitFor(() => shown.Count == 4 && save.Enabled, "licence check reached");
+            Assert.Equal(new[] { "Please fill in your email address.",
+                "Please select an email host from list or click 'Other' from list and fill email host settings.", "Please fill in your email password.",
                 "Could not connect to mailbox new@localhost on 127.0.0.1 with filled credentials. Please check filled email address, password and email host settings." }, shown);
             add.Close();
 
