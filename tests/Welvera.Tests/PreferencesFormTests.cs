@@ -35,6 +35,9 @@ namespace Welvera.Tests
             Directory.CreateDirectory(Preferences.PathToSettingsFolder());
             SQLiteCreateTables.getInstance();
             Directory.CreateDirectory(folder);
+            // The sync's downloads wait on IMAP connections that the licence check never opens; with
+            // enough pool threads the window's two-second refresh does not queue behind them.
+            ThreadPool.SetMinThreads(64, 64);
             for (int attempt = 0; ; attempt++)
             {
                 try
@@ -170,8 +173,6 @@ namespace Welvera.Tests
             Assert.False(Directory.Exists(folder));
             Assert.False(form.Visible);
             WaitFor(() => Program.wsClient != client, "connection reloaded");
-            Directory.Delete(busy, true);
-            Directory.Delete(moved, true);
         }
 
         [Fact]
