@@ -10,6 +10,7 @@ using Welvera.DB;
 using Welvera.Models;
 using Welvera.NotifyIcon;
 using Welvera.Views;
+using Welvera.WSClient;
 using Xunit;
 
 namespace Welvera.Tests
@@ -50,13 +51,14 @@ namespace Welvera.Tests
                     Thread.Sleep(1000);
                 }
             }
-            Program.preferences = new Preferences { wsUrl = "ws://127.0.0.1:8080/bt-api-1.0/api", folderLocation = folder, computerName = "desk", username = User, password = "welvera-test" };
+            Program.preferences = new Preferences { wsUrl = "ws://127.0.0.1:8080/bt-api-1.0/api", folderLocation = folder, computerName = "desk", username = User, password = "welvera-test", firstFullSynchronizationOfGetFilesWasMade = false };
             typeof(Program).GetProperty("appIcon").SetValue(null, new WelveraAppIcon());
             DataCache.emails.clear();
             Program.loadSystemAuth();
             try
             {
                 WaitFor(() => DataCache.emails.Count == 2 && DataCache.emails.getAll().Values.All(e => e.password != null) && Directory.Exists(Path.Combine(folder, Archive)), "mailboxes and passwords fetched");
+                WaitFor(Synchronized, "files synchronized");
             }
             catch
             {
@@ -68,13 +70,28 @@ namespace Welvera.Tests
             answering.Start();
         }
 
+        /// <summary>
+        /// The client asked for the empty third page of the 120 seeded files (a full sync), so no file
+        /// list is still coming to fill DataCache.files behind a later test.
+        /// </summary>
+        private static bool Synchronized()
+        {
+            return (int)typeof(WebSocketClient).GetField("page", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.wsClient) == 3;
+        }
+
         public void Dispose()
         {
-            answering.Dispose();
-            if (form != null)
-                form.Dispose();
-            Program.wsClient.close();
-            server.Stop();
+            try
+            {
+                answering.Dispose();
+                if (form != null)
+                    form.Dispose();
+            }
+            finally
+            {
+                Program.wsClient.close();
+                server.Stop();
+            }
         }
 
         private static void WaitFor(Func<bool> condition, string what)
@@ -164,6 +181,7 @@ namespace Welvera.Tests
             Assert.Equal(before, Stored());
 
             answers.Enqueue(DialogResult.Yes);
+            Program.preferences.firstFullSynchronizationOfGetFilesWasMade = false;
             Save("office-pc", moved);
 
             Preferences stored = new Preferences();
@@ -172,7 +190,7 @@ namespace Welvera.Tests
             Assert.Equal("kept", File.ReadAllText(Path.Combine(moved, "kept.txt")));
             Assert.False(Directory.Exists(folder));
             Assert.False(form.Visible);
-            WaitFor(() => Program.wsClient != client, "connection reloaded");
+            WaitFor(() => Program.wsClient != client && Synchronized(), "connection reloaded");
         }
 
         [Fact]
