@@ -236,7 +236,7 @@ namespace Welvera.Models
         /// that file is missing.
         /// </summary>
         public static string PathToExecutable() {
-            string pathToTrayApplication = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\Welvera.exe";
+            string pathToTrayApplication = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Welvera.exe");
             return pathToTrayApplication;
         }
 

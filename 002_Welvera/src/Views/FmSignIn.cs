@@ -610,7 +610,7 @@ namespace Welvera.Views {
         private void TbEmailValidating(object sender, System.ComponentModel.CancelEventArgs e)
         {
             var errorMsg = string.Empty;
-            if (tbEmail.Text.Length == 0 || tbEmail.Text.Equals(Resources.tEmailNewPlaceHolder))
+            if (tbEmail.Text.Length == 0 || tbEmail.Text.Equals(Resources.tEmailNewPlaceHolder) || tbEmail.Text.Equals(Resources.tEmailExistingPlaceHolder))
             {
                 errorMsg = "Please enter an email";
                 e.Cancel = true;
