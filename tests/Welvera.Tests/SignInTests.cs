@@ -1,0 +1,314 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Welvera.Cache;
+using Welvera.DB;
+using Welvera.Models;
+using Welvera.Utils;
+using Welvera.Views;
+using Xunit;
+
+namespace Welvera.Tests
+{
+    /// <summary>
+    /// The sign-in window against the server stand-in, started here on 127.0.0.1:8080 with its seed
+    /// (user welvera@localhost / welvera-test; providers "Local mail server" on 127.0.0.1, Gmail,
+    /// Outlook.com). The window is driven through its own controls and handlers.
+    /// </summary>
+    public class SignInTests : IDisposable
+    {
+        private const string User = "welvera@localhost", Password = "welvera-test";
+        private readonly WelveraServer.WelveraServer server = new WelveraServer.WelveraServer();
+        private FmSignIn form;
+
+        public SignInTests()
+        {
+            Directory.CreateDirectory(Preferences.PathToSettingsFolder());
+            SQLiteCreateTables.getInstance();
+            // Another run may hold the port for a moment: wait for it rather than change it.
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    server.Start(8080);
+                    break;
+                }
+                catch (Exception) when (attempt < 60)
+                {
+                    Thread.Sleep(1000);
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            if (form != null)
+            {
+                SignTour.DirtyClosing = false;
+                form.Close();
+                form.Dispose();
+                Program.wsClient.close();
+            }
+            server.Stop();
+        }
+
+        /// <summary>
+        /// As Program.Main does with no stored user: connect (the greeting brings the providers),
+        /// then show the window and let it load its texts and provider menu.
+        /// </summary>
+        private void OpenSignIn()
+        {
+            Program.preferences = new Preferences { wsUrl = "ws://127.0.0.1:8080/bt-api-1.0/api", username = null, password = null };
+            Program.loadSystemAuth();
+            WaitFor(() => DataCache.protocols.getByName("Local mail server") != null, "providers fetched");
+            form = new FmSignIn();
+            form.Show();
+            // Loaded once the provider timer's first reload is done (it holds the window's lock
+            // while it waits for this thread).
+            WaitFor(() => form.UserPreference != null && Get<object>("timerProtocols") != null
+                && Get<long>("_protocolsCount") == DataCache.protocols.Count, "window loaded");
+            form.UserPreference.username = null;
+        }
+
+        private static void WaitFor(Func<bool> condition, string what)
+        {
+            for (int i = 0; i < 300 && !condition(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            Assert.True(condition(), what);
+        }
+
+        private T Get<T>(string field)
+        {
+            return (T)typeof(FmSignIn).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        private void Type(string textBox, string text)
+        {
+            Get<Control>(textBox).Text = text;
+        }
+
+        /// <summary>Types an address and leaves the field, which looks the provider up for a new user.</summary>
+        private void TypeAddress(string address)
+        {
+            Type("tbEmail", address);
+            typeof(FmSignIn).GetMethod("TbEmailLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
+        }
+
+        private void Continue()
+        {
+            Get<Button>("bContinue").PerformClick();
+        }
+
+        /// <summary>
+        /// The message box the sign-in thread shows (Mono's box keeps its text in a field of its
+        /// own), closed once seen; the window is usable again afterwards.
+        /// </summary>
+        private void MessageShown(string text)
+        {
+            Form box = null;
+            WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form)) != null, "message shown");
+            Assert.Contains(text, box.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Select(f => f.GetValue(box) as string));
+            box.Invoke((Action)box.Close);
+            WaitFor(() => Get<Button>("bContinue").Enabled, "window usable again");
+        }
+
+        [Fact]
+        public void WrongPasswordShowsTheServersMessageAndTheWindowStaysUsable()
+        {
+            OpenSignIn();
+            Type("tbEmail", User);
+            Type("tbPasswd", "not-the-password");
+
+            Continue();
+
+            MessageShown("Wrong email or password.");
+            Assert.Null(Program.wsClient.loginSignupError);
+            Assert.False(Program.wsClient.loginSignal.WaitOne(0));
+        }
+
+        /// <summary>
+        /// Signing in ends by starting the program again with "StartTour" and ending the process,
+        /// so it runs in a process of its own: a small driver starts the program as the README does
+        /// (Program.Main, no stored user), types the seeded user into the sign-in window and presses
+        /// Continue. The preferences are saved encrypted, with the folder in the user's directory,
+        /// and the program started again signs in with them.
+        /// </summary>
+        [Fact]
+        public void ExistingUserSignsInAndTheProgramStartsAgainWithTheTour()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "welvera-signin-" + Path.GetRandomFileName());
+            string data = Path.Combine(root, "data"), home = Path.Combine(root, "home"), log = Path.Combine(root, "log.txt");
+            Directory.CreateDirectory(home);
+            string bin = Path.GetDirectoryName(typeof(Program).Assembly.Location);
+            File.WriteAllText(Path.Combine(root, "SignInDriver.cs"), DriverSource);
+            Run("mcs", "-nologo -r:System.Windows.Forms -out:SignInDriver.exe " + Path.Combine(root, "SignInDriver.cs"), bin, null);
+
+            Run("sh", "-c \"exec mono SignInDriver.exe " + User + " " + Password + " > " + log + " 2>&1\"", bin, data, home);
+
+            Dictionary<string, string> saved = FileUtils.readToXML(Path.Combine(data, "Welvera", "data.xml"));
+            Assert.Equal(User, EncryptUtils.Decrypt(saved["username"]));
+            Assert.Equal(Password, EncryptUtils.Decrypt(saved["password"]));
+            Assert.Equal(Path.Combine(home, "Welvera"), EncryptUtils.Decrypt(saved["folderLocation"]));
+            Process restarted = null;
+            WaitFor(() => (restarted = StartedWithTheTour(data)) != null, "program started again with StartTour");
+            try
+            {
+                WaitFor(() => File.ReadAllText(log).Contains("access_token|{\"action\":\"ACCESS_TOKEN\",\"status\":{\"code\":\"00\""), "signed in again");
+            }
+            finally
+            {
+                restarted.Kill();
+                Directory.Delete(root, true);
+            }
+        }
+
+        private const string DriverSource = @"
+using System; using System.Reflection; using System.Threading; using System.Windows.Forms;
+class SignInDriver {
+    static object Field(object o, string name) { return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o); }
+    [STAThread]
+    static void Main(string[] args) {
+        new Thread(() => {
+            Form form = null;
+            while (form == null || form.GetType().GetProperty(""UserPreference"").GetValue(form) == null) {
+                Thread.Sleep(100);
+                form = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+            }
+            form.Invoke((Action)(() => {
+                ((Control)Field(form, ""tbEmail"")).Text = args[0];
+                ((Control)Field(form, ""tbPasswd"")).Text = args[1];
+                ((Button)Field(form, ""bContinue"")).PerformClick();
+            }));
+        }) { IsBackground = true }.Start();
+        Type.GetType(""Welvera.Program, Welvera"").GetMethod(""Main"").Invoke(null, new object[] { new string[0] });
+    }
+}";
+
+        /// <summary>Runs a command to its end (at most a minute), with its own data and home folders when given.</summary>
+        private static void Run(string command, string arguments, string directory, string data, string home = null)
+        {
+            ProcessStartInfo start = new ProcessStartInfo(command, arguments) { UseShellExecute = false, WorkingDirectory = directory };
+            if (data != null)
+            {
+                start.EnvironmentVariables["XDG_DATA_HOME"] = data;
+                start.EnvironmentVariables["HOME"] = home;
+                start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            }
+            using (Process process = Process.Start(start))
+            {
+                Assert.True(process.WaitForExit(60000), command + " ended");
+            }
+        }
+
+        /// <summary>The program started with "StartTour" on the given data folder.</summary>
+        private static Process StartedWithTheTour(string data)
+        {
+            foreach (string proc in Directory.GetDirectories("/proc"))
+            {
+                try
+                {
+                    if (File.ReadAllText(proc + "/environ").Split('\0').Contains("XDG_DATA_HOME=" + data)
+                        && File.ReadAllText(proc + "/cmdline").Contains("StartTour"))
+                    {
+                        return Process.GetProcessById(int.Parse(Path.GetFileName(proc)));
+                    }
+                }
+                catch (Exception)
+                {
+                    // not a process, or one that has ended
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Each case is refused by the Validating handlers: the error is shown and nothing goes on
+        /// (the credentials are not even taken into the preferences). Under Mono the controls are
+        /// validated in turn up to the first refusal: the terms, the password, the email, the provider.
+        /// </summary>
+        [Fact]
+        public void ContinueIsRefusedUntilTheFieldsAreValid()
+        {
+            OpenSignIn();
+            Action<string, string> refused = (control, error) =>
+            {
+                Continue();
+                Assert.Equal(error, Get<ErrorProvider>("errorProvider").GetError(Get<Control>(control)));
+                Assert.True(Get<Button>("bContinue").Enabled);
+                Assert.Null(form.UserPreference.username);
+            };
+
+            Type("tbPasswd", Password);
+            refused("tbEmail", "Please enter an email");      // left as the placeholder "Email"
+            Type("tbEmail", "");
+            refused("tbEmail", "Please enter an email");
+
+            Get<RadioButton>("rbNewUser").Checked = true;      // a new user's placeholders
+            Type("tbPasswd", "mail-pass");
+            refused("pLicense", "Please accept license terms");
+            Get<CheckBox>("chbAcceptTerms").Checked = true;
+            refused("tbEmail", "Please enter an email");      // "Your email address"
+
+            TypeAddress("anna@nowhere.example");
+            refused("lChangeProvider", "Please select email provider");
+        }
+
+        /// <summary>
+        /// The domain's first label is looked for in the provider names, then ".domain" in the IMAP
+        /// and SMTP hosts; with no match no provider is chosen.
+        /// </summary>
+        [Fact]
+        public void NewUsersProviderIsFoundFromTheAddress()
+        {
+            OpenSignIn();
+            Get<RadioButton>("rbNewUser").Checked = true;
+
+            TypeAddress("anna@gmail.com");
+            Assert.Equal("Gmail", Get<Label>("lProviderName").Text);
+            TypeAddress("anna@office365.com");
+            Assert.Equal("Outlook.com", Get<Label>("lProviderName").Text);
+            Assert.Equal("outlook.office365.com", Get<EmailProtocol>("chosenProtocol").imap);
+            TypeAddress("anna@nowhere.example");
+            Assert.Equal("<Not Selected>", Get<Label>("lProviderName").Text);
+            Assert.Null(Get<EmailProtocol>("chosenProtocol"));
+        }
+
+        /// <summary>
+        /// The window's mailbox check stops at Chilkat's licence check ("Could not connect to
+        /// mailbox"); behind it, the sign-up the window sends with the chosen provider creates the
+        /// user, who can then sign in.
+        /// </summary>
+        [Fact]
+        public void NewUserIsCreatedBySignupBehindTheMailboxCheck()
+        {
+            OpenSignIn();
+            string address = "newcomer" + DateTime.Now.Ticks + "@local.test";
+            Get<RadioButton>("rbNewUser").Checked = true;
+            TypeAddress(address);
+            Type("tbPasswd", "mail-pass");
+            Get<CheckBox>("chbAcceptTerms").Checked = true;
+            EmailProtocol chosen = Get<EmailProtocol>("chosenProtocol");
+            Assert.Equal("Local mail server", chosen.name);
+
+            Continue();
+            MessageShown("Could not connect to mailbox " + address + " on 127.0.0.1");
+
+            Program.wsClient.requestSignup(address, "mail-pass", null, null, chosen);
+            Assert.True(Program.wsClient.signupSignal.WaitOne(10000), "signed up");
+            Assert.Null(Program.wsClient.loginSignupError);
+            Assert.Equal(address, Program.wsClient.user.email);
+
+            Program.wsClient.requestLogin(address, "mail-pass", true);
+            Assert.True(Program.wsClient.loginSignal.WaitOne(10000), "signed in");
+            Assert.Null(Program.wsClient.loginSignupError);
+        }
+    }
+}
