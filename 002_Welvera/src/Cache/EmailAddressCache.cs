@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using Welvera.Models;
 
 namespace Welvera.Cache
@@ -72,6 +73,8 @@ namespace Welvera.Cache
         /// <summary>
         /// The account a file of the Welvera folder belongs to: the non-primary account whose
         /// subfolder holds the path, else the primary account when the path is inside the folder.
+        /// Both are compared as full paths in this system's separators (localPath is written with
+        /// backslashes, AbsolutPath gives the system's).
         /// </summary>
         public EmailAddress getByLocalPath(string path)
         {
@@ -79,11 +82,11 @@ namespace Welvera.Cache
             {
                 return null;
             }
-            string lowerPath = path.ToLower();
+            string lowerPath = Path.GetFullPath(path).ToLower();
             EmailAddress primary = null;
             foreach (KeyValuePair<string, EmailAddress> pair in emails)
             {
-                if (!lowerPath.StartsWith(pair.Value.localPath.ToLower()))
+                if (!lowerPath.StartsWith(Path.GetFullPath(pair.Value.localPath).ToLower()))
                 {
                     continue;
                 }
