@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using log4net.Appender;
-using MailKit;
-using MailKit.Net.Imap;
-using MimeKit;
 using Welvera.Cache;
 using Welvera.DB;
 using Welvera.Imap;
@@ -24,7 +20,7 @@ namespace Welvera.Tests
     /// </summary>
     public class ImapTests
     {
-        private const string Host = "127.0.0.1";
+        private const string Host = TestMailbox.Host;
         private static readonly MemoryAppender log = StartLog();
         private readonly string folder;
         private readonly EmailAddress email;
@@ -57,47 +53,14 @@ namespace Welvera.Tests
             log.Clear();
         }
 
-        /// <summary>
-        /// What IMAPConnection.Connect does after the licence check, done through the stand-in.
-        /// </summary>
         private IMAPConnection Connected()
         {
-            Chilkat.Imap imap = new Chilkat.Imap { Ssl = true, Port = 993, PeekMode = true };
-            Assert.True(imap.Connect(Host) && imap.Login(email.email, email.password), imap.LastErrorText);
-            return new IMAPConnection(email) { imap = imap };
+            return TestMailbox.Connected(email);
         }
 
         private void Append(string mailbox, string subject, params (string name, string text)[] files)
         {
-            MimeMessage message = new MimeMessage();
-            message.From.Add(new MailboxAddress("Ann Sender", "ann@example.org"));
-            message.To.Add(new MailboxAddress("Me", email.email));
-            message.Cc.Add(new MailboxAddress("", "carl@example.org"));
-            message.Subject = subject;
-            BodyBuilder body = new BodyBuilder { TextBody = "see attached" };
-            foreach (var file in files)
-            {
-                body.Attachments.Add(file.name, Encoding.UTF8.GetBytes(file.text));
-            }
-            message.Body = body.ToMessageBody();
-            using (ImapClient client = new ImapClient())
-            {
-                client.ServerCertificateValidationCallback = (s, c, h, e) => true;
-                client.Connect(Host, 993, true);
-                client.Authenticate(email.email, email.password);
-                IMailFolderCreate(client, mailbox).Append(message);
-                client.Disconnect(true);
-            }
-        }
-
-        private static IMailFolder IMailFolderCreate(ImapClient client, string mailbox)
-        {
-            if (mailbox == "INBOX")
-            {
-                return client.Inbox;
-            }
-            IMailFolder root = client.GetFolder(client.PersonalNamespaces[0]);
-            return root.GetSubfolders().FirstOrDefault(f => f.Name == mailbox) ?? root.Create(mailbox, true);
+            TestMailbox.Append(email, mailbox, subject, null, files);
         }
 
         private static List<string> AddFileRequests()

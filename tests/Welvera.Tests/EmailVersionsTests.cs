@@ -1,0 +1,262 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using log4net.Appender;
+using log4net.Core;
+using MimeKit;
+using Newtonsoft.Json.Linq;
+using Welvera.Cache;
+using Welvera.DB;
+using Welvera.Imap;
+using Welvera.Models;
+using Welvera.Views;
+using Welvera.WSClient;
+using Xunit;
+using Attachment = Welvera.Models.Attachment;
+using Timer = System.Windows.Forms.Timer;
+
+namespace Welvera.Tests
+{
+    /// <summary>
+    /// FmReplyNote and FmVersions driven through their own handlers, behind the licence check:
+    /// the mailbox pools get connections the test logged in itself (loopback dovecot of
+    /// tests/start-hosts.sh); a sent mail goes to its SMTP sink.
+    /// </summary>
+    public class EmailVersionsTests : IDisposable
+    {
+        private const string CouldNotSend = "Your message could not be sent at this time.  Please try again.";
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "welvera-mail-" + Path.GetRandomFileName());
+        private readonly EmailAddress email;
+        private readonly List<Form> forms = new List<Form>();
+        /// <summary>Texts of the message boxes shown (and closed) while the test pumps messages.</summary>
+        private readonly List<string> shown = new List<string>();
+        private readonly Timer messageBoxCloser = new Timer { Interval = 100 };
+
+        /// <summary>
+        /// Keeps the thread on which IMAPUtils.sendEmail met the licence check: Send's worker,
+        /// whose closure holds the mail Send built.
+        /// </summary>
+        private class SendWorker : AppenderSkeleton
+        {
+            public static Thread thread;
+            protected override void Append(LoggingEvent e)
+            {
+                if (e.RenderedMessage == "Component unlock failed")
+                {
+                    thread = Thread.CurrentThread;
+                }
+            }
+        }
+
+        static EmailVersionsTests()
+        {
+            log4net.Config.BasicConfigurator.Configure(new SendWorker());
+        }
+
+        public EmailVersionsTests()
+        {
+            Directory.CreateDirectory(Preferences.PathToSettingsFolder());
+            SQLiteCreateTables.getInstance();
+            Directory.CreateDirectory(folder);
+            Program.preferences = new Preferences { folderLocation = folder };
+            typeof(Program).GetProperty("wsClient").SetValue(null, new WebSocketClient("ws://127.0.0.1:9/none"));
+            DataCache.files.Clear();
+            DataCache.emails.clear();
+            email = new EmailAddress { id = new Random().Next(1000, 1000000), email = "r" + Path.GetRandomFileName().Replace(".", "") + "@welvera.test", password = "welvera-test", imapName = TestMailbox.Host, imapPort = 993, smptName = TestMailbox.Host, smptPort = 25 };
+            DataCache.emails.add(email);
+            foreach (Pools.PoolType type in Enum.GetValues(typeof(Pools.PoolType)))
+            {
+                Pools.getPool(type).addEmail(email, type.ToString());
+                Pools.getPool(type).getConnection(email.id.ToString()).Release(TestMailbox.Connected(email));
+            }
+            SendWorker.thread = null;
+            messageBoxCloser.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    shown.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                    box.Close();
+                }
+            };
+            messageBoxCloser.Start();
+        }
+
+        public void Dispose()
+        {
+            messageBoxCloser.Dispose();
+            forms.ForEach(f => f.Dispose());
+        }
+
+        private static T Get<T>(object form, string field)
+        {
+            return Get<T>(form, form.GetType(), field);
+        }
+
+        private static T Get<T>(object o, Type type, string field)
+        {
+            return (T)type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        private static string Text(Form form, string control)
+        {
+            return Get<Control>(form, control).Text;
+        }
+
+        private static void Pump(Func<bool> condition, string what)
+        {
+            for (int i = 0; i < 1500 && !condition(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            Assert.True(condition(), what);
+        }
+
+        /// <summary>A mail with report.txt, scanned into the folder as the program does.</summary>
+        private Attachment Mail(string subject)
+        {
+            TestMailbox.Append(email, "INBOX", subject, null, ("report.txt", "the report"));
+            new ImapOperations().scan_synchronous(email);
+            return DataCache.files.getAll().Single(a => a.emailId == email.id && a.getCurrentVersion().subject == subject);
+        }
+
+        private FmReplyNote Open(Attachment att)
+        {
+            FmReplyNote form = new FmReplyNote(att);
+            forms.Add(form);
+            form.Show();
+            Pump(() => Text(form, "labelTitle").StartsWith("Subject: ") && !Get<Control>(form, "pictureBoxLoading").Visible, "message loaded");
+            return form;
+        }
+
+        private static void Click(Form form, string button)
+        {
+            Get<Button>(form, button).PerformClick();
+        }
+
+        /// <summary>
+        /// The mail Send handed to IMAPUtils.sendEmail, where the licence check stopped it: the
+        /// worker's start delegate (kept by Mono in a ThreadHelper) closes over it.
+        /// </summary>
+        private Chilkat.Email SentToTheLicenceCheck()
+        {
+            Pump(() => shown.Contains(CouldNotSend), "send refused at the licence check");
+            object helper = ((Delegate)Get<object>(SendWorker.thread, typeof(Thread), "m_Delegate")).Target;
+            object closure = ((Delegate)Get<object>(helper, helper.GetType(), "_start")).Target;
+            return (Chilkat.Email)closure.GetType().GetField("emailR").GetValue(closure);
+        }
+
+        [Fact]
+        public void LoadingAMessageFillsTheFields()
+        {
+            Attachment att = Mail("Quarterly report");
+
+            FmReplyNote form = Open(att);
+
+            Assert.Equal("Subject: Quarterly report", Text(form, "labelTitle"));
+            Assert.Equal("\"Ann Sender\" <ann@example.org>", Text(form, "labelFrom"));
+            Assert.Equal("\"Me\" <" + email.email + ">, ", Text(form, "autoCompleteTextBoxTO"));
+            Assert.Equal("carl@example.org, ", Text(form, "autoCompleteTextBoxCC"));
+            Assert.Equal("", Text(form, "autoCompleteTextBoxBCC"));
+            Assert.Equal(att.GetAttachmentStringDateAsUserString(), Text(form, "labelDate"));
+            Assert.Equal("report.txt", Text(form, "labelAttachments"));
+            Assert.Equal("see attached", Get<MSDN.Html.Editor.HtmlEditorControl>(form, "htmlEditorControl").BodyHtml);
+            Assert.True(Get<Button>(form, "buttonReply").Visible && Get<Button>(form, "buttonReply").Enabled);
+        }
+
+        [Fact]
+        public void ReplyAllLeavesOutTheOwnAccountReplyAnswersTheSenderAndCancelGoesBack()
+        {
+            Attachment att = Mail("Plans");
+            AttachmentVersion version = att.getCurrentVersion();
+            version.recipients.Add(new AttachmentAddress(version, "Bob", "bob@example.org", AttachmentAddress.TypeOfAttachmentAddress.TO));
+            version.recipients.Add(new AttachmentAddress(version, "Me", email.email.ToUpper(), AttachmentAddress.TypeOfAttachmentAddress.CC));
+            version.recipients.Add(new AttachmentAddress(version, "Dan", "dan@example.org", AttachmentAddress.TypeOfAttachmentAddress.BCC));
+            FmReplyNote form = Open(att);
+
+            Click(form, "buttonReplayAll");
+            Assert.Equal("Subject: Re: Plans", Text(form, "labelTitle"));
+            Assert.Equal(email.email, Text(form, "labelFrom"));
+            Assert.Equal("<ann@example.org>, <bob@example.org>", Text(form, "autoCompleteTextBoxTO"));
+            Assert.Equal("<carl@example.org>", Text(form, "autoCompleteTextBoxCC"));
+            Assert.Equal("<dan@example.org>", Text(form, "autoCompleteTextBoxBCC"));
+
+            Click(form, "buttonCancel");
+            Pump(() => Text(form, "labelTitle") == "Subject: Plans", "back to the message");
+            Assert.Equal("\"Me\" <" + email.email + ">, ", Text(form, "autoCompleteTextBoxTO"));
+
+            Click(form, "buttonReply");
+            Assert.Equal("\"Ann Sender\" <ann@example.org>", Text(form, "autoCompleteTextBoxTO"));
+            Assert.Equal("", Text(form, "autoCompleteTextBoxCC"));
+        }
+
+        [Fact]
+        public void ForwardThenSendDeliversTheMailWithTheFileToTheSmtpSink()
+        {
+            string subject = "Forward me " + Path.GetRandomFileName();
+            FmReplyNote form = Open(Mail(subject));
+            Click(form, "buttonForward");
+            Get<TextBox>(form, "autoCompleteTextBoxTO").Text = "Bob <bob@example.org>, ";
+
+            Click(form, "buttonSend");
+
+            // Behind the licence check, the mail goes out as IMAPUtils.sendEmail sends it.
+            Chilkat.MailMan mailMan = new Chilkat.MailMan { SmtpHost = email.smptName, SmtpPort = (int)email.smptPort, SmtpUsername = email.email, SmtpPassword = email.password, StartTLS = true };
+            Assert.True(mailMan.SendEmail(SentToTheLicenceCheck()), mailMan.LastErrorText);
+            MimeMessage received = null;
+            Pump(() => (received = Directory.GetFiles("/var/lib/welvera-test/smtp", "*.eml").Select(f => MimeMessage.Load(f))
+                .FirstOrDefault(m => m.Subject == "Fw: " + subject)) != null, "mail in the SMTP sink");
+            Assert.Equal(email.email, received.From.Mailboxes.Single().Address);
+            Assert.Equal("bob@example.org", received.To.Mailboxes.Single().Address);
+            MimePart file = received.Attachments.OfType<MimePart>().Single();
+            Assert.Equal("report.txt", file.FileName);
+            Assert.Equal("the report", new StreamReader(file.Content.Open()).ReadToEnd());
+        }
+
+        [Fact]
+        public void SendRefusesAMalformedAddressAndAMissingFileUnlessTheFileWasRemoved()
+        {
+            Attachment att = Mail("Refusals");
+            FmReplyNote form = Open(att);
+            Click(form, "buttonForward");
+            TextBox to = Get<TextBox>(form, "autoCompleteTextBoxTO");
+
+            to.Text = "bob at example.org";
+            Assert.Throws<FormatException>(() => Click(form, "buttonSend"));
+
+            to.Text = "bob@example.org";
+            File.Delete(att.AbsolutPath());
+            Click(form, "buttonSend");
+            Assert.Equal(new[] { "Failed to attach file " + att.AbsolutPath() + " + because it not exists! Mail will not be sent." }, shown);
+            Assert.Null(SendWorker.thread);
+
+            Click(form, "buttonRemoveAttachment");
+            Click(form, "buttonSend");
+            Assert.Equal(0, SentToTheLicenceCheck().NumAttachments);
+        }
+
+        [Fact]
+        public void VersionsListEveryVersionWithTheCurrentOneBold()
+        {
+            Attachment att = new Attachment(JObject.Parse(@"{ id: 7, name: 'plan.txt', emailId: " + email.id + @", path: '\\', versions: [
+                { id: 72, attachmentId: 7, name: 'plan.txt', emailDate: 1700003600, emailFolder: 'INBOX', currentVersion: false,
+                  recipients: [ { email: 'bob@example.org', name: 'Bob', type: 'from' }, { email: 'ann@example.org', type: 'to' }, { email: 'carl@example.org', type: 'to' } ] },
+                { id: 71, attachmentId: 7, name: 'plan.txt', emailDate: 1700000000, emailFolder: 'INBOX', currentVersion: true,
+                  recipients: [ { email: 'dan@example.org', type: 'from' } ] } ] }"));
+
+            FmVersions form = new FmVersions(att);
+            forms.Add(form);
+
+            ListView list = Get<ListView>(form, "listViewVersions");
+            Assert.Equal(new[] { "plan.txt|Bob|ann@example.org, carl@example.org|False", "plan.txt|dan@example.org|" + email.email + "|True" },
+                list.Items.Cast<ListViewItem>().Select(i => i.SubItems[0].Text + "|" + i.SubItems[1].Text + "|" + i.SubItems[2].Text + "|" + i.Font.Bold));
+            Assert.Equal(Utils.DateUtil.timeStampToLocaDateTimeToShowForUserOrSetFileProperties(1700000000).ToString(), list.Items[1].SubItems[3].Text);
+            Assert.Same(att.versions[0], list.Items[0].Tag);
+        }
+    }
+}
