@@ -31,6 +31,8 @@ namespace MSDN.Html.Editor
                 shownText = Regex.IsMatch(html, "<[a-zA-Z!/]") ? HtmlToText(html) : html.Replace("\r\n", "\n").Replace("\n", "\r\n");
                 textBox.Text = shownText;
                 shownText = textBox.Text;
+                // The caret at the start, where a reply is written (else the focus selects all).
+                textBox.Select(0, 0);
             }
         }
 
@@ -44,12 +46,6 @@ namespace MSDN.Html.Editor
         /// Kept for the designer; the stand-in has no toolbar to show.
         /// </summary>
         public bool ToolbarVisible { get; set; }
-
-        protected override void OnGotFocus(System.EventArgs e)
-        {
-            base.OnGotFocus(e);
-            textBox.Focus();
-        }
 
         private static string HtmlToText(string html)
         {

@@ -33,6 +33,19 @@ namespace Welvera.View.Custom
             f.Controls.Add(popList);
         }
 
+        /// <summary>
+        /// Mono stacks a sibling shown later (the box's background picture) over the box, so an
+        /// enabled box comes to the front.
+        /// </summary>
+        protected override void OnEnabledChanged(EventArgs e)
+        {
+            base.OnEnabledChanged(e);
+            if (Enabled)
+            {
+                BringToFront();
+            }
+        }
+
         private string Typed()
         {
             return Text.Substring(Text.LastIndexOf(',') + 1).Trim();
