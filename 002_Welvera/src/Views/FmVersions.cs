@@ -113,7 +113,7 @@ namespace Welvera.Views
                 {
                     try
                     {
-                        Process.Start(ver.parent.AbsolutPath());
+                        FileUtils.openWithShell(ver.parent.AbsolutPath());
                     }
                     catch (Exception ex) { LOGGER.Error(ex.Message, ex); }
                     finally
@@ -145,7 +145,7 @@ namespace Welvera.Views
                     {
                         try
                         {
-                            Process.Start(destPath);
+                            FileUtils.openWithShell(destPath);
                         }
                         catch (Exception ex) { LOGGER.Error(ex.Message, ex); }
                         finally
@@ -209,21 +209,22 @@ namespace Welvera.Views
         private void listViewVersions_DrawItem(object sender, DrawListViewItemEventArgs e)
         {
             // A selected row uses the highlight color only while the list has focus. Otherwise it
-            // falls back to the control color.
+            // falls back to the control color. A color is set only when it changes: under Mono
+            // each set repaints the row, which drew it again for ever.
             if (e.Item.Selected && e.Item.ListView.Focused)
             {
-                e.Item.BackColor = SystemColors.Highlight;
-                e.Item.ForeColor = e.Item.ListView.BackColor;
+                if (e.Item.BackColor != SystemColors.Highlight) { e.Item.BackColor = SystemColors.Highlight; }
+                if (e.Item.ForeColor != e.Item.ListView.BackColor) { e.Item.ForeColor = e.Item.ListView.BackColor; }
             }
             else if (e.Item.Selected && !e.Item.ListView.Focused)
             {
-                e.Item.BackColor = SystemColors.Control;
-                e.Item.ForeColor = e.Item.ListView.ForeColor;
+                if (e.Item.BackColor != SystemColors.Control) { e.Item.BackColor = SystemColors.Control; }
+                if (e.Item.ForeColor != e.Item.ListView.ForeColor) { e.Item.ForeColor = e.Item.ListView.ForeColor; }
             }
             else
             {
-                e.Item.BackColor = e.Item.ListView.BackColor;
-                e.Item.ForeColor = e.Item.ListView.ForeColor;
+                if (e.Item.BackColor != e.Item.ListView.BackColor) { e.Item.BackColor = e.Item.ListView.BackColor; }
+                if (e.Item.ForeColor != e.Item.ListView.ForeColor) { e.Item.ForeColor = e.Item.ListView.ForeColor; }
             }
             e.DrawBackground();
             Rectangle r = new Rectangle(e.Bounds.X + 3, e.Bounds.Y + 3, e.Bounds.Width - 4, e.Bounds.Height - 4);
@@ -235,18 +236,18 @@ namespace Welvera.Views
         {
             if (e.Item.Selected && e.Item.ListView.Focused)
             {
-                e.SubItem.BackColor = SystemColors.Highlight;
-                e.SubItem.ForeColor = e.Item.ListView.BackColor;
+                if (e.SubItem.BackColor != SystemColors.Highlight) { e.SubItem.BackColor = SystemColors.Highlight; }
+                if (e.SubItem.ForeColor != e.Item.ListView.BackColor) { e.SubItem.ForeColor = e.Item.ListView.BackColor; }
             }
             else if (e.Item.Selected && !e.Item.ListView.Focused)
             {
-                e.SubItem.BackColor = SystemColors.Control;
-                e.SubItem.ForeColor = e.Item.ListView.ForeColor;
+                if (e.SubItem.BackColor != SystemColors.Control) { e.SubItem.BackColor = SystemColors.Control; }
+                if (e.SubItem.ForeColor != e.Item.ListView.ForeColor) { e.SubItem.ForeColor = e.Item.ListView.ForeColor; }
             }
             else
             {
-                e.SubItem.BackColor = e.Item.ListView.BackColor;
-                e.SubItem.ForeColor = e.Item.ListView.ForeColor;
+                if (e.SubItem.BackColor != e.Item.ListView.BackColor) { e.SubItem.BackColor = e.Item.ListView.BackColor; }
+                if (e.SubItem.ForeColor != e.Item.ListView.ForeColor) { e.SubItem.ForeColor = e.Item.ListView.ForeColor; }
             }
             e.DrawBackground();
             Rectangle r = new Rectangle(e.Bounds.X + 3, e.Bounds.Y + 3, e.Bounds.Width - 4, e.Bounds.Height - 4);
