@@ -47,6 +47,14 @@ namespace Welvera
             log4net.Config.BasicConfigurator.Configure();
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            // An exception a window's handler leaves (e.g. a malformed address on Send) is shown
+            // and the window goes on, as Windows does; Mono, which takes the session for a
+            // non-interactive one, would print it and end the program.
+            Application.ThreadException += (sender, e) =>
+            {
+                LOGGER.Error(e.Exception.Message, e.Exception);
+                MessageBox.Show(e.Exception.Message, "Error");
+            };
 
             preferences = new Preferences();
 
