@@ -304,6 +304,8 @@ namespace Welvera.Views
             this.buttonSetCurrent.Enabled = false;
             Action setVersionAsCurrent = () =>
             {
+                // An answer to an earlier request (a success leaves the signal set) is not this one's.
+                Program.wsClient.updateFieldSignal.Reset();
                 Program.wsClient.requestUpdateField(ver.id, "attachment_version", "current_version", "1", "1", "0",
                                                 "attachment_id", ver.attachmentId.ToString());
                 // This blocks the worker thread until the server replies. It runs inside a task,
