@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -257,6 +256,91 @@ namespace Welvera.Tests
                 list.Items.Cast<ListViewItem>().Select(i => i.SubItems[0].Text + "|" + i.SubItems[1].Text + "|" + i.SubItems[2].Text + "|" + i.Font.Bold));
             Assert.Equal(Utils.DateUtil.timeStampToLocaDateTimeToShowForUserOrSetFileProperties(1700000000).ToString(), list.Items[1].SubItems[3].Text);
             Assert.Same(att.versions[0], list.Items[0].Tag);
+        }
+        [Fact]
+        public void SetAsCurrentChangesTheCurrentVersionAndTheFileAndAServerErrorIsShown()
+        {
+            WelveraServer.WelveraServer server = new WelveraServer.WelveraServer();
+            TestServer.Start(server);
+            List<WebSocketClient> clients = new List<WebSocketClient>();
+            PropertyInfo appIcon = typeof(Program).GetProperty("appIcon");
+            try
+            {
+                // Behind the check: the seeded mails in a fresh mailbox, whose connection the
+                // seeded mailbox's downloads get. As the program: a tray icon, every file listed and
+                // its current version downloaded.
+                EmailAddress seeded = new EmailAddress { id = 1, email = TestServer.User }, fresh = new EmailAddress { email = "v" + Path.GetRandomFileName().Replace(".", "") + "@welvera.test" };
+                for (int n = 1; n <= 120; n++)
+                {
+                    for (int v = 1; v <= (n % 40 == 0 ? 2 : 1); v++)
+                    {
+                        TestMailbox.Append(fresh, n % 4 == 0 ? "Work" : "INBOX", "Seeded attachment " + n, "seed-" + n + "-" + v + "@localhost", ("seeded-" + n + ".txt", "Welvera seeded attachment " + n + " version " + v + "\n"));
+                    }
+                }
+                Pools.getPool(Pools.PoolType.searchAndDownload).addEmail(seeded, "searchAndDownload");
+                Pools.getPool(Pools.PoolType.searchAndDownload).getConnection("1").Release(new IMAPConnection(seeded) { imap = TestMailbox.Connected(fresh).imap });
+                // With Mono's few pool threads the downloads starved the socket's pong, and the
+                // client's IsAlive check then closed the connection (the client's matter).
+                ThreadPool.SetMinThreads(64, 64);
+                appIcon.SetValue(null, Activator.CreateInstance(appIcon.PropertyType));
+                Program.preferences.wsUrl = "ws://127.0.0.1:8080/bt-api-1.0/api";
+                Program.preferences.firstFullSynchronizationOfGetFilesWasMade = false;
+                Program.preferences.unixDateTimeWhenLastGetFilesWasFinishedFully = 0;
+                TestServer.ProgramClient(clients);
+                TestServer.WaitFor(() => Program.preferences.firstFullSynchronizationOfGetFilesWasMade, "files downloaded");
+                Attachment att = DataCache.files.getAll().Single(a => a.name == "seeded-40.txt");
+                Func<string> onDisk = () => File.ReadAllText(att.AbsolutPath()).TrimEnd();
+                Assert.Equal("Welvera seeded attachment 40 version 2", onDisk());
+                FmVersions form = new FmVersions(att);
+                forms.Add(form);
+                form.Show();
+                ListView list = Get<ListView>(form, "listViewVersions");
+                Button setCurrent = Get<Button>(form, "buttonSetCurrent");
+                Action<int> setAsCurrent = row =>
+                {
+                    list.SelectedItems.Clear();
+                    list.Items[row].Selected = true;
+                    typeof(FmVersions).GetMethod("listViewVersions_MouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { list, null });
+                    setCurrent.PerformClick();
+                };
+
+                // A version the server doesn't know is refused: the error is shown, nothing changes.
+                long olderId = att.versions[1].id;
+                att.versions[1].id = 999999;
+                setAsCurrent(1);
+                Pump(() => shown.Contains("Server error. Please try again later.") && setCurrent.Enabled && !Get<Control>(form, "pictureBoxLoading").Visible, "server error shown");
+                Assert.Same(att.versions[0], att.getCurrentVersion());
+                Assert.Equal("Welvera seeded attachment 40 version 2", onDisk());
+
+                att.versions[1].id = olderId;
+                setAsCurrent(1);
+                Pump(() => setCurrent.Enabled && list.Items[1].Font.Bold && !list.Items[0].Font.Bold, "older version made current");
+                Assert.Same(att.versions[1], att.getCurrentVersion());
+                Assert.Equal("Welvera seeded attachment 40 version 1", onDisk());
+
+                // With no answer (server gone) it waits: an earlier answer doesn't count for it.
+                server.Stop();
+                setAsCurrent(0);
+                for (int i = 0; i < 100; i++)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                Assert.True(Get<Control>(form, "pictureBoxLoading").Visible && !setCurrent.Enabled);
+                Assert.Same(att.versions[1], att.getCurrentVersion());
+                Assert.Equal("Welvera seeded attachment 40 version 1", onDisk());
+            }
+            finally
+            {
+                ((IDisposable)appIcon.GetValue(null))?.Dispose();
+                appIcon.SetValue(null, null);
+                foreach (WebSocketClient client in clients)
+                {
+                    TestServer.WaitFor(() => TestServer.Synchronized(client), "client synchronized");
+                    client.close();
+                }
+                server.Stop();
+            }
         }
     }
 }

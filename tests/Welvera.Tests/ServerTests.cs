@@ -10,6 +10,7 @@ using Welvera.DB;
 using Welvera.Models;
 using Welvera.WSClient;
 using Xunit;
+using static Welvera.Tests.TestServer;
 
 namespace Welvera.Tests
 {
@@ -20,7 +21,6 @@ namespace Welvera.Tests
     /// </summary>
     public class ServerTests : IDisposable
     {
-        private const string User = "welvera@localhost", Password = "welvera-test";
         private readonly WelveraServer.WelveraServer server = new WelveraServer.WelveraServer();
         private readonly List<WebSocketClient> clients = new List<WebSocketClient>();
         private readonly string folder = Path.Combine(Path.GetTempPath(), "welvera-server-" + Path.GetRandomFileName());
@@ -30,19 +30,7 @@ namespace Welvera.Tests
             Directory.CreateDirectory(Preferences.PathToSettingsFolder());
             SQLiteCreateTables.getInstance();
             Directory.CreateDirectory(folder);
-            // Another run may hold the port for a moment: wait for it rather than change it.
-            for (int attempt = 0; ; attempt++)
-            {
-                try
-                {
-                    server.Start(8080);
-                    break;
-                }
-                catch (Exception) when (attempt < 90)
-                {
-                    Thread.Sleep(1000);
-                }
-            }
+            TestServer.Start(server);
             Program.preferences = new Preferences { wsUrl = "ws://127.0.0.1:8080/bt-api-1.0/api", folderLocation = folder, username = null, password = null };
         }
 
@@ -58,50 +46,14 @@ namespace Welvera.Tests
             server.Stop();
         }
 
-        private static readonly FieldInfo page = typeof(WebSocketClient).GetField("page", BindingFlags.NonPublic | BindingFlags.Instance);
-
-        /// <summary>
-        /// The client has cached both pages of the 120 seeded files: it asks for the next page once
-        /// a page is cached, and the third is empty.
-        /// </summary>
-        private static bool Synchronized(WebSocketClient client)
-        {
-            return (int)page.GetValue(client) == 3;
-        }
-
-        private static void WaitFor(Func<bool> condition, string what)
-        {
-            for (int i = 0; i < 300 && !condition(); i++)
-            {
-                Thread.Sleep(100);
-            }
-            Assert.True(condition(), what);
-        }
-
-        /// <summary>A connected client; with stored credentials it logs in on the server's greeting.</summary>
         private WebSocketClient Connect(bool storedCredentials)
         {
-            Program.preferences.username = storedCredentials ? User : null;
-            Program.preferences.password = storedCredentials ? Password : null;
-            WebSocketClient client = new WebSocketClient(Program.preferences.wsUrl);
-            clients.Add(client);
-            client.connect();
-            WaitFor(client.isAlive, "connected");
-            if (storedCredentials)
-            {
-                Assert.True(client.loginSignal.WaitOne(30000), "logged in");
-                Assert.False(String.IsNullOrEmpty(client.user.accessToken));
-            }
-            return client;
+            return TestServer.Connect(storedCredentials, clients);
         }
 
-        /// <summary>Program.wsClient, which UPDATE_FIELD answers through, logged in and synchronized.</summary>
         private WebSocketClient ProgramClient()
         {
-            WebSocketClient client = Connect(true);
-            typeof(Program).GetProperty("wsClient").SetValue(null, client);
-            WaitFor(() => Synchronized(client), "files synchronized");
-            return client;
+            return TestServer.ProgramClient(clients);
         }
 
         [Fact]
