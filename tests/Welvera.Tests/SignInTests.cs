@@ -22,7 +22,7 @@ namespace Welvera.Tests
     /// </summary>
     public class SignInTests : IDisposable
     {
-        private const string User = "welvera@localhost", Password = "welvera-test";
+        private const string User = TestServer.User, Password = TestServer.Password;
         private readonly WelveraServer.WelveraServer server = new WelveraServer.WelveraServer();
         private FmSignIn form;
 
@@ -30,19 +30,7 @@ namespace Welvera.Tests
         {
             Directory.CreateDirectory(Preferences.PathToSettingsFolder());
             SQLiteCreateTables.getInstance();
-            // Another run may hold the port for a moment: wait for it rather than change it.
-            for (int attempt = 0; ; attempt++)
-            {
-                try
-                {
-                    server.Start(8080);
-                    break;
-                }
-                catch (Exception) when (attempt < 60)
-                {
-                    Thread.Sleep(1000);
-                }
-            }
+            TestServer.Start(server);
         }
 
         public void Dispose()
