@@ -56,6 +56,8 @@ namespace Welvera
                 MessageBox.Show(e.Exception.Message, "Error");
             };
 
+            // Settings, database and shell extension files live here, before a user has signed in too.
+            System.IO.Directory.CreateDirectory(Preferences.PathToSettingsFolder());
             preferences = new Preferences();
 
             if (String.IsNullOrEmpty(preferences.username) || String.IsNullOrEmpty(preferences.password))
