@@ -22,8 +22,8 @@ using Welvera.WSClient;
 namespace Welvera
 {
     /// <summary>
-    /// Starts the program. With no stored user it shows the sign-in window; otherwise it opens the
-    /// database, shows the tray icon, answers the shell extension and keeps the server connection.
+    /// Starts the program: it opens the database, then with no stored user shows the sign-in window;
+    /// otherwise it shows the tray icon, answers the shell extension and keeps the server connection.
     /// </summary>
     internal static class Program
     {
@@ -56,8 +56,10 @@ namespace Welvera
                 MessageBox.Show(e.Exception.Message, "Error");
             };
 
-            // Settings, database and shell extension files live here, before a user has signed in too.
+            // Settings, database and shell extension files live here, before a user has signed in
+            // too: the providers the sign-in window lists are stored already.
             System.IO.Directory.CreateDirectory(Preferences.PathToSettingsFolder());
+            SQLiteCreateTables.getInstance();
             preferences = new Preferences();
 
             if (String.IsNullOrEmpty(preferences.username) || String.IsNullOrEmpty(preferences.password))
@@ -68,7 +70,6 @@ namespace Welvera
             }
             else
             {
-                SQLiteCreateTables.getInstance();
                 appIcon = new WelveraAppIcon();
                 appIcon.Display();
                 HostShellServer();
