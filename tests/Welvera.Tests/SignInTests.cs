@@ -118,8 +118,8 @@ namespace Welvera.Tests
             Continue();
 
             MessageShown("Wrong email or password.");
-            Assert.Null(Program.wsClient.loginSignupError);
-            Assert.False(Program.wsClient.loginSignal.WaitOne(0));
+            // The sign-in thread clears the error and resets the signal right after the buttons.
+            WaitFor(() => Program.wsClient.loginSignupError == null && !Program.wsClient.loginSignal.WaitOne(0), "ready for another try");
         }
 
         /// <summary>
