@@ -129,7 +129,14 @@ namespace Welvera.Tests
             FmReplyNote form = new FmReplyNote(att);
             forms.Add(form);
             form.Show();
-            Pump(() => Text(form, "labelTitle").StartsWith("Subject: ") && !Get<Control>(form, "pictureBoxLoading").Visible, "message loaded");
+            // The loader thread fills the attachment name and then enables the read-only editor last.
+            Pump(() => Text(form, "labelTitle").StartsWith("Subject: ") && Text(form, "labelAttachments") != ""
+                && Get<Control>(form, "htmlEditorControl").Enabled, "message loaded");
+            for (int i = 0; i < 10; i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
             return form;
         }
 
