@@ -22,8 +22,8 @@ using Welvera.WSClient;
 namespace Welvera
 {
     /// <summary>
-    /// Starts the program. With no stored user it shows the sign-in window; otherwise it opens the
-    /// database, shows the tray icon, answers the shell extension and keeps the server connection.
+    /// Starts the program: it opens the database, then with no stored user shows the sign-in window;
+    /// otherwise it shows the tray icon, answers the shell extension and keeps the server connection.
     /// </summary>
     internal static class Program
     {
@@ -47,7 +47,19 @@ namespace Welvera
             log4net.Config.BasicConfigurator.Configure();
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            // An exception a window's handler leaves (e.g. a malformed address on Send) is shown
+            // and the window goes on, as Windows does; Mono, which takes the session for a
+            // non-interactive one, would print it and end the program.
+            Application.ThreadException += (sender, e) =>
+            {
+                LOGGER.Error(e.Exception.Message, e.Exception);
+                MessageBox.Show(e.Exception.Message, "Error");
+            };
 
+            // Settings, database and shell extension files live here, before a user has signed in
+            // too: the providers the sign-in window lists are stored already.
+            System.IO.Directory.CreateDirectory(Preferences.PathToSettingsFolder());
+            SQLiteCreateTables.getInstance();
             preferences = new Preferences();
 
             if (String.IsNullOrEmpty(preferences.username) || String.IsNullOrEmpty(preferences.password))
@@ -58,7 +70,6 @@ namespace Welvera
             }
             else
             {
-                SQLiteCreateTables.getInstance();
                 appIcon = new WelveraAppIcon();
                 appIcon.Display();
                 HostShellServer();
