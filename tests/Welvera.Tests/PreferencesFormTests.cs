@@ -30,6 +30,12 @@ namespace Welvera.Tests
         private readonly Queue<DialogResult> answers = new Queue<DialogResult>();
         private readonly System.Windows.Forms.Timer answering = new System.Windows.Forms.Timer { Interval = 100 };
         private FormPreferences form;
+        /// <summary>
+        /// Exceptions a window's handler left: the program shows them and goes on (Program.Main),
+        /// where Mono without a handler ends every window. Races of Mono's text layout cache, which
+        /// the program's UI threads share without a lock (Line.RecalculateLine), are not its own.
+        /// </summary>
+        private readonly List<Exception> windowExceptions = new List<Exception>();
 
         public PreferencesFormTests()
         {
@@ -66,6 +72,7 @@ namespace Welvera.Tests
                 throw;
             }
 
+            Application.ThreadException += KeepWindowException;
             answering.Tick += (sender, e) => AnswerDialogs();
             answering.Start();
         }
@@ -89,9 +96,16 @@ namespace Welvera.Tests
             }
             finally
             {
+                Application.ThreadException -= KeepWindowException;
                 Program.wsClient.close();
                 server.Stop();
             }
+            Assert.Empty(windowExceptions.Where(e => !e.StackTrace.Contains("System.Windows.Forms.Line.RecalculateLine")));
+        }
+
+        private void KeepWindowException(object sender, ThreadExceptionEventArgs e)
+        {
+            windowExceptions.Add(e.Exception);
         }
 
         private static void WaitFor(Func<bool> condition, string what)

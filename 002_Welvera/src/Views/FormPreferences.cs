@@ -982,6 +982,7 @@ namespace Welvera.Views
             // 
             this.textBoxComputerName.BackColor = Color.FromArgb(249, 249, 249);
             this.textBoxComputerName.BorderStyle = BorderStyle.None;
+            this.textBoxComputerName.Enabled = false;
             this.textBoxComputerName.Location = new Point(105, 14);
             this.textBoxComputerName.Name = "textBoxComputerName";
             this.textBoxComputerName.Size = new Size(300, 13);
