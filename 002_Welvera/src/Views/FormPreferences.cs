@@ -85,7 +85,7 @@ namespace Welvera.Views
         /// </summary>
         public void callbackAccounts(Object state)
         {
-            lock (this)
+            lock (_eMailAccounts)
             {
                 var count = DataCache.emails.Count;
                 // The loading picture covers the grid while the cache holds no accounts and hides
@@ -891,6 +891,7 @@ namespace Welvera.Views
             {
                 components.Dispose();
             }
+            if (timerAccounts != null) timerAccounts.Dispose();
             base.Dispose(disposing);
         }
 
