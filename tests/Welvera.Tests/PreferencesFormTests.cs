@@ -23,7 +23,7 @@ namespace Welvera.Tests
     /// </summary>
     public class PreferencesFormTests : IDisposable
     {
-        private const string User = "welvera@localhost", Archive = "archive@localhost";
+        private const string User = TestServer.User, Archive = "archive@localhost";
         private readonly WelveraServer.WelveraServer server = new WelveraServer.WelveraServer();
         private readonly string folder = Path.Combine(Path.GetTempPath(), "welvera-prefs-" + Path.GetRandomFileName());
         private readonly List<string> shown = new List<string>();
@@ -45,26 +45,15 @@ namespace Welvera.Tests
             // The sync's downloads wait on IMAP connections that the licence check never opens; with
             // enough pool threads the window's two-second refresh does not queue behind them.
             ThreadPool.SetMinThreads(64, 64);
-            for (int attempt = 0; ; attempt++)
-            {
-                try
-                {
-                    server.Start(8080);
-                    break;
-                }
-                catch (Exception) when (attempt < 90)
-                {
-                    Thread.Sleep(1000);
-                }
-            }
-            Program.preferences = new Preferences { wsUrl = "ws://127.0.0.1:8080/bt-api-1.0/api", folderLocation = folder, computerName = "desk", username = User, password = "welvera-test", firstFullSynchronizationOfGetFilesWasMade = false };
+            TestServer.Start(server);
+            Program.preferences = new Preferences { wsUrl = "ws://127.0.0.1:8080/bt-api-1.0/api", folderLocation = folder, computerName = "desk", username = User, password = TestServer.Password, firstFullSynchronizationOfGetFilesWasMade = false };
             typeof(Program).GetProperty("appIcon").SetValue(null, new WelveraAppIcon());
             DataCache.emails.clear();
             Program.loadSystemAuth();
             try
             {
                 WaitFor(() => DataCache.emails.Count == 2 && DataCache.emails.getAll().Values.All(e => e.password != null) && Directory.Exists(Path.Combine(folder, Archive)), "mailboxes and passwords fetched");
-                WaitFor(Synchronized, "files synchronized");
+                WaitFor(() => TestServer.Synchronized(Program.wsClient), "files synchronized");
             }
             catch
             {
@@ -75,15 +64,6 @@ namespace Welvera.Tests
             Application.ThreadException += KeepWindowException;
             answering.Tick += (sender, e) => AnswerDialogs();
             answering.Start();
-        }
-
-        /// <summary>
-        /// The client asked for the empty third page of the 120 seeded files (a full sync), so no file
-        /// list is still coming to fill DataCache.files behind a later test.
-        /// </summary>
-        private static bool Synchronized()
-        {
-            return (int)typeof(WebSocketClient).GetField("page", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.wsClient) == 3;
         }
 
         public void Dispose()
@@ -204,7 +184,7 @@ namespace Welvera.Tests
             Assert.Equal("kept", File.ReadAllText(Path.Combine(moved, "kept.txt")));
             Assert.False(Directory.Exists(folder));
             Assert.False(form.Visible);
-            WaitFor(() => Program.wsClient != client && Synchronized(), "connection reloaded");
+            WaitFor(() => Program.wsClient != client && TestServer.Synchronized(Program.wsClient), "connection reloaded");
         }
 
         [Fact]
