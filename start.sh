@@ -19,7 +19,7 @@ grep -q "api.sync.example" /etc/hosts || echo "127.0.0.1 api.sync.example" >> /e
 dotnet build Welvera.sln -v q -nologo
 
 export DISPLAY=${DISPLAY:-:1}
-if [ ! -e "/tmp/.X11-unix/X${DISPLAY#:}" ]; then
+if ! pgrep -f "Xvfb $DISPLAY( |$)" >/dev/null; then
     Xvfb "$DISPLAY" -screen 0 1280x900x24 >/dev/null 2>&1 &
     sleep 1
     icewm >/dev/null 2>&1 &

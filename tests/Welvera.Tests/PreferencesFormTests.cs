@@ -80,7 +80,7 @@ namespace Welvera.Tests
                 Program.wsClient.close();
                 server.Stop();
             }
-            Assert.Empty(windowExceptions.Where(e => !e.StackTrace.Contains("System.Windows.Forms.Line.RecalculateLine")));
+            Assert.DoesNotContain(windowExceptions, e => !e.StackTrace.Contains("System.Windows.Forms.Line.RecalculateLine"));
         }
 
         private void KeepWindowException(object sender, ThreadExceptionEventArgs e)

@@ -37,13 +37,19 @@ namespace Welvera.Tests
         /// <summary>Logged-in clients finish their sync first, so none writes to the caches after the test.</summary>
         public void Dispose()
         {
-            foreach (WebSocketClient client in clients.Where(c => !String.IsNullOrEmpty(c.user.accessToken)))
+            try
             {
-                WaitFor(() => Synchronized(client), "client synchronized");
-                client.close();
+                foreach (WebSocketClient client in clients.Where(c => !String.IsNullOrEmpty(c.user.accessToken)))
+                {
+                    WaitFor(() => Synchronized(client), "client synchronized");
+                    client.close();
+                }
             }
-            clients.ForEach(c => c.close());
-            server.Stop();
+            finally
+            {
+                clients.ForEach(c => c.close());
+                server.Stop();
+            }
         }
 
         private WebSocketClient Connect(bool storedCredentials)

@@ -38,6 +38,8 @@ namespace IWshRuntimeLibrary
 
 		public void Save()
 		{
+			// Windows has every profile folder a shortcut goes to; Mono's may not exist yet.
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(pathLink)));
 			using (BinaryWriter writer = new BinaryWriter(File.Create(pathLink)))
 			{
 				int flags = IsUnicode | HasRelativePath;
