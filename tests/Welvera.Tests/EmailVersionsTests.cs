@@ -106,16 +106,6 @@ namespace Welvera.Tests
             return Get<Control>(form, control).Text;
         }
 
-        private static void Pump(Func<bool> condition, string what)
-        {
-            for (int i = 0; i < 1500 && !condition(); i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-            Assert.True(condition(), what);
-        }
-
         /// <summary>A mail with report.txt, scanned into the folder as the program does.</summary>
         private Attachment Mail(string subject)
         {
@@ -130,8 +120,8 @@ namespace Welvera.Tests
             forms.Add(form);
             form.Show();
             // The loader thread fills the attachment name and then enables the read-only editor last.
-            Pump(() => Text(form, "labelTitle").StartsWith("Subject: ") && Text(form, "labelAttachments") != ""
-                && Get<Control>(form, "htmlEditorControl").Enabled, "message loaded");
+            TestWindows.Pump(() => Text(form, "labelTitle").StartsWith("Subject: ") && Text(form, "labelAttachments") != ""
+                && Get<Control>(form, "htmlEditorControl").Enabled, "message loaded", 30);
             for (int i = 0; i < 10; i++)
             {
                 Application.DoEvents();
@@ -151,7 +141,7 @@ namespace Welvera.Tests
         /// </summary>
         private Chilkat.Email SentToTheLicenceCheck()
         {
-            Pump(() => shown.Contains(CouldNotSend), "send refused at the licence check");
+            TestWindows.Pump(() => shown.Contains(CouldNotSend), "send refused at the licence check", 30);
             object helper = ((Delegate)Get<object>(SendWorker.thread, typeof(Thread), "m_Delegate")).Target;
             object closure = ((Delegate)Get<object>(helper, helper.GetType(), "_start")).Target;
             return (Chilkat.Email)closure.GetType().GetField("emailR").GetValue(closure);
@@ -193,7 +183,7 @@ namespace Welvera.Tests
             Assert.Equal("<dan@example.org>", Text(form, "autoCompleteTextBoxBCC"));
 
             Click(form, "buttonCancel");
-            Pump(() => Text(form, "labelTitle") == "Subject: Plans", "back to the message");
+            TestWindows.Pump(() => Text(form, "labelTitle") == "Subject: Plans", "back to the message", 30);
             Assert.Equal("\"Me\" <" + email.email + ">, ", Text(form, "autoCompleteTextBoxTO"));
 
             Click(form, "buttonReply");
@@ -215,8 +205,8 @@ namespace Welvera.Tests
             Chilkat.MailMan mailMan = new Chilkat.MailMan { SmtpHost = email.smptName, SmtpPort = (int)email.smptPort, SmtpUsername = email.email, SmtpPassword = email.password, StartTLS = true };
             Assert.True(mailMan.SendEmail(SentToTheLicenceCheck()), mailMan.LastErrorText);
             MimeMessage received = null;
-            Pump(() => (received = Directory.GetFiles("/var/lib/welvera-test/smtp", "*.eml").Select(f => MimeMessage.Load(f))
-                .FirstOrDefault(m => m.Subject == "Fw: " + subject)) != null, "mail in the SMTP sink");
+            TestWindows.Pump(() => (received = Directory.GetFiles("/var/lib/welvera-test/smtp", "*.eml").Select(f => MimeMessage.Load(f))
+                .FirstOrDefault(m => m.Subject == "Fw: " + subject)) != null, "mail in the SMTP sink", 30);
             Assert.Equal(email.email, received.From.Mailboxes.Single().Address);
             Assert.Equal("bob@example.org", received.To.Mailboxes.Single().Address);
             MimePart file = received.Attachments.OfType<MimePart>().Single();
@@ -315,13 +305,13 @@ namespace Welvera.Tests
                 long olderId = att.versions[1].id;
                 att.versions[1].id = 999999;
                 setAsCurrent(1);
-                Pump(() => shown.Contains("Server error. Please try again later.") && setCurrent.Enabled && !Get<Control>(form, "pictureBoxLoading").Visible, "server error shown");
+                TestWindows.Pump(() => shown.Contains("Server error. Please try again later.") && setCurrent.Enabled && !Get<Control>(form, "pictureBoxLoading").Visible, "server error shown", 30);
                 Assert.Same(att.versions[0], att.getCurrentVersion());
                 Assert.Equal("Welvera seeded attachment 40 version 2", onDisk());
 
                 att.versions[1].id = olderId;
                 setAsCurrent(1);
-                Pump(() => setCurrent.Enabled && list.Items[1].Font.Bold && !list.Items[0].Font.Bold, "older version made current");
+                TestWindows.Pump(() => setCurrent.Enabled && list.Items[1].Font.Bold && !list.Items[0].Font.Bold, "older version made current", 30);
                 Assert.Same(att.versions[1], att.getCurrentVersion());
                 Assert.Equal("Welvera seeded attachment 40 version 1", onDisk());
 

@@ -52,8 +52,8 @@ namespace Welvera.Tests
             Program.loadSystemAuth();
             try
             {
-                WaitFor(() => DataCache.emails.Count == 2 && DataCache.emails.getAll().Values.All(e => e.password != null) && Directory.Exists(Path.Combine(folder, Archive)), "mailboxes and passwords fetched");
-                WaitFor(() => TestServer.Synchronized(Program.wsClient), "files synchronized");
+                TestWindows.Pump(() => DataCache.emails.Count == 2 && DataCache.emails.getAll().Values.All(e => e.password != null) && Directory.Exists(Path.Combine(folder, Archive)), "mailboxes and passwords fetched");
+                TestWindows.Pump(() => TestServer.Synchronized(Program.wsClient), "files synchronized");
             }
             catch
             {
@@ -86,16 +86,6 @@ namespace Welvera.Tests
         private void KeepWindowException(object sender, ThreadExceptionEventArgs e)
         {
             windowExceptions.Add(e.Exception);
-        }
-
-        private static void WaitFor(Func<bool> condition, string what)
-        {
-            for (int i = 0; i < 300 && !condition(); i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(50);
-            }
-            Assert.True(condition(), what);
         }
 
         /// <summary>
@@ -132,7 +122,7 @@ namespace Welvera.Tests
         {
             form = new FormPreferences();
             form.Show();
-            WaitFor(() => form.Enabled && Grid.Rows.Count == DataCache.emails.Count, "preferences loaded");
+            TestWindows.Pump(() => form.Enabled && Grid.Rows.Count == DataCache.emails.Count, "preferences loaded");
         }
 
         private void SelectRow(string email)
@@ -184,7 +174,7 @@ namespace Welvera.Tests
             Assert.Equal("kept", File.ReadAllText(Path.Combine(moved, "kept.txt")));
             Assert.False(Directory.Exists(folder));
             Assert.False(form.Visible);
-            WaitFor(() => Program.wsClient != client && TestServer.Synchronized(Program.wsClient), "connection reloaded");
+            TestWindows.Pump(() => Program.wsClient != client && TestServer.Synchronized(Program.wsClient), "connection reloaded");
         }
 
         [Fact]
@@ -215,20 +205,20 @@ namespace Welvera.Tests
             for (int click = 0; click < 2; click++)
                 headerClick.Invoke(Grid, new object[] { new DataGridViewCellMouseEventArgs(1, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)) });
             DateTime refreshed = DateTime.Now.AddSeconds(2.5);
-            WaitFor(() => DateTime.Now > refreshed, "refreshed");
+            TestWindows.Pump(() => DateTime.Now > refreshed, "refreshed");
             Assert.Equal(new[] { User, Archive }, Grid.Rows.Cast<DataGridViewRow>().Select(r => ((FormPreferences.EMailAccount)r.DataBoundItem).Email));
 
             SelectRow(User);
             Get<Button>(form, "buttonDeleteEmail").PerformClick();
-            WaitFor(() => shown.Count == 1, "refusal shown");
+            TestWindows.Pump(() => shown.Count == 1, "refusal shown");
             Assert.Equal("You can not delete your primary account.", shown[0]);
 
             SelectRow(Archive);
             answers.Enqueue(DialogResult.Yes);
             Get<Button>(form, "buttonDeleteEmail").PerformClick();
             Assert.Equal("Are you sure you want to delete account: " + Archive + " ?", shown[1]);
-            WaitFor(() => DataCache.emails.get(Archive) == null, "mailbox deleted on the server");
-            WaitFor(() => Grid.Rows.Count == 1, "row gone");
+            TestWindows.Pump(() => DataCache.emails.get(Archive) == null, "mailbox deleted on the server");
+            TestWindows.Pump(() => Grid.Rows.Count == 1, "row gone");
         }
 
         [Fact]
@@ -246,7 +236,7 @@ namespace Welvera.Tests
             Assert.False(Directory.Exists(Path.Combine(folder, Archive)));
             DataCache.emails.clear();
             Program.wsClient.requestGetMailbox(0);
-            WaitFor(() => DataCache.emails.Count == 2 && DataCache.emails.getPrimary().email == Archive, "primary on the server");
+            TestWindows.Pump(() => DataCache.emails.Count == 2 && DataCache.emails.getPrimary().email == Archive, "primary on the server");
         }
 
         [Fact]
@@ -255,22 +245,22 @@ namespace Welvera.Tests
             EmailAddress archive = DataCache.emails.get(Archive);
             new ContextMenus().ShowPreferences(archive);
             EditAccount editor = null;
-            WaitFor(() => (editor = Application.OpenForms.OfType<EditAccount>().FirstOrDefault(f => f.Visible)) != null, "editor opened");
+            TestWindows.Pump(() => (editor = Application.OpenForms.OfType<EditAccount>().FirstOrDefault(f => f.Visible)) != null, "editor opened");
 
             editor.Invoke((Action)(() =>
             {
                 editor.Controls.OfType<TextBox>().Single(t => t.PasswordChar == '*').Text = "new-secret";
                 editor.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick();
             }));
-            WaitFor(() => !editor.Visible, "editor closed");
+            TestWindows.Pump(() => !editor.Visible, "editor closed");
             Assert.Equal("new-secret", archive.password);
 
             archive.password = "stale";
             Program.wsClient.requestGetMailboxPass(archive);
-            WaitFor(() => archive.password == "new-secret", "password stored on the server");
+            TestWindows.Pump(() => archive.password == "new-secret", "password stored on the server");
             FormPreferences preferences = Application.OpenForms.OfType<FormPreferences>().Single();
             preferences.Invoke((Action)preferences.Close);
-            WaitFor(() => !ContextMenus.isPreferencesLoaded, "preferences closed");
+            TestWindows.Pump(() => !ContextMenus.isPreferencesLoaded, "preferences closed");
         }
 
         [Fact]
@@ -279,15 +269,15 @@ namespace Welvera.Tests
             AddAccount add = new AddAccount();
             add.Show();
             ComboBox providers = Get<ComboBox>(add, "comboBoxImap");
-            WaitFor(() => providers.Items.Count == 4, "providers listed");
+            TestWindows.Pump(() => providers.Items.Count == 4, "providers listed");
             Button save = Get<Button>(add, "buttonSave");
 
             save.PerformClick();
-            WaitFor(() => shown.Count == 1 && save.Enabled, "empty address refused");
+            TestWindows.Pump(() => shown.Count == 1 && save.Enabled, "empty address refused");
             TextBox email = Get<TextBox>(add, "textBoxEmail");
             email.Text = "someone@example.org";
             save.PerformClick();
-            WaitFor(() => shown.Count == 2 && save.Enabled, "no provider refused");
+            TestWindows.Pump(() => shown.Count == 2 && save.Enabled, "no provider refused");
 
             email.Text = "someone@gmail.com";
             typeof(AddAccount).GetMethod("textBoxEmail_Leave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(add, new object[] { add, EventArgs.Empty });
@@ -296,11 +286,11 @@ namespace Welvera.Tests
             providers.SelectedItem = "Local mail server";
             email.Text = "new@localhost";
             save.PerformClick();
-            WaitFor(() => shown.Count == 3 && save.Enabled, "empty password refused");
+            TestWindows.Pump(() => shown.Count == 3 && save.Enabled, "empty password refused");
 
             Get<TextBox>(add, "textBoxPassword").Text = "new-pass";
             save.PerformClick();
-            WaitFor(() => shown.Count == 4 && save.Enabled, "licence check reached");
+            TestWindows.Pump(() => shown.Count == 4 && save.Enabled, "licence check reached");
             Assert.Equal(new[] { "Please fill in your email address.",
                 "Please select an email host from list or click 'Other' from list and fill email host settings.", "Please fill in your email password.",
                 "Could not connect to mailbox new@localhost on 127.0.0.1 with filled credentials. Please check filled email address, password and email host settings." }, shown);
@@ -313,7 +303,7 @@ namespace Welvera.Tests
             Assert.Null(Program.wsClient.addMailboxError);
             DataCache.emails.clear();
             Program.wsClient.requestGetMailbox(0);
-            WaitFor(() => Grid.Rows.Cast<DataGridViewRow>().Any(r => ((FormPreferences.EMailAccount)r.DataBoundItem).Email == "new@localhost"), "new mailbox listed");
+            TestWindows.Pump(() => Grid.Rows.Cast<DataGridViewRow>().Any(r => ((FormPreferences.EMailAccount)r.DataBoundItem).Email == "new@localhost"), "new mailbox listed");
         }
     }
 }

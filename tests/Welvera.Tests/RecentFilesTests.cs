@@ -65,17 +65,6 @@ namespace Welvera.Tests
             o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(o, args);
         }
 
-        private static void PumpUntil(Func<bool> done)
-        {
-            DateTime end = DateTime.Now.AddSeconds(15);
-            while (!done() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-            Assert.True(done(), "timed out");
-        }
-
         /// <summary>
         /// A received file of the primary account: its file in the folder, its checksum recorded.
         /// </summary>
@@ -97,7 +86,7 @@ namespace Welvera.Tests
             form = new FmReceivedFiles();
             form.Show();
             CListView list = Field<CListView>(form, "cListView");
-            PumpUntil(() => list.RowCount == expectedRows);
+            TestWindows.Pump(() => list.RowCount == expectedRows, "timed out");
             return list;
         }
 
@@ -114,7 +103,7 @@ namespace Welvera.Tests
         private static void Search(CListView list, string text)
         {
             Field<TextBox>(list, "textBoxSearch").Text = text;
-            PumpUntil(() => list.TextBoxSearchText == text && Field<bool>(list, "stoppedSearching") && !Field<PictureBox>(list, "pictureBoxLoading").Visible);
+            TestWindows.Pump(() => list.TextBoxSearchText == text && Field<bool>(list, "stoppedSearching") && !Field<PictureBox>(list, "pictureBoxLoading").Visible, "timed out");
         }
 
         /// <summary>
@@ -155,7 +144,7 @@ namespace Welvera.Tests
             DataGridView grid = Grid(list);
             for (int i = 0; i < 40; i++)
                 Call(grid, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 10, 10, -120));
-            PumpUntil(() => list.RowCount == 32);
+            TestWindows.Pump(() => list.RowCount == 32, "timed out");
             Assert.Equal(new[] { "file1.txt", "photo.png" }, Names(list).Skip(30));
 
             // A picture's thumbnail is the picture itself, scaled to 72 pixels.
@@ -194,7 +183,7 @@ namespace Welvera.Tests
             Assert.Empty(Names(list));
             // The window's once-a-second refresh of its state text leaves the message standing.
             DateTime later = DateTime.Now.AddSeconds(1.5);
-            PumpUntil(() => DateTime.Now > later);
+            TestWindows.Pump(() => DateTime.Now > later, "timed out");
             Label noFiles = Field<Label>(list, "labelNoFilesFound");
             Assert.True(noFiles.Visible);
             Assert.Equal("No files found!", noFiles.Text);
@@ -270,7 +259,7 @@ namespace Welvera.Tests
             Call(Grid(list), "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.C));
 
             System.Windows.Forms.NotifyIcon tray = Field<System.Windows.Forms.NotifyIcon>(Program.appIcon, "_notification");
-            PumpUntil(() => tray.BalloonTipText == "2 files copied to clipboard.");
+            TestWindows.Pump(() => tray.BalloonTipText == "2 files copied to clipboard.", "timed out");
             Assert.Equal(new[] { a.AbsolutPath(), b.AbsolutPath() }.OrderBy(p => p), Clipboard.GetFileDropList().Cast<string>().OrderBy(p => p));
         }
     }

@@ -53,24 +53,14 @@ namespace Welvera.Tests
         {
             Program.preferences = new Preferences { wsUrl = "ws://127.0.0.1:8080/bt-api-1.0/api", username = null, password = null };
             Program.loadSystemAuth();
-            WaitFor(() => DataCache.protocols.getByName("Local mail server") != null, "providers fetched");
+            TestWindows.Pump(() => DataCache.protocols.getByName("Local mail server") != null, "providers fetched");
             form = new FmSignIn();
             form.Show();
             // Loaded once the provider timer's first reload is done (it holds the window's lock
             // while it waits for this thread).
-            WaitFor(() => form.UserPreference != null && Get<object>("timerProtocols") != null
+            TestWindows.Pump(() => form.UserPreference != null && Get<object>("timerProtocols") != null
                 && Get<long>("_protocolsCount") == DataCache.protocols.Count, "window loaded");
             form.UserPreference.username = null;
-        }
-
-        private static void WaitFor(Func<bool> condition, string what)
-        {
-            for (int i = 0; i < 300 && !condition(); i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(50);
-            }
-            Assert.True(condition(), what);
         }
 
         private T Get<T>(string field)
@@ -102,10 +92,10 @@ namespace Welvera.Tests
         private void MessageShown(string text)
         {
             Form box = null;
-            WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form)) != null, "message shown");
+            TestWindows.Pump(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form)) != null, "message shown");
             Assert.Contains(text, box.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Select(f => f.GetValue(box) as string));
             box.Invoke((Action)box.Close);
-            WaitFor(() => Get<Button>("bContinue").Enabled, "window usable again");
+            TestWindows.Pump(() => Get<Button>("bContinue").Enabled, "window usable again");
         }
 
         [Fact]
@@ -119,7 +109,7 @@ namespace Welvera.Tests
 
             MessageShown("Wrong email or password.");
             // The sign-in thread clears the error and resets the signal right after the buttons.
-            WaitFor(() => Program.wsClient.loginSignupError == null && !Program.wsClient.loginSignal.WaitOne(0), "ready for another try");
+            TestWindows.Pump(() => Program.wsClient.loginSignupError == null && !Program.wsClient.loginSignal.WaitOne(0), "ready for another try");
         }
 
         /// <summary>
@@ -146,10 +136,10 @@ namespace Welvera.Tests
             Assert.Equal(Password, EncryptUtils.Decrypt(saved["password"]));
             Assert.Equal(Path.Combine(home, "Welvera"), EncryptUtils.Decrypt(saved["folderLocation"]));
             Process restarted = null;
-            WaitFor(() => (restarted = StartedWithTheTour(data)) != null, "program started again with StartTour");
+            TestWindows.Pump(() => (restarted = StartedWithTheTour(data)) != null, "program started again with StartTour");
             try
             {
-                WaitFor(() => File.ReadAllText(log).Contains("access_token|{\"action\":\"ACCESS_TOKEN\",\"status\":{\"code\":\"00\""), "signed in again");
+                TestWindows.Pump(() => File.ReadAllText(log).Contains("access_token|{\"action\":\"ACCESS_TOKEN\",\"status\":{\"code\":\"00\""), "signed in again");
             }
             finally
             {
