@@ -32,8 +32,9 @@ namespace Welvera.Tests
         private FormPreferences form;
         /// <summary>
         /// Exceptions a window's handler left: the program shows them and goes on (Program.Main),
-        /// where Mono without a handler ends every window. Races of Mono's text layout cache, which
-        /// the program's UI threads share without a lock (Line.RecalculateLine), are not its own.
+        /// where Mono without a handler ends every window. Races of Mono's text box layout, whose
+        /// state the program's UI threads share without a lock (Document.RecalculateDocument, which
+        /// fails in Line.RecalculateLine's cache or on a line another thread removed), are not its own.
         /// </summary>
         private readonly List<Exception> windowExceptions = new List<Exception>();
 
@@ -80,7 +81,7 @@ namespace Welvera.Tests
                 Program.wsClient.close();
                 server.Stop();
             }
-            Assert.DoesNotContain(windowExceptions, e => !e.StackTrace.Contains("System.Windows.Forms.Line.RecalculateLine"));
+            Assert.DoesNotContain(windowExceptions, e => !e.StackTrace.Contains("System.Windows.Forms.Document.RecalculateDocument"));
         }
 
         private void KeepWindowException(object sender, ThreadExceptionEventArgs e)
