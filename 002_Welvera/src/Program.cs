@@ -68,6 +68,11 @@ namespace Welvera
                 loadSystemAuth();
                 Application.Run(new FmSignIn());
             }
+            else if (args.Length >= 3 && args[0] == "openVirtualItem")
+            {
+                // A virtual file's shortcut: only its window, beside the program in the tray.
+                Application.Run(VirtualItemForm(args));
+            }
             else
             {
                 appIcon = new WelveraAppIcon();
@@ -85,27 +90,24 @@ namespace Welvera
         }
 
         /// <summary>
-        /// "StartTour" comes from the sign-in window; "openVirtualItem id=… fileName=…" from the
-        /// shortcuts that stand for virtual files.
+        /// "StartTour" comes from the sign-in window.
         /// </summary>
         private static void HandleArguments(string[] args)
         {
-            if (args.Length == 0)
-            {
-                return;
-            }
-            if (args[0] == "StartTour")
+            if (args.Length > 0 && args[0] == "StartTour")
             {
                 new FmTour(false).Show();
             }
-            else if (args[0] == "openVirtualItem" && args.Length >= 3)
-            {
-                long id = long.Parse(args[1].Substring("id=".Length));
-                string fileName = HttpUtility.UrlDecode(args[2].Substring("fileName=".Length));
-                FmOpenOrDownloadVirtualAttachment form = new FmOpenOrDownloadVirtualAttachment(id, fileName);
-                form.FormClosed += (sender, e) => form.Dispose();
-                form.Show();
-            }
+        }
+
+        /// <summary>
+        /// "openVirtualItem id=… fileName=…" comes from the shortcuts that stand for virtual files.
+        /// </summary>
+        private static Form VirtualItemForm(string[] args)
+        {
+            long id = long.Parse(args[1].Substring("id=".Length));
+            string fileName = HttpUtility.UrlDecode(args[2].Substring("fileName=".Length));
+            return new FmOpenOrDownloadVirtualAttachment(id, fileName);
         }
 
         /// <summary>
@@ -139,6 +141,8 @@ namespace Welvera
                 shellHost = new ServiceHost(typeof(ShellServer));
                 shellHost.AddServiceEndpoint(typeof(IShellMessage), new NetTcpBinding(), "net.tcp://localhost:8000");
                 shellHost.Open();
+                // Mono's ServiceHost.Open leaves its transaction as this thread's ambient one: SQLite would join it, never committed.
+                System.Transactions.Transaction.Current = null;
             }
             catch (Exception ex)
             {
@@ -214,10 +218,12 @@ namespace Welvera
         }
 
         /// <summary>
-        /// Closes the mailbox pools, the server connection, the shell server and the tray icon.
+        /// Asks every worker to stop, then closes the mailbox pools, the server connection, the
+        /// shell server and the tray icon.
         /// </summary>
         public static void ClearResources()
         {
+            pleaseExit = true;
             foreach (KeyValuePair<string, EmailAddress> email in DataCache.emails.getAll())
             {
                 try
@@ -245,11 +251,10 @@ namespace Welvera
         }
 
         /// <summary>
-        /// Asks every worker to stop, frees what the program holds and ends the message loop.
+        /// Frees what the program holds, its workers stopped, and ends the message loop.
         /// </summary>
         public static void Exit()
         {
-            pleaseExit = true;
             ClearResources();
             Application.Exit();
         }

@@ -770,16 +770,17 @@ namespace WelveraServer
             throw new ServerError("1002", "Invalid field: " + type + "." + field);
         }
 
-        /// <summary>Marks the file with "id" deleted, or every file of the user without one.</summary>
+        /// <summary>Marks the file with "id" deleted; a request without a positive id deletes nothing.</summary>
         private JObject DelFiles(JObject req, long userId, string sessionId, List<KeyValuePair<string, string>> pushes)
         {
-            List<FileRecord> deleted = Long(req, "id") > 0 ? new List<FileRecord> { FileOf(userId, Long(req, "id")) } : UserFiles(userId).ToList();
-            foreach (FileRecord rec in deleted)
+            if (Long(req, "id") <= 0)
             {
-                rec.attachment["deleted"] = true;
-                Changed(rec, rec.versions.First(v => (bool)v["currentVersion"]), "delete", userId, sessionId, pushes);
+                throw new ServerError("1005", "Missing field: id");
             }
-            return new JObject { { "files", new JArray(deleted.Select(f => f.attachment["id"].ToString())) } };
+            FileRecord rec = FileOf(userId, Long(req, "id"));
+            rec.attachment["deleted"] = true;
+            Changed(rec, rec.versions.First(v => (bool)v["currentVersion"]), "delete", userId, sessionId, pushes);
+            return new JObject { { "files", new JArray(rec.attachment["id"].ToString()) } };
         }
 
         /// <summary>

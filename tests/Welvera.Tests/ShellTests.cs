@@ -4,9 +4,13 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.ServiceModel;
 using System.Threading;
 using System.Windows.Forms;
+using Welvera.Cache;
+using Welvera.DB;
+using Welvera.Models;
 using Welvera.ShellCommunication;
 using Welvera.Utils;
 using Xunit;
@@ -114,8 +118,8 @@ namespace Welvera.Tests
             Assert.Equal(new[] { "forward_to " + JSONUtils.encode(new List<string> { fileA, fileB }) }, fired);
         }
 
-        [Fact]
-        public void WithoutTheProgramOnlyTheTestItem()
+        /// <summary>Until no host holds the port.</summary>
+        private static void WaitForFreePort()
         {
             for (int attempt = 0; ; attempt++)
             {
@@ -124,15 +128,67 @@ namespace Welvera.Tests
                 {
                     probe.Start();
                     probe.Stop();
-                    break;
+                    return;
                 }
                 catch (SocketException) when (attempt < 120)
                 {
                     Thread.Sleep(1000);
                 }
             }
+        }
+
+        [Fact]
+        public void WithoutTheProgramOnlyTheTestItem()
+        {
+            WaitForFreePort();
 
             Assert.Equal(new[] { "Just test of Welvera" }, Items(MenuFor(fileA)));
+        }
+
+        /// <summary>
+        /// On a fresh thread: a host opened here (HostShellServer above) left Mono's ambient
+        /// transaction on the test's thread.
+        /// </summary>
+        private static void OnAThreadOfItsOwn(Action action)
+        {
+            Exception failed = null;
+            Thread thread = new Thread(() => { try { action(); } catch (Exception e) { failed = e; } });
+            thread.Start();
+            thread.Join();
+            Assert.Null(failed);
+        }
+
+        /// <summary>
+        /// The program hosts the shell server on its main thread, where the windows a tray click
+        /// opens run: a favourite set there afterwards is committed to SQLite.
+        /// </summary>
+        [Fact]
+        public void TheProgramsShellHostLeavesWritesOnItsThreadCommitted()
+        {
+            Directory.CreateDirectory(Preferences.PathToSettingsFolder());
+            Program.preferences = new Preferences { folderLocation = folder };
+            DataCache.emails.add(new EmailAddress { id = 1, email = "me@example.org", primary = true });
+            Attachment att = new Attachment { id = 9101, emailId = 1, name = "kept.pdf", extension = "pdf", path = "" };
+            WaitForFreePort();
+            OnAThreadOfItsOwn(() =>
+            {
+                SQLiteCreateTables.getInstance();
+                SQLiteUtils.insertAttachment(att);
+                typeof(Program).GetMethod("HostShellServer", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+                ServiceHost programs = (ServiceHost)typeof(Program).GetField("shellHost", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                try
+                {
+                    Assert.Equal(CommunicationState.Opened, programs.State);
+                    att.favorite = true;
+                    DataCache.files.update(att);
+                }
+                finally
+                {
+                    programs.Abort();
+                }
+            });
+
+            OnAThreadOfItsOwn(() => Assert.True(SQLiteUtils.getAllAttachments().Single(a => a.id == 9101).favorite));
         }
 
         [Theory]

@@ -125,9 +125,7 @@ namespace Welvera.Tests
             string root = Path.Combine(Path.GetTempPath(), "welvera-signin-" + Path.GetRandomFileName());
             string data = Path.Combine(root, "data"), home = Path.Combine(root, "home"), log = Path.Combine(root, "log.txt");
             Directory.CreateDirectory(home);
-            string bin = Path.GetDirectoryName(typeof(Program).Assembly.Location);
-            File.WriteAllText(Path.Combine(root, "SignInDriver.cs"), DriverSource);
-            Run("mcs", "-nologo -r:System.Windows.Forms -out:SignInDriver.exe " + Path.Combine(root, "SignInDriver.cs"), bin, null);
+            string bin = Driver(root);
 
             Run("sh", "-c \"exec mono SignInDriver.exe " + User + " " + Password + " > " + log + " 2>&1\"", bin, data, home);
 
@@ -136,7 +134,7 @@ namespace Welvera.Tests
             Assert.Equal(Password, EncryptUtils.Decrypt(saved["password"]));
             Assert.Equal(Path.Combine(home, "Welvera"), EncryptUtils.Decrypt(saved["folderLocation"]));
             Process restarted = null;
-            TestWindows.Pump(() => (restarted = StartedWithTheTour(data)) != null, "program started again with StartTour");
+            TestWindows.Pump(() => (restarted = Started(data, "StartTour")) != null, "program started again with StartTour");
             try
             {
                 TestWindows.Pump(() => File.ReadAllText(log).Contains("access_token|{\"action\":\"ACCESS_TOKEN\",\"status\":{\"code\":\"00\""), "signed in again");
@@ -148,13 +146,95 @@ namespace Welvera.Tests
             }
         }
 
+        /// <summary>
+        /// Change User in the tray menu, answered Yes: the stored user is forgotten, and the
+        /// program ends and is started again (in the sign-in window).
+        /// </summary>
+        [Fact]
+        public void ChangeUserEndsTheProgramAndStartsItAgainInTheSignIn()
+        {
+            string root = StoredUser(out string data, out string home);
+            string bin = Driver(root);
+            Process old = Start("mono", "SignInDriver.exe --change-user", bin, data, home), restarted = null;
+            try
+            {
+                TestWindows.Pump(() => (restarted = Started(data, "--change-user", old.Id)) != null, "program started again", 60);
+                Assert.True(old.WaitForExit(30000), "the old program ended");
+                Assert.False(File.Exists(Path.Combine(data, "Welvera", "data.xml")));
+            }
+            finally
+            {
+                foreach (Process process in new[] { old, restarted }.Where(p => p != null && !p.HasExited))
+                {
+                    process.Kill();
+                }
+                Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>
+        /// A virtual file's shortcut starts the program with "openVirtualItem": the file being
+        /// there, its window opens it and closes, and the program ends with it.
+        /// </summary>
+        [Fact]
+        public void AVirtualItemsStartOpensItsFileAndEndsWithItsWindow()
+        {
+            string root = StoredUser(out string data, out string home);
+            File.WriteAllText(Path.Combine(home, "Welvera", "plan one.txt"), "plan");
+
+            Run("mono", "Welvera.exe openVirtualItem id=7 fileName=plan+one.txt", Path.GetDirectoryName(typeof(Program).Assembly.Location), data, home);
+            Directory.Delete(root, true);
+        }
+
+        /// <summary>
+        /// A root folder with data and home folders (the Welvera folder in home), the seeded user
+        /// stored as a signed-in program leaves it.
+        /// </summary>
+        private static string StoredUser(out string data, out string home)
+        {
+            string root = Path.Combine(Path.GetTempPath(), "welvera-start-" + Path.GetRandomFileName());
+            data = Path.Combine(root, "data");
+            home = Path.Combine(root, "home");
+            Directory.CreateDirectory(Path.Combine(data, "Welvera"));
+            Directory.CreateDirectory(Path.Combine(home, "Welvera"));
+            FileUtils.writeToXML(new Dictionary<string, string> { { "username", EncryptUtils.Encrypt(User) }, { "password", EncryptUtils.Encrypt(Password) },
+                { "folderLocation", EncryptUtils.Encrypt(Path.Combine(home, "Welvera")) } }, Path.Combine(data, "Welvera", "data.xml"));
+            return root;
+        }
+
+        /// <summary>The driver compiled beside Welvera.exe; that folder.</summary>
+        private static string Driver(string root)
+        {
+            string bin = Path.GetDirectoryName(typeof(Program).Assembly.Location);
+            File.WriteAllText(Path.Combine(root, "SignInDriver.cs"), DriverSource);
+            Run("mcs", "-nologo -r:System.Windows.Forms -out:SignInDriver.exe " + Path.Combine(root, "SignInDriver.cs"), bin, null);
+            return bin;
+        }
+
+        /// <summary>
+        /// Starts Program.Main. With "--change-user": once the tray is there, its menu's Change
+        /// User, answered Yes; else the sign-in window gets the user and password given.
+        /// </summary>
         private const string DriverSource = @"
-using System; using System.Reflection; using System.Threading; using System.Windows.Forms;
+using System; using System.Linq; using System.Reflection; using System.Threading; using System.Windows.Forms;
 class SignInDriver {
     static object Field(object o, string name) { return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o); }
     [STAThread]
     static void Main(string[] args) {
-        new Thread(() => {
+        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 500 };
+        timer.Tick += (s, e) => {
+            object icon = Type.GetType(""Welvera.Program, Welvera"").GetProperty(""appIcon"").GetValue(null);
+            if (icon == null) return;
+            timer.Stop();
+            new Thread(() => {
+                Form question;
+                while ((question = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == ""DlgQuestion"")) == null) Thread.Sleep(100);
+                question.Invoke((Action)(() => ((Button)question.AcceptButton).PerformClick()));
+            }) { IsBackground = true }.Start();
+            ((NotifyIcon)Field(icon, ""_notification"")).ContextMenuStrip.Items.Cast<ToolStripItem>().First(i => i.Text == ""Change User"").PerformClick();
+        };
+        if (args[0] == ""--change-user"") timer.Start();
+        else new Thread(() => {
             Form form = null;
             while (form == null || form.GetType().GetProperty(""UserPreference"").GetValue(form) == null) {
                 Thread.Sleep(100);
@@ -170,8 +250,8 @@ class SignInDriver {
     }
 }";
 
-        /// <summary>Runs a command to its end (at most a minute), with its own data and home folders when given.</summary>
-        private static void Run(string command, string arguments, string directory, string data, string home = null)
+        /// <summary>Starts a command, with its own data and home folders when given.</summary>
+        private static Process Start(string command, string arguments, string directory, string data, string home = null)
         {
             ProcessStartInfo start = new ProcessStartInfo(command, arguments) { UseShellExecute = false, WorkingDirectory = directory };
             if (data != null)
@@ -180,21 +260,32 @@ class SignInDriver {
                 start.EnvironmentVariables["HOME"] = home;
                 start.EnvironmentVariables["MONO_IOMAP"] = "all";
             }
-            using (Process process = Process.Start(start))
+            return Process.Start(start);
+        }
+
+        /// <summary>Runs a command to its end (at most a minute; else it is killed).</summary>
+        private static void Run(string command, string arguments, string directory, string data, string home = null)
+        {
+            using (Process process = Start(command, arguments, directory, data, home))
             {
-                Assert.True(process.WaitForExit(60000), command + " ended");
+                bool ended = process.WaitForExit(60000);
+                if (!ended)
+                {
+                    process.Kill();
+                }
+                Assert.True(ended, command + " " + arguments + " ended");
             }
         }
 
-        /// <summary>The program started with "StartTour" on the given data folder.</summary>
-        private static Process StartedWithTheTour(string data)
+        /// <summary>A program started with the argument on the given data folder, other than the one given.</summary>
+        private static Process Started(string data, string argument, int other = 0)
         {
             foreach (string proc in Directory.GetDirectories("/proc"))
             {
                 try
                 {
                     if (File.ReadAllText(proc + "/environ").Split('\0').Contains("XDG_DATA_HOME=" + data)
-                        && File.ReadAllText(proc + "/cmdline").Contains("StartTour"))
+                        && File.ReadAllText(proc + "/cmdline").Contains(argument) && Path.GetFileName(proc) != other.ToString())
                     {
                         return Process.GetProcessById(int.Parse(Path.GetFileName(proc)));
                     }

@@ -764,7 +764,9 @@ namespace Welvera.Views
                 currentEmail.primary = false;
                 acc.primary = true;
 
-                // send to server to change
+                // send to server to change. An answer to an earlier request (a success leaves the
+                // signal set) is not this one's.
+                Program.wsClient.updateFieldSignal.Reset();
                 Program.wsClient.requestUpdateField(acc.id, "email", "primary", "1", "1", "0");
                 Program.wsClient.updateFieldSignal.WaitOne();
 
