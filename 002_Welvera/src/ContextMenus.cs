@@ -225,6 +225,7 @@ namespace Welvera
 			{
 				try
 				{
+                    TimeoutForExit();
                     Program.ClearResources();
 					File.Delete(Preferences.ConfigFullFileName);
 					Application.Restart();

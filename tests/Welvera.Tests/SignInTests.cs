@@ -147,8 +147,8 @@ namespace Welvera.Tests
         }
 
         /// <summary>
-        /// Change User in the tray menu, answered Yes: the stored user is forgotten, and the
-        /// program ends and is started again (in the sign-in window).
+        /// Change User in the tray menu while Recently Received Files is open, answered Yes: the
+        /// stored user is forgotten, and the program ends and is started again (in the sign-in window).
         /// </summary>
         [Fact]
         public void ChangeUserEndsTheProgramAndStartsItAgainInTheSignIn()
@@ -187,6 +187,18 @@ namespace Welvera.Tests
         }
 
         /// <summary>
+        /// A virtual file that is not in the folder yet: its window's Cancel closes it, and the
+        /// program ends with it.
+        /// </summary>
+        [Fact]
+        public void AVirtualItemsWindowEndsTheProgramOnCancel()
+        {
+            string root = StoredUser(out string data, out string home);
+            Run("mono", "SignInDriver.exe openVirtualItem id=8 fileName=missing.txt", Driver(root), data, home);
+            Directory.Delete(root, true);
+        }
+
+        /// <summary>
         /// A root folder with data and home folders (the Welvera folder in home), the seeded user
         /// stored as a signed-in program leaves it.
         /// </summary>
@@ -212,13 +224,22 @@ namespace Welvera.Tests
         }
 
         /// <summary>
-        /// Starts Program.Main. With "--change-user": once the tray is there, its menu's Change
-        /// User, answered Yes; else the sign-in window gets the user and password given.
+        /// Starts Program.Main. With "--change-user": once the tray is there, a single click on it
+        /// opens Recently Received Files and, from there, the tray menu's Change User is answered
+        /// Yes; with "openVirtualItem …": that start, its window's Cancel pressed; else the
+        /// sign-in window gets the user and password given.
         /// </summary>
         private const string DriverSource = @"
 using System; using System.Linq; using System.Reflection; using System.Threading; using System.Windows.Forms;
 class SignInDriver {
     static object Field(object o, string name) { return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o); }
+    static void When(string form, Action<Form> action) {
+        new Thread(() => {
+            Form found;
+            while ((found = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == form)) == null) Thread.Sleep(100);
+            found.BeginInvoke(action, found);
+        }) { IsBackground = true }.Start();
+    }
     [STAThread]
     static void Main(string[] args) {
         System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 500 };
@@ -226,14 +247,12 @@ class SignInDriver {
             object icon = Type.GetType(""Welvera.Program, Welvera"").GetProperty(""appIcon"").GetValue(null);
             if (icon == null) return;
             timer.Stop();
-            new Thread(() => {
-                Form question;
-                while ((question = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == ""DlgQuestion"")) == null) Thread.Sleep(100);
-                question.Invoke((Action)(() => ((Button)question.AcceptButton).PerformClick()));
-            }) { IsBackground = true }.Start();
-            ((NotifyIcon)Field(icon, ""_notification"")).ContextMenuStrip.Items.Cast<ToolStripItem>().First(i => i.Text == ""Change User"").PerformClick();
+            When(""DlgQuestion"", question => ((Button)question.AcceptButton).PerformClick());
+            When(""FmReceivedFiles"", files => ((NotifyIcon)Field(icon, ""_notification"")).ContextMenuStrip.Items.Cast<ToolStripItem>().First(i => i.Text == ""Change User"").PerformClick());
+            icon.GetType().GetMethod(""_notification_MouseDown"", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(icon, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
         };
         if (args[0] == ""--change-user"") timer.Start();
+        else if (args[0] == ""openVirtualItem"") When(""FmOpenOrDownloadVirtualAttachment"", item => ((Button)item.CancelButton).PerformClick());
         else new Thread(() => {
             Form form = null;
             while (form == null || form.GetType().GetProperty(""UserPreference"").GetValue(form) == null) {
@@ -246,7 +265,7 @@ class SignInDriver {
                 ((Button)Field(form, ""bContinue"")).PerformClick();
             }));
         }) { IsBackground = true }.Start();
-        Type.GetType(""Welvera.Program, Welvera"").GetMethod(""Main"").Invoke(null, new object[] { new string[0] });
+        Type.GetType(""Welvera.Program, Welvera"").GetMethod(""Main"").Invoke(null, new object[] { args[0] == ""openVirtualItem"" ? args : new string[0] });
     }
 }";
 
