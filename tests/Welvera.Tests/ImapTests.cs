@@ -146,6 +146,24 @@ namespace Welvera.Tests
         }
 
         [Fact]
+        public void DeletingAnEmailFlagsItInItsOwnFolder()
+        {
+            Append("INBOX", "inbox mail", ("i.txt", "I"));
+            Append("Work", "work mail", ("w.txt", "W"));
+            new ImapOperations().scan_synchronous(email);
+            AttachmentVersion work = DataCache.files.getAll().Single(a => a.name == "w.txt").getCurrentVersion();
+            // The pool's connection is left on INBOX, where UID 1 is another mail.
+            IMAPUtils.GetMessageCount("INBOX", email.id.ToString());
+
+            Assert.True(IMAPUtils.deleteEmail(work));
+            Chilkat.Imap check = Connected().imap;
+            Assert.True(check.SelectMailbox("Work"));
+            Assert.Equal(1, check.Search("DELETED", true).Count);
+            Assert.True(check.SelectMailbox("INBOX"));
+            Assert.Equal(0, check.Search("DELETED", true).Count);
+        }
+
+        [Fact]
         public void NewMailSeenByIdleIsDownloaded()
         {
             IMAPConnection watching = Connected();

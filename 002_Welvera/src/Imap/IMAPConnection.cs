@@ -59,7 +59,7 @@ namespace Welvera.Imap
                     IMAPUtils.displayImapErrors(imap);	
                     return false;
                 }
-                activeConnections++;
+                System.Threading.Interlocked.Increment(ref activeConnections);
 
                 //There is internal set of debugged IMAP email servers 
                 //and we show user valid IMAP ID when he creates a new email.
@@ -172,6 +172,12 @@ namespace Welvera.Imap
                         LOGGER.Debug("Login  using " + email.email + " with access token");
                         string response = imap.SendRawCommand("AUTHENTICATE XOAUTH " + base64Str);
                         LOGGER.Debug("Oauth login response: " + response);
+                        if (response == null || !System.Text.RegularExpressions.Regex.IsMatch(response, @"^(\S+ )?OK\b", System.Text.RegularExpressions.RegexOptions.Multiline))
+                        {
+                            imap.Disconnect();
+                            imap = null;
+                            return false;
+                        }
                     }
                     if (idle)
                     {
@@ -183,11 +189,17 @@ namespace Welvera.Imap
                             if (success2 != true)
                             {
                                 LOGGER.Info("IMAPConnection: Error starting IdleStart(), Error string: " + imap.LastErrorText);
+                                imap.Disconnect();
+                                imap = null;
+                                return false;
                             }
                         }
                         else
                         {
                             IMAPUtils.displayImapErrors(imap);
+                            imap.Disconnect();
+                            imap = null;
+                            return false;
                         }
                     }
                     else
@@ -199,6 +211,7 @@ namespace Welvera.Imap
                 else
                 {
                     LOGGER.Error("Failed to connect to " + email.email + ".");
+                    return false;
                 }
             }
             catch (Exception ex)
@@ -206,6 +219,7 @@ namespace Welvera.Imap
                 LOGGER.Error(ex.Message, ex);
                 imap.Disconnect();
                 imap = null;
+                return false;
             }
             return true;
         }
@@ -218,7 +232,7 @@ namespace Welvera.Imap
                 {
                     imap.Disconnect();
                 }
-                activeConnections--;
+                System.Threading.Interlocked.Decrement(ref activeConnections);
                 return true;
             }
             catch (Exception ex)

@@ -68,9 +68,10 @@ namespace Welvera.Imap
 
         public static  bool checkEmail(EmailAddress email, EmailProtocol emailP)
         {
+            Chilkat.Imap imap = null;
             try
             {
-                Chilkat.Imap imap = new Chilkat.Imap();
+                imap = new Chilkat.Imap();
                 // Set a timeout (approx. 10 seconds), so we don't
                 // hang for too long on a slow server.
                 imap.AutoFix = true;
@@ -109,6 +110,7 @@ namespace Welvera.Imap
                             state.additionalData = email;
                         }
                         IMAPUtils.displayImapErrors(imap);	
+                        imap.Disconnect();
                         return false;
                     }
                 }
@@ -120,6 +122,11 @@ namespace Welvera.Imap
                     LOGGER.Debug("Login  using " + email.email + " with access token");
                     string response = imap.SendRawCommand("AUTHENTICATE XOAUTH " + base64Str);
                     LOGGER.Debug("Oauth login response: "+response);
+                    if (response == null || !System.Text.RegularExpressions.Regex.IsMatch(response, @"^(\S+ )?OK\b", System.Text.RegularExpressions.RegexOptions.Multiline))
+                    {
+                        imap.Disconnect();
+                        return false;
+                    }
                 }
 
                 imap.Disconnect();
@@ -128,6 +135,10 @@ namespace Welvera.Imap
             catch (Exception ex)
             {
                 LOGGER.Error(ex.Message, ex);
+                if (imap != null)
+                {
+                    imap.Disconnect();
+                }
                 return false;   
             }            
         }
@@ -142,8 +153,10 @@ namespace Welvera.Imap
             {
                 imap = conns.Get();
                 LOGGER.Debug("GetMessageCount:" + emailId);    
-                imap.imap.SelectMailbox(mailbox);
-                count = imap.imap.NumMessages;
+                if (imap.imap.SelectMailbox(mailbox))
+                {
+                    count = imap.imap.NumMessages;
+                }
             }
             catch (Exception ex)
             {
@@ -808,6 +821,11 @@ namespace Welvera.Imap
             try
             {
                 imap = conns.Get();
+                // The message's UID holds in its own folder, which this connection may not have selected.
+                if (!setResourceSettingsForSearch(file, true, imap, false))
+                {
+                    return false;
+                }
                 bool success = imap.imap.SetMailFlag(msg, "Deleted", 1);
                 return success;
             }
