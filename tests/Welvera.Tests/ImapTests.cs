@@ -169,19 +169,40 @@ namespace Welvera.Tests
             IMAPConnection watching = Connected();
             watching.folder = "INBOX";
             Assert.True(watching.imap.SelectMailbox("INBOX") && watching.imap.IdleStart());
-            IMAPPoolIdle idle = new IMAPPoolIdle();
-            Field<System.Collections.Concurrent.ConcurrentDictionary<string, EmailAddress>>(idle, "emails")[email.id.ToString()] = email;
-            Field<System.Collections.Concurrent.ConcurrentDictionary<string, IMAPConnection>>(idle, "pools")[email.id.ToString()] = watching;
-            MethodInfo tick = typeof(IMAPPoolIdle).GetMethod("timer_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
+            IMAPPoolIdle idle = Idle(watching);
 
             Append("INBOX", "arrived", ("new.pdf", "fresh"));
             string path = Path.Combine(folder, "new.pdf");
             for (int i = 0; i < 30 && !File.Exists(path); i++)
             {
-                tick.Invoke(idle, new object[] { null });
+                Tick(idle);
             }
             Assert.Equal("fresh", File.ReadAllText(path));
             Assert.Single(AddFileRequests());
+        }
+
+        [Fact]
+        public void AnIdleConnectionClosedFromOutsideIsNotReconnected()
+        {
+            IMAPConnection watching = Connected();
+            IMAPPoolIdle idle = Idle(watching);
+            Assert.True(idle.close(email.id.ToString()));
+            Tick(idle);
+            Assert.False(watching.isConnected());
+            Assert.DoesNotContain(log.GetEvents(), e => e.RenderedMessage.Contains("Reconnecting"));
+        }
+
+        private IMAPPoolIdle Idle(IMAPConnection watching)
+        {
+            IMAPPoolIdle idle = new IMAPPoolIdle();
+            Field<System.Collections.Concurrent.ConcurrentDictionary<string, EmailAddress>>(idle, "emails")[email.id.ToString()] = email;
+            Field<System.Collections.Concurrent.ConcurrentDictionary<string, IMAPConnection>>(idle, "pools")[email.id.ToString()] = watching;
+            return idle;
+        }
+
+        private static void Tick(IMAPPoolIdle idle)
+        {
+            typeof(IMAPPoolIdle).GetMethod("timer_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(idle, new object[] { null });
         }
 
         private static T Field<T>(object o, string name)

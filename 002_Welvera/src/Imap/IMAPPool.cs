@@ -54,12 +54,12 @@ namespace Welvera.Imap
         public bool close(string emailID)
         {
             bool b = false;
-            if (pools.ContainsKey(emailID))
+            ObjectPool pool;
+            // Removed first, so only one caller cleans the pool and it is no longer handed out.
+            if (pools.TryRemove(emailID, out pool))
             {
-                ObjectPool pool = pools[emailID];
                 pool.CleanAll();
-                // Returns false if another caller removed the entry after the ContainsKey check.
-                b = pools.TryRemove(emailID, out pool);
+                b = true;
             }
 
             return b;
@@ -80,10 +80,7 @@ namespace Welvera.Imap
                 }
 
                 ObjectPool pool = null;
-                if (pools.ContainsKey(emailID))
-                {
-                    pool = pools[emailID];
-                }
+                pools.TryGetValue(emailID, out pool);
 
                 if (pool != null)
                 {

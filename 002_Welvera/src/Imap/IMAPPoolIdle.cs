@@ -47,9 +47,12 @@ namespace Welvera.Imap
                 pool.Connect(true, out isAuthInvalid);
 
                 // TryAdd keeps the first entry for an id. A second call with the same id leaves
-                // the earlier connection in the dictionary.
+                // the earlier connection in the dictionary and closes the new one.
                 emails.TryAdd(email.id.ToString(), email);
-                pools.TryAdd(email.id.ToString(), pool);
+                if (!pools.TryAdd(email.id.ToString(), pool))
+                {
+                    pool.close();
+                }
                 //Start the IDLE loop Timer in the requested IMAP.
                 startImapIdle();
             }
@@ -108,17 +111,24 @@ namespace Welvera.Imap
         }
 
         /// <summary>
-        /// To close from extern the email connection
+        /// To close from extern the email connection. The entry leaves the pool, so the timer
+        /// does not reconnect it.
         /// </summary>
         /// <param name="emailID"></param>
         /// <returns></returns>
         public bool close(string emailID)
         {
             bool b = false;
-            if (pools.ContainsKey(emailID))
+            // Waits for a running tick, which could otherwise put the entry back.
+            lock (this)
             {
-                IMAPConnection pool = pools[emailID];
-                b = pool.close();
+                IMAPConnection pool;
+                EmailAddress email;
+                emails.TryRemove(emailID, out email);
+                if (pools.TryRemove(emailID, out pool))
+                {
+                    b = pool.close();
+                }
             }
 
             return b;
