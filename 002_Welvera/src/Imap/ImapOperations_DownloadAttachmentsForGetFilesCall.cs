@@ -226,7 +226,7 @@ namespace Welvera.Imap
                     iconState.additionalText_canBeNull = "Checking for new files and downloading (" + (counter+1) + " of "+total+")";
                     Program.appIcon.UpdateState_oneOfStatesUpdatedSoUpdateIcon();
 
-                    counter++;
+                    System.Threading.Interlocked.Increment(ref counter);
 
                 }
         }
