@@ -87,6 +87,28 @@ namespace Welvera.Tests
         }
 
         [Fact]
+        public void CacheSortsByEmailDateAndSkipsAttachmentsWithoutVersions()
+        {
+            Attachment older = NewAttachment(11, 41, "old.pdf", (11, "<o@x>", "INBOX"));
+            older.versions[0].emailDate = 946684800; // 2000-01-01, a digit shorter than today's dates
+            DataCache.files.add(NewAttachment(12, 41, "new.pdf", (12, "<n@x>", "INBOX")), false);
+            DataCache.files.add(older, false);
+            DataCache.files.add(NewAttachment(0, 41, "draft.pdf"), false);
+            Assert.Equal(new[] { "old.pdf", "new.pdf" }, DataCache.files.getAll(true).Select(a => a.name));
+            Assert.Equal(new[] { "new.pdf", "old.pdf" }, DataCache.files.getAll(".pdf", false).Select(a => a.name));
+        }
+
+        [Fact]
+        public void PathLookupsPassOverAttachmentsWithoutAPath()
+        {
+            DataCache.files.add(NewAttachment(0, 41, "draft.pdf"), false);
+            Attachment att = NewAttachment(13, 41, "a.pdf", (13, "<a@x>", "INBOX"));
+            DataCache.files.add(att, false);
+            Assert.Same(att, DataCache.files.getByPath(att.AbsolutPath()));
+            Assert.Same(att, DataCache.files.getByPath_2("a.pdf", att.AbsolutPath(), 41));
+        }
+
+        [Fact]
         public void CurrentVersionIsTheFlaggedOneElseTheNewest()
         {
             Attachment att = NewAttachment(7, 41, "c.pdf", (71, "<1@x>", "INBOX"), (72, "<2@x>", "INBOX"));

@@ -65,7 +65,10 @@ namespace Welvera.Cache
                 // database.
                 if (file.id <= 0)
                 {
-                    files.Add(file);
+                    if (!files.Contains(file))
+                    {
+                        files.Add(file);
+                    }
                     return;
                 }
                 int index = files.FindIndex(fm => fm.id == file.id);
@@ -206,13 +209,12 @@ namespace Welvera.Cache
                 cloned.RemoveAll(x => x.versions.Count == 0);
                 if (ascendent)
                 {
-                    // Sorting compares the string form of the email date, not the date value; ties
-                    // are ordered by name.
-                    return cloned.OrderBy(x => x.getCurrentVersion().emailDate.ToString()).ThenBy(x => x.name).ToList();
+                    // Ordered by the email date; ties are ordered by name.
+                    return cloned.OrderBy(x => x.getCurrentVersion().emailDate).ThenBy(x => x.name).ToList();
                 }
                 else
                 {
-                    return cloned.OrderByDescending(x => x.getCurrentVersion().emailDate.ToString()).ThenBy(x => x.name).ToList();
+                    return cloned.OrderByDescending(x => x.getCurrentVersion().emailDate).ThenBy(x => x.name).ToList();
                 }
             }
             
@@ -258,7 +260,9 @@ namespace Welvera.Cache
                 List<Attachment> cloned = new List<Attachment>();
                 foreach (Attachment f in files)
                 {
-                    if (f.search(search))
+                    // As in getAll(bool), attachments without versions are left out so
+                    // getCurrentVersion can be used in the sort.
+                    if (f.versions.Count > 0 && f.search(search))
                     {
                         cloned.Add(f);
                     }
@@ -266,7 +270,6 @@ namespace Welvera.Cache
 
                 if (ascendent)
                 {
-                    // Unlike getAll(bool), this orders by the date value itself.
                     result = cloned.OrderBy(x => x.getCurrentVersion().emailDate).ThenBy(x => x.name).ToList();
                 }
                 else
@@ -378,7 +381,7 @@ namespace Welvera.Cache
                     {
                         if (at.emailId == emailId)
                         {
-                            string path = at.AbsolutPath().ToLower();
+                            string path = at.AbsolutPath()?.ToLower();
                             if (fullPathToFile.ToLower() == path)
                             {
                                 return at;                            
@@ -418,7 +421,7 @@ namespace Welvera.Cache
                 {
                     // No match makes First throw, so a missing path is logged as an error and
                     // returns null.
-                    found = files.First(at => at.AbsolutPath().ToLower().Equals(filePath.ToLower()));
+                    found = files.First(at => filePath.ToLower().Equals(at.AbsolutPath()?.ToLower()));
                 }
             }
             catch (Exception e)

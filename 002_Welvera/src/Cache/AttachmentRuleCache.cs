@@ -29,25 +29,34 @@ namespace Welvera.Cache
         /// </summary>
         public void add(AttachmentRule em)
         {
-            if (rules.ContainsKey(em.id.ToString()))
+            lock (rules)
             {
-                rules.Remove(em.id.ToString());
+                if (rules.ContainsKey(em.id.ToString()))
+                {
+                    rules.Remove(em.id.ToString());
+                }
+                rules.Add(em.id.ToString(), em);
             }
-            rules.Add(em.id.ToString(), em);
         }
 
         public AttachmentRule get(String key)
         {
-            if (rules.ContainsKey(key))
+            lock (rules)
             {
-                return rules[key];
+                if (rules.ContainsKey(key))
+                {
+                    return rules[key];
+                }
+                return null;
             }
-            return null;
         }
 
         public bool remove(String key)
         {
-            return rules.ContainsKey(key) && rules.Remove(key);
+            lock (rules)
+            {
+                return rules.ContainsKey(key) && rules.Remove(key);
+            }
         }
 
         /// <summary>
@@ -63,11 +72,14 @@ namespace Welvera.Cache
         {
             // Throws FormatException when the key is not a whole number.
             long id = long.Parse(ids);
-            foreach (KeyValuePair<string, AttachmentRule> pair in rules)
+            lock (rules)
             {
-                if (pair.Value.id == id)
+                foreach (KeyValuePair<string, AttachmentRule> pair in rules)
                 {
-                    return pair.Value;
+                    if (pair.Value.id == id)
+                    {
+                        return pair.Value;
+                    }
                 }
             }
             return null;

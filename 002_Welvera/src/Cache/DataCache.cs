@@ -84,9 +84,10 @@ namespace Welvera.Cache {
         }
         public static AttachmentVersion getFileUpload(string key)
         {
-            if (filesModified.ContainsKey(key))
+            AttachmentVersion file;
+            if (filesModified.TryGetValue(key, out file))
             {
-                return filesModified[key];
+                return file;
             }
             else
             {

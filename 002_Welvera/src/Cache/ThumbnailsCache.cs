@@ -56,16 +56,20 @@ namespace Welvera.Cache {
         /// place of any old entry.
         /// </summary>
         public Bitmap get(string key) {
-            if (images.ContainsKey(key) && !images[key].isDefault) {
-                return images[key].image;
+            lock (images) {
+                if (images.ContainsKey(key) && !images[key].isDefault) {
+                    return images[key].image;
+                }
+                ThumbnailElement imgElement = getImage(key);
+                remove(key);
+                images.Add(key, imgElement);
+                return imgElement.image;
             }
-            ThumbnailElement imgElement = getImage(key);
-            remove(key);
-            images.Add(key, imgElement);
-            return imgElement.image;
         }
         public bool remove(string key) {
-            return images.ContainsKey(key) && images.Remove(key);
+            lock (images) {
+                return images.ContainsKey(key) && images.Remove(key);
+            }
         }
         /// <summary>
         /// Path.GetExtension includes the dot, so ".pdf" is looked up as "pdf".
@@ -114,19 +118,21 @@ namespace Welvera.Cache {
             string extension = Path.GetExtension(path);
             if (FilesTypesCache.isImage(extension)) {
                 try {
-                    Image img = Image.FromFile(path);
-                    double imageRatio = (double)thumbSize / img.Width;
-                    double imageRatioHeight = (double)thumbSize / img.Height;
-                    // The smaller ratio fits the longer side to 72 and keeps the aspect ratio. For
-                    // example, 400x200 gives a ratio of 0.18 and a 72x36 preview.
-                    double ratio = Math.Min(imageRatio, imageRatioHeight);
-                    int newWidth = (int)(img.Width * ratio);
-                    int newHeight = (int)(img.Height * ratio);
-                    thumbnail = img.GetThumbnailImage(newWidth, newHeight,
-                        new Image.GetThumbnailImageAbort(delegate () { return false; }), new IntPtr());
-                    img.Dispose();
+                    using (Image img = Image.FromFile(path)) {
+                        double imageRatio = (double)thumbSize / img.Width;
+                        double imageRatioHeight = (double)thumbSize / img.Height;
+                        // The smaller ratio fits the longer side to 72 and keeps the aspect ratio. For
+                        // example, 400x200 gives a ratio of 0.18 and a 72x36 preview.
+                        double ratio = Math.Min(imageRatio, imageRatioHeight);
+                        int newWidth = (int)(img.Width * ratio);
+                        int newHeight = (int)(img.Height * ratio);
+                        thumbnail = img.GetThumbnailImage(newWidth, newHeight,
+                            new Image.GetThumbnailImageAbort(delegate () { return false; }), new IntPtr());
+                    }
                     if (thumbnail != null) {
-                        return new ThumbnailElement(new Bitmap(thumbnail), false);
+                        Bitmap copy = new Bitmap(thumbnail);
+                        thumbnail.Dispose();
+                        return new ThumbnailElement(copy, false);
                     }
                 }
                 catch (Exception) { }
@@ -143,7 +149,9 @@ namespace Welvera.Cache {
                     if (thumbnail != null) {
                         // When the extension counts as an image, the element is marked default, so
                         // a later get rebuilds it.
-                        return new ThumbnailElement(new Bitmap(thumbnail), FilesTypesCache.isImage(extension));
+                        Bitmap copy = new Bitmap(thumbnail);
+                        thumbnail.Dispose();
+                        return new ThumbnailElement(copy, FilesTypesCache.isImage(extension));
                     }
                 }
                 catch (Exception) { }
@@ -152,7 +160,9 @@ namespace Welvera.Cache {
             if (thumbnail == null) {
                 thumbnail = Utils.FileToIconConverter.resizeImage(Properties.Resources.document_generic, new Size(thumbSize, thumbSize), -1);
             }
-            return new ThumbnailElement(new Bitmap(thumbnail), false);
+            Bitmap thumbnailCopy = new Bitmap(thumbnail);
+            thumbnail.Dispose();
+            return new ThumbnailElement(thumbnailCopy, false);
         }
 
         public Image RoundCorners(Image StartImage, int CornerRadius, Color BackgroundColor) {
