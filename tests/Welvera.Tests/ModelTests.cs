@@ -109,6 +109,15 @@ namespace Welvera.Tests
         }
 
         [Fact]
+        public void LastInsertedIdIsTheNewRowsId()
+        {
+            EmailLite email = new EmailLite { messageId = "<l@x>", subject = "last" };
+            SQLiteUtils.insertEmail(email);
+            long id = SQLiteUtils.getLastInsertedId(SQLiteUtils.db);
+            Assert.Equal(email.emailRef, SQLiteUtils.db.GetDataTable("SELECT email_ref FROM email WHERE id=" + id).Rows[0][0]);
+        }
+
+        [Fact]
         public void CurrentVersionIsTheFlaggedOneElseTheNewest()
         {
             Attachment att = NewAttachment(7, 41, "c.pdf", (71, "<1@x>", "INBOX"), (72, "<2@x>", "INBOX"));

@@ -83,29 +83,36 @@ namespace Welvera.DB {
 
         /// <summary>
         /// Writes to the Windows Application event log under the source "Welvera" and registers the
-        /// source if it does not exist yet. Registering a source requires administrative rights.
+        /// source if it does not exist yet. Registering a source requires administrative rights;
+        /// without them the failure is only logged.
         /// </summary>
         public void logEvent(string message) {
-            string sSource = "Welvera";
-            if (!System.Diagnostics.EventLog.SourceExists(sSource)) {
-                System.Diagnostics.EventLog.CreateEventSource(sSource, "Application");
+            try {
+                string sSource = "Welvera";
+                if (!System.Diagnostics.EventLog.SourceExists(sSource)) {
+                    System.Diagnostics.EventLog.CreateEventSource(sSource, "Application");
+                }
+                System.Diagnostics.EventLog.WriteEntry(sSource, message, System.Diagnostics.EventLogEntryType.Error);
             }
-            System.Diagnostics.EventLog.WriteEntry(sSource, message, System.Diagnostics.EventLogEntryType.Error);
+            catch (Exception e) {
+                LOGGER.Error(e.Message, e);
+            }
         }
 
         /// <summary>
         /// Each call replaces the static db with a new SQLiteDatabase and opens a new connection
-        /// from its connection string. Errors go to the event log and the logger and are not
-        /// rethrown, so callers cannot tell that a query failed.
+        /// from its connection string, closed again when the query is done. Errors go to the event
+        /// log and the logger and are not rethrown, so callers cannot tell that a query failed.
         /// </summary>
         public void execute(string query) {
             try {
                 db = new SQLiteDatabase();
-                SQLiteConnection dbCon = new SQLiteConnection(db.connection);
-                dbCon.Open();
-                SQLiteCommand command = new SQLiteCommand(dbCon);
-                command.CommandText = query;
-                command.ExecuteNonQuery();
+                using (SQLiteConnection dbCon = new SQLiteConnection(db.connection))
+                using (SQLiteCommand command = new SQLiteCommand(dbCon)) {
+                    dbCon.Open();
+                    command.CommandText = query;
+                    command.ExecuteNonQuery();
+                }
             }
             catch (Exception e) {
                 logEvent(e.Message);

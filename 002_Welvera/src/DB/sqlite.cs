@@ -100,6 +100,12 @@ namespace Welvera.DB
         private SQLiteConnection
             openedConnection;
 
+        /// <summary>
+        /// last_insert_rowid() of the last ExecuteNonQuery's connection, read before it closes
+        /// (SQLite keeps it per connection); 0 when that statement inserted nothing.
+        /// </summary>
+        public long lastInsertRowId { get; private set; }
+
         public SQLiteDatabase()
         {
         }
@@ -117,11 +123,10 @@ namespace Welvera.DB
         public DataTable GetDataTable(string sql, bool newWay)
         {
             DataTable dt = new DataTable();
+            SQLiteConnection connectionToClose = null;
 
             try
             {
-                SQLiteConnection connectionToClose = null;
-
                 if (newWay)
                 {
                     lock (this)
@@ -141,21 +146,28 @@ namespace Welvera.DB
                     connectionToClose.Open();
                 }
 
-                SQLiteCommand mycommand = new SQLiteCommand(connectionToClose);
-                mycommand.CommandText = sql;
+                // The shared connection takes one command at a time.
+                lock (connectionToClose)
+                {
+                    SQLiteCommand mycommand = new SQLiteCommand(connectionToClose);
+                    mycommand.CommandText = sql;
 
-                SQLiteDataReader reader = mycommand.ExecuteReader();
-                dt.Load(reader);
-                reader.Close();
-
-                // Only the per-call connection is closed. The shared one stays open for later
-                // calls.
-                if (!newWay)
-                    connectionToClose.Close();
+                    using (SQLiteDataReader reader = mycommand.ExecuteReader())
+                    {
+                        dt.Load(reader);
+                    }
+                }
             }
             catch (Exception e)
             {
                 LOGGER.Error(e.Message, e);
+            }
+            finally
+            {
+                // Only the per-call connection is closed. The shared one stays open for later
+                // calls.
+                if (!newWay && connectionToClose != null)
+                    connectionToClose.Close();
             }
 
             return dt;
@@ -167,26 +179,30 @@ namespace Welvera.DB
         /// </summary>
         public int ExecuteNonQuery(string sql)
         {
-            SQLiteConnection connection = new SQLiteConnection(this.connection);
-            connection.Open();
-            SQLiteCommand mycommand = new SQLiteCommand(connection);
-            mycommand.CommandText = sql;
+            using (SQLiteConnection connection = new SQLiteConnection(this.connection))
+            using (SQLiteCommand mycommand = new SQLiteCommand(connection))
+            {
+                connection.Open();
+                mycommand.CommandText = sql;
 
-            int rowsUpdated = mycommand.ExecuteNonQuery();
-            connection.Close();
+                int rowsUpdated = mycommand.ExecuteNonQuery();
+                lastInsertRowId = connection.LastInsertRowId;
 
-            return rowsUpdated;
+                return rowsUpdated;
+            }
         }
 
         public string ExecuteScalar(string sql)
         {
-            SQLiteConnection connection = new SQLiteConnection(this.connection);
-            connection.Open();
-            SQLiteCommand mycommand = new SQLiteCommand(connection);
-            mycommand.CommandText = sql;
+            object value;
+            using (SQLiteConnection connection = new SQLiteConnection(this.connection))
+            using (SQLiteCommand mycommand = new SQLiteCommand(connection))
+            {
+                connection.Open();
+                mycommand.CommandText = sql;
 
-            object value = mycommand.ExecuteScalar();
-            connection.Close();
+                value = mycommand.ExecuteScalar();
+            }
 
             // Both "no row" (null) and a SQL NULL (DBNull, whose ToString() is "") come back as
             // "".

@@ -301,7 +301,7 @@ namespace Welvera.DB
 
                     // The int hash is widened to long for the XOR, then the cast keeps the low 32
                     // bits. emailId 5 and 4294967301 therefore contribute the same bits.
-                    return (int)(obj.name.GetHashCode() ^ obj.emailId ^ obj.messageId.GetHashCode());
+                    return (int)(obj.name.ToLower().GetHashCode() ^ obj.emailId ^ obj.messageId.GetHashCode());
                 }
 
 
@@ -387,14 +387,12 @@ namespace Welvera.DB
         #endregion
 
         /// <summary>
-        /// SQLite keeps last_insert_rowid() per connection, and ExecuteScalar opens its own
-        /// connection for this query.
+        /// SQLite keeps last_insert_rowid() per connection, and each insert closes its own, so the
+        /// id is the one db read from that connection.
         /// </summary>
         public static Int64 getLastInsertedId(SQLiteDatabase db)
         {
-            String select = "SELECT last_insert_rowid();";
-
-            Int64 id = Convert.ToInt64(db.ExecuteScalar(select));
+            Int64 id = db.lastInsertRowId;
 
             return id;
         }
