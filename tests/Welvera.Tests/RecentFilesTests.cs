@@ -166,6 +166,24 @@ namespace Welvera.Tests
         }
 
         [Fact]
+        public void SortClickedBeforeTheListIsLoadedGivesTheLoadTheOtherOrder()
+        {
+            AddFile(1, "old.txt", "a", 1700000000);
+            AddFile(2, "new.txt", "b", 1700090000);
+            CListView list;
+            // The window's load waits for the cache while the user clicks.
+            lock (Field<List<Attachment>>(DataCache.files, "files"))
+            {
+                form = new FmReceivedFiles();
+                form.Show();
+                list = Field<CListView>(form, "cListView");
+                Call(Field<PictureBox>(list, "pictureBoxSorting"), "OnClick", EventArgs.Empty);
+            }
+            TestWindows.Pump(() => list.RowCount == 2, "timed out");
+            Assert.Equal(new[] { "old.txt", "new.txt" }, Names(list));
+        }
+
+        [Fact]
         public void SearchNeedsEveryWordInNameSenderSubjectOrContent()
         {
             AddFile(1, "invoice-march.pdf", "total 12", 1700000000, "March invoice", "Alice", "alice@shop.example");

@@ -109,7 +109,7 @@ namespace Welvera.Views {
             // Only an invalid credential makes the red label blink, toggling every 500 ms from its
             // hidden designer state.
             if (iconState != null && iconState.iconState == AppIconState.InvalidCredential) {
-                System.Windows.Forms.Timer myTimer = new System.Windows.Forms.Timer();
+                System.Windows.Forms.Timer myTimer = new System.Windows.Forms.Timer(components);
                 myTimer.Interval = 500;
                 myTimer.Tick += new EventHandler(blinkTimer_Tick);
                 myTimer.Start();
@@ -141,7 +141,9 @@ namespace Welvera.Views {
         private void cListView_OnSortingButtonClicked(object sender, bool sortAsc) {
             AutoMeasurement.Client.TrackEvent("Sorting Button Clicked", "Usage Monitoring");
             // Reverses allItems in place and rebuilds from the first page with the current search
-            // text and content results.
+            // text and content results. Before the first load finishes, the load reverses its
+            // list instead.
+            if (allItems == null) { ascending = !ascending; return; }
             allItems.Reverse();
             populateListView(true, cListView.TextBoxSearchText, foundFilePathsWithMatchingContentToUse);
         }
@@ -458,6 +460,9 @@ namespace Welvera.Views {
 
 
         private void populateListView(bool fromBegin, string searchText, List<CListView.SearchFileContentsResultForOneWord> foundFilePathsWithMatchingContent_nullToNotUse) {
+            // Until the first load finishes there is nothing to show; the load then shows the
+            // current search text.
+            if (allItems == null) { return; }
             if (fromBegin) {
                 listPopulatedLastIndex = 0;
                 cListView.RemoveAllRows();
@@ -683,8 +688,9 @@ namespace Welvera.Views {
                 List<Attachment> attachments;
                 List<VirtualAttachment> virtualAttachments;
 
-                attachments = DataCache.files.getAll(ascending);
-                virtualAttachments = DataCache.virtualFiles.getAll(ascending);
+                bool loadedAscending = ascending;
+                attachments = DataCache.files.getAll(loadedAscending);
+                virtualAttachments = DataCache.virtualFiles.getAll(loadedAscending);
 
                 var allItems0 = new List<IBaseModel>();
                 allItems0.AddRange(attachments);
@@ -696,6 +702,8 @@ namespace Welvera.Views {
 
                 this.foundFilePathsWithMatchingContentToUse = null;
                 GUIUtils.ControlInvoke(this, () => {
+                    // A sort clicked while the lists were read reverses them now.
+                    if (ascending != loadedAscending) { allItems.Reverse(); ascending = loadedAscending; }
                     populateListView(true, cListView.TextBoxSearchText, this.foundFilePathsWithMatchingContentToUse);
                 });
             } catch (Exception ex) {
