@@ -189,6 +189,8 @@ namespace Welvera.Tests
             Click(form, "buttonReply");
             Assert.Equal("\"Ann Sender\" <ann@example.org>", Text(form, "autoCompleteTextBoxTO"));
             Assert.Equal("", Text(form, "autoCompleteTextBoxCC"));
+            // The plain-text message is quoted below the room for the answer.
+            Assert.Equal("\r\n\r\n\r\nsee attached", Get<MSDN.Html.Editor.HtmlEditorControl>(form, "htmlEditorControl").BodyHtml);
         }
 
         [Fact]
@@ -199,6 +201,10 @@ namespace Welvera.Tests
             Click(form, "buttonForward");
             Get<TextBox>(form, "autoCompleteTextBoxTO").Text = "Bob <bob@example.org>, ";
 
+            Click(form, "buttonSend");
+            // Refused at the licence check, Send is pressed again as the message asks.
+            SentToTheLicenceCheck();
+            shown.Clear();
             Click(form, "buttonSend");
 
             // Behind the licence check, the mail goes out as IMAPUtils.sendEmail sends it.
@@ -223,17 +229,20 @@ namespace Welvera.Tests
             TextBox to = Get<TextBox>(form, "autoCompleteTextBoxTO");
 
             to.Text = "bob at example.org";
-            Assert.Throws<FormatException>(() => Click(form, "buttonSend"));
+            Click(form, "buttonSend");
 
-            to.Text = "bob@example.org";
+            // A suggestion's name may hold a comma.
+            to.Text = "\"Smith, John\" <john@example.org>, ";
             File.Delete(att.AbsolutPath());
             Click(form, "buttonSend");
-            Assert.Equal(new[] { "Failed to attach file " + att.AbsolutPath() + " + because it not exists! Mail will not be sent." }, shown);
+            Assert.Equal(new[] { "Invalid e-mail address in the 'To', 'Cc' or 'Bcc' field.", "Failed to attach file " + att.AbsolutPath() + " + because it not exists! Mail will not be sent." }, shown);
             Assert.Null(SendWorker.thread);
 
             Click(form, "buttonRemoveAttachment");
             Click(form, "buttonSend");
-            Assert.Equal(0, SentToTheLicenceCheck().NumAttachments);
+            Chilkat.Email sent = SentToTheLicenceCheck();
+            Assert.Equal(0, sent.NumAttachments);
+            Assert.Equal("\"Smith, John\" <john@example.org>", sent.GetTo(0));
         }
 
         [Fact]

@@ -16,6 +16,7 @@ using Newtonsoft.Json.Linq;
 using Chilkat;
 using Welvera.View.Custom;
 using System.Threading;
+using System.Text.RegularExpressions;
 using System.Net.Mail;
 using System.Runtime.InteropServices;
 using CSharpAnalytics;
@@ -378,18 +379,21 @@ namespace Welvera.Views
             });
 
             // Editable address boxes get a light gray fill, read-only ones white.
-            if (stateOfMostTextBoxes)
+            GUIUtils.ControlInvoke(this, delegate()
             {
-                (autoCompleteTextBoxTO).BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
-                (autoCompleteTextBoxCC).BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
-                (autoCompleteTextBoxBCC).BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
-            }
-            else
-            {
-                (autoCompleteTextBoxTO).BackColor = System.Drawing.Color.White;
-                (autoCompleteTextBoxCC).BackColor = System.Drawing.Color.White;
-                (autoCompleteTextBoxBCC).BackColor = System.Drawing.Color.White;
-            }
+                if (stateOfMostTextBoxes)
+                {
+                    (autoCompleteTextBoxTO).BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
+                    (autoCompleteTextBoxCC).BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
+                    (autoCompleteTextBoxBCC).BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
+                }
+                else
+                {
+                    (autoCompleteTextBoxTO).BackColor = System.Drawing.Color.White;
+                    (autoCompleteTextBoxCC).BackColor = System.Drawing.Color.White;
+                    (autoCompleteTextBoxBCC).BackColor = System.Drawing.Color.White;
+                }
+            });
         }
 
         /// <summary>
@@ -760,7 +764,7 @@ namespace Welvera.Views
             }
             else
             {
-                return "\r\n\r\n\r\n"+ emailContent.GetHtmlBody();
+                return "\r\n\r\n\r\n"+ emailContent.Body;
             }
         }
 
@@ -810,6 +814,7 @@ namespace Welvera.Views
             forward = false;
             reply = false;
             replyAll = false;
+            attachmentRemoved = false;
             visibleEditButtons(false);
             visibleButtons(true);
             enableTextBoxes(false, true, true);
@@ -825,6 +830,11 @@ namespace Welvera.Views
                 buttonRemoveAttachment.Visible = false;
             });
         }
+
+        /// <summary>
+        /// A ';' or ',' followed by an even number of double quotes, so not inside a quoted name.
+        /// </summary>
+        private const string addressSeparator = "[;,](?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)";
 
         private void buttonSend_Click(object sender, EventArgs e)
         {
@@ -843,7 +853,9 @@ namespace Welvera.Views
             String ccAddressString = autoCompleteTextBoxCC.Text;
             String bccAddressString = autoCompleteTextBoxBCC.Text;
 
-            String[] toAddressMultiple = toAddressString.Split(new char[] { ';', ',' });
+            // Addresses are split at a ';' or ',' outside double quotes, as a display name may
+            // hold a comma ("Smith, John" <john@example.org>).
+            String[] toAddressMultiple = Regex.Split(toAddressString, addressSeparator);
 
 
             emailR.SetHtmlBody(htmlEditorControl.BodyHtml);
@@ -877,49 +889,53 @@ namespace Welvera.Views
             }
 
 
-            if (toAddressMultiple == null || toAddressMultiple.Length == 0)
+            if (toAddressMultiple == null || Array.TrueForAll(toAddressMultiple, a => a.Trim().Length == 0))
             {
                 string tempMsg = "Missing 'To' field.";
                 MessageBox.Show(tempMsg, "Error");
                 return;
             }
 
-            for (int n = 0; n < toAddressMultiple.Length; n++)
+            // A malformed address stops the send with a message, leaving the form as it is.
+            try
             {
-                if (toAddressMultiple[n].Trim().Length != 0)
+                for (int n = 0; n < toAddressMultiple.Length; n++)
                 {
+                    if (toAddressMultiple[n].Trim().Length != 0)
+                    {
 
-                    MailAddress m = new MailAddress(toAddressMultiple[n]);
-                    emailR.AddTo(m.DisplayName, m.Address);
+                        MailAddress m = new MailAddress(toAddressMultiple[n]);
+                        emailR.AddTo(m.DisplayName, m.Address);
+                    }
+                }
+
+                String[] ccAddressMultiple = Regex.Split(ccAddressString, addressSeparator);
+                for (int n = 0; n < ccAddressMultiple.Length; n++)
+                {
+                    if (ccAddressMultiple[n].Trim().Length != 0)
+                    {
+                        MailAddress m = new MailAddress(ccAddressMultiple[n]);
+                        emailR.AddCC(m.DisplayName, m.Address);
+                    }
+                }
+
+                String[] bccAddressMultiple = Regex.Split(bccAddressString, addressSeparator);
+                for (int n = 0; n < bccAddressMultiple.Length; n++)
+                {
+                    if (bccAddressMultiple[n].Trim().Length != 0)
+                    {
+                        MailAddress m = new MailAddress(bccAddressMultiple[n]);
+                        emailR.AddBcc(m.DisplayName, m.Address);
+                    }
                 }
             }
-
-            String[] ccAddressMultiple = ccAddressString.Split(new char[] { ';', ',' });
-            for (int n = 0; n < ccAddressMultiple.Length; n++)
+            catch (FormatException)
             {
-                if (ccAddressMultiple[n].Trim().Length != 0)
-                {
-                    MailAddress m = new MailAddress(ccAddressMultiple[n]);
-                    emailR.AddCC(m.DisplayName, m.Address);
-                }
-            }
-
-            String[] bccAddressMultiple = bccAddressString.Split(new char[] { ';', ',' });
-            for (int n = 0; n < bccAddressMultiple.Length; n++)
-            {
-                if (bccAddressMultiple[n].Trim().Length != 0)
-                {
-                    MailAddress m = new MailAddress(bccAddressMultiple[n]);
-                    emailR.AddBcc(m.DisplayName, m.Address);
-                }
+                MessageBox.Show("Invalid e-mail address in the 'To', 'Cc' or 'Bcc' field.", "Error");
+                return;
             }
 
             bool result = false;
-            // Only the first set flag is cleared, checked in the order reply, replyAll, forward.
-            // The subject was already fixed above from these flags.
-            if(reply) { reply = false; }
-            else if(replyAll) { replyAll = false; }
-            else if(forward) { forward = false; }
             string tmp = labelTitle.Text;
             labelTitle.Text = "Sending...";
             pictureBoxLoading.Visible = true;
@@ -927,7 +943,9 @@ namespace Welvera.Views
             // Sending runs on a worker so the form stays responsive, and the sending account is
             // looked up again by the file's local path. The result is written on the worker and
             // read inside the ControlInvoke callback. That callback closes the form on success; on
-            // failure it restores the editable state and the saved title so the user can retry.
+            // failure it restores the editable state and the saved title so the user can retry,
+            // with the reply or forward flags still set. Only the first set flag is cleared on
+            // success, checked in the order reply, replyAll, forward.
             Thread thr = new Thread(delegate()
             {
                 result = Welvera.Imap.IMAPUtils.sendEmail(emailR, DataCache.emails.getByLocalPath(attachment.AbsolutPath()));
@@ -942,6 +960,9 @@ namespace Welvera.Views
                         }
                         else
                         {
+                            if(reply) { reply = false; }
+                            else if(replyAll) { replyAll = false; }
+                            else if(forward) { forward = false; }
                             success();
                             this.Close();
                         }
