@@ -77,11 +77,12 @@ namespace Welvera
         private void miFileActivityClick(object sender, EventArgs e)
         {
              if (!isRecentFilesLoaded) {
+                // Set before the thread starts, so a second quick click finds it set.
+                isRecentFilesLoaded = true;
                 ThreadStart loadFileActivity = (ThreadStart)(() =>
                 {
                     try
                     {
-                        isRecentFilesLoaded = true;
                         using (FmReceivedFiles frm = new FmReceivedFiles())
                         {
                             frm.ShowDialog();
@@ -118,6 +119,8 @@ namespace Welvera
         {
             if (!isPreferencesLoaded)
             {
+                // Set before the thread starts, so a second quick click finds it set.
+                isPreferencesLoaded = true;
                 ThreadStart preferencesPanel = (ThreadStart)(() =>
                 {
                     try
@@ -140,7 +143,6 @@ namespace Welvera
                         //now, show the screen.
                         using (FormPreferences formPreferences = new FormPreferences())
                         {
-                            isPreferencesLoaded = true;
                             formPreferences.MySetAddressToEdit(addressToEdit_orNull);
                             // FormClosed also clears the flag and disposes the form. The second
                             // Dispose from the using block does nothing more.

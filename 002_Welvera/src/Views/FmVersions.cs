@@ -199,8 +199,8 @@ namespace Welvera.Views
                 e.DrawBackground();
 
                 using (Font font = new Font("Arial", 9, FontStyle.Bold))
+                using (SolidBrush brush = new SolidBrush(Color.FromArgb(0x43, 0x77, 0xb3)))
                 {
-                    SolidBrush brush = new SolidBrush(Color.FromArgb(0x43, 0x77, 0xb3));
                     e.Graphics.DrawString(e.Header.Text, font, brush, new PointF(e.Bounds.X + 3, e.Bounds.Y + 1), sf);
                 }
             }
