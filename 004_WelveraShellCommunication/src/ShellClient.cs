@@ -21,14 +21,18 @@ namespace Welvera.ShellCommunication {
                 return res;
             }
             catch (Exception e) {
-                // Creating an event source needs administrative rights; without them this handler
-                // itself throws out of process.
-                string source = "Welvera";
-                if (!System.Diagnostics.EventLog.SourceExists(source))
-                {
-                    System.Diagnostics.EventLog.CreateEventSource(source, "Application");
+                // Creating an event source needs administrative rights; without them the entry is
+                // dropped, so that this handler still returns null.
+                try {
+                    string source = "Welvera";
+                    if (!System.Diagnostics.EventLog.SourceExists(source))
+                    {
+                        System.Diagnostics.EventLog.CreateEventSource(source, "Application");
+                    }
+                    System.Diagnostics.EventLog.WriteEntry(source, e.ToString(), System.Diagnostics.EventLogEntryType.Error);
                 }
-                System.Diagnostics.EventLog.WriteEntry(source, e.ToString(), System.Diagnostics.EventLogEntryType.Error);
+                catch (Exception) {
+                }
 
                 return null;
             }
@@ -130,13 +134,17 @@ namespace Welvera.ShellCommunication {
                 String res = process(a.toJson());
                 if (String.IsNullOrEmpty(res)) return null;
                 // Every non-empty raw reply is written to the event log with Error type before it
-                // is decoded.
-                string source = "Welvera";
-                if (!System.Diagnostics.EventLog.SourceExists(source))
-                {
-                    System.Diagnostics.EventLog.CreateEventSource(source, "Application");
+                // is decoded, unless the source can't be created (no administrative rights).
+                try {
+                    string source = "Welvera";
+                    if (!System.Diagnostics.EventLog.SourceExists(source))
+                    {
+                        System.Diagnostics.EventLog.CreateEventSource(source, "Application");
+                    }
+                    System.Diagnostics.EventLog.WriteEntry(source, res, System.Diagnostics.EventLogEntryType.Error);
                 }
-                System.Diagnostics.EventLog.WriteEntry(source, res, System.Diagnostics.EventLogEntryType.Error);
+                catch (Exception) {
+                }
                 ShellAction sr = JSONUtils.decode<ShellAction>(res);
                 if (sr == null) return null;
                 if (!sr.message.Equals("true")) return null;

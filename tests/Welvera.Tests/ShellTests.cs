@@ -146,6 +146,25 @@ namespace Welvera.Tests
         }
 
         /// <summary>
+        /// A user without the rights to create the event source: here a log store that can't be
+        /// made (Mono's local event log over a file).
+        /// </summary>
+        [Fact]
+        public void WithoutTheProgramNorAnEventSourceOnlyTheTestItem()
+        {
+            WaitForFreePort();
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + fileA);
+            try
+            {
+                Assert.Equal(new[] { "Just test of Welvera" }, Items(MenuFor(fileA)));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
+            }
+        }
+
+        /// <summary>
         /// On a fresh thread: a host opened here (HostShellServer above) left Mono's ambient
         /// transaction on the test's thread.
         /// </summary>
