@@ -13,9 +13,10 @@ namespace Welvera.ShellCommunication {
         /// and turns into null, so callers treat null and empty alike as "no answer".
         /// </summary>
         private string process(string str) {
+            ChannelFactory<IShellMessage> cf = null;
             IShellMessage channel = null;
             try {
-                var cf = new ChannelFactory<IShellMessage>(new NetTcpBinding(), new EndpointAddress("net.tcp://localhost:8000"));
+                cf = new ChannelFactory<IShellMessage>(new NetTcpBinding(), new EndpointAddress("net.tcp://localhost:8000"));
                 channel = cf.CreateChannel();
                 string res = channel.proccess(str);
                 return res;
@@ -38,12 +39,20 @@ namespace Welvera.ShellCommunication {
             }
             finally
             {
-                // Closing a faulted channel throws, so a faulted channel is left as it is rather
-                // than closed here.
+                // Closing a faulted channel throws, so a faulted channel is aborted instead. The
+                // factory is released after it.
                 if (channel != null)
                 if (((ICommunicationObject)channel).State != CommunicationState.Faulted)
                 {
                     ((ICommunicationObject)channel).Close();
+                }
+                else
+                {
+                    ((ICommunicationObject)channel).Abort();
+                }
+                if (cf != null)
+                {
+                    cf.Abort();
                 }
             }
              
