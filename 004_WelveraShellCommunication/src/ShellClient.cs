@@ -91,8 +91,8 @@ namespace Welvera.ShellCommunication {
         }
 
         /// <summary>
-        /// Asks the application whether path lies under its managed folder. The server compares by
-        /// plain string prefix, so the answer depends on the exact form of path.
+        /// Asks the application whether path lies under its managed folder (or is that folder). The
+        /// server compares whole folder names and ignores case.
         /// </summary>
         public bool isWelveraFolder(string path) {
             try {

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.ServiceModel;
 using Welvera.Utils;
 
@@ -92,9 +93,10 @@ namespace Welvera.ShellCommunication{
                         return m.toJson();
                     }
 
-                    // Plain prefix match using the current culture: with welveraFolder "C:\Data",
-                    // "C:\Database\x" also matches. A null path throws and ends in an empty reply.
-                    if (a.message.StartsWith(welveraFolder)){
+                    // The root itself or a path beneath it, with the separator appended so that
+                    // "C:\Database\x" is not under "C:\Data"; case is ignored, as Windows paths do.
+                    String root = welveraFolder.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                    if ((a.message + Path.DirectorySeparatorChar).StartsWith(root, StringComparison.OrdinalIgnoreCase)){
                         m.message = "true";
                     }
                     else {
