@@ -13,33 +13,46 @@ namespace Welvera.ShellCommunication {
         /// and turns into null, so callers treat null and empty alike as "no answer".
         /// </summary>
         private string process(string str) {
+            ChannelFactory<IShellMessage> cf = null;
             IShellMessage channel = null;
             try {
-                var cf = new ChannelFactory<IShellMessage>(new NetTcpBinding(), new EndpointAddress("net.tcp://localhost:8000"));
+                cf = new ChannelFactory<IShellMessage>(new NetTcpBinding(), new EndpointAddress("net.tcp://localhost:8000"));
                 channel = cf.CreateChannel();
                 string res = channel.proccess(str);
                 return res;
             }
             catch (Exception e) {
-                // Creating an event source needs administrative rights; without them this handler
-                // itself throws out of process.
-                string source = "Welvera";
-                if (!System.Diagnostics.EventLog.SourceExists(source))
-                {
-                    System.Diagnostics.EventLog.CreateEventSource(source, "Application");
+                // Creating an event source needs administrative rights; without them the entry is
+                // dropped, so that this handler still returns null.
+                try {
+                    string source = "Welvera";
+                    if (!System.Diagnostics.EventLog.SourceExists(source))
+                    {
+                        System.Diagnostics.EventLog.CreateEventSource(source, "Application");
+                    }
+                    System.Diagnostics.EventLog.WriteEntry(source, e.ToString(), System.Diagnostics.EventLogEntryType.Error);
                 }
-                System.Diagnostics.EventLog.WriteEntry(source, e.ToString(), System.Diagnostics.EventLogEntryType.Error);
+                catch (Exception) {
+                }
 
                 return null;
             }
             finally
             {
-                // Closing a faulted channel throws, so a faulted channel is left as it is rather
-                // than closed here.
+                // Closing a faulted channel throws, so a faulted channel is aborted instead. The
+                // factory is released after it.
                 if (channel != null)
                 if (((ICommunicationObject)channel).State != CommunicationState.Faulted)
                 {
                     ((ICommunicationObject)channel).Close();
+                }
+                else
+                {
+                    ((ICommunicationObject)channel).Abort();
+                }
+                if (cf != null)
+                {
+                    cf.Abort();
                 }
             }
              
@@ -78,8 +91,8 @@ namespace Welvera.ShellCommunication {
         }
 
         /// <summary>
-        /// Asks the application whether path lies under its managed folder. The server compares by
-        /// plain string prefix, so the answer depends on the exact form of path.
+        /// Asks the application whether path lies under its managed folder (or is that folder). The
+        /// server compares whole folder names and ignores case.
         /// </summary>
         public bool isWelveraFolder(string path) {
             try {
@@ -130,13 +143,17 @@ namespace Welvera.ShellCommunication {
                 String res = process(a.toJson());
                 if (String.IsNullOrEmpty(res)) return null;
                 // Every non-empty raw reply is written to the event log with Error type before it
-                // is decoded.
-                string source = "Welvera";
-                if (!System.Diagnostics.EventLog.SourceExists(source))
-                {
-                    System.Diagnostics.EventLog.CreateEventSource(source, "Application");
+                // is decoded, unless the source can't be created (no administrative rights).
+                try {
+                    string source = "Welvera";
+                    if (!System.Diagnostics.EventLog.SourceExists(source))
+                    {
+                        System.Diagnostics.EventLog.CreateEventSource(source, "Application");
+                    }
+                    System.Diagnostics.EventLog.WriteEntry(source, res, System.Diagnostics.EventLogEntryType.Error);
                 }
-                System.Diagnostics.EventLog.WriteEntry(source, res, System.Diagnostics.EventLogEntryType.Error);
+                catch (Exception) {
+                }
                 ShellAction sr = JSONUtils.decode<ShellAction>(res);
                 if (sr == null) return null;
                 if (!sr.message.Equals("true")) return null;
