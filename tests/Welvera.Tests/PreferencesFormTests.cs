@@ -283,17 +283,23 @@ namespace Welvera.Tests
             email.Text = "someone@gmail.com";
             typeof(AddAccount).GetMethod("textBoxEmail_Leave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(add, new object[] { add, EventArgs.Empty });
             Assert.Equal("Gmail", providers.Text);
+            // Renamed on the server since the list was filled: the old name finds no provider.
+            EmailProtocol gmail = DataCache.protocols.getByName("Gmail");
+            gmail.name = "Google Mail";
+            save.PerformClick();
+            TestWindows.Pump(() => shown.Count == 3 && save.Enabled, "renamed provider refused");
+            gmail.name = "Gmail";
 
             providers.SelectedItem = "Local mail server";
             email.Text = "new@localhost";
             save.PerformClick();
-            TestWindows.Pump(() => shown.Count == 3 && save.Enabled, "empty password refused");
+            TestWindows.Pump(() => shown.Count == 4 && save.Enabled, "empty password refused");
 
             Get<TextBox>(add, "textBoxPassword").Text = "new-pass";
             save.PerformClick();
-            TestWindows.Pump(() => shown.Count == 4 && save.Enabled, "licence check reached");
-            Assert.Equal(new[] { "Please fill in your email address.",
-                "Please select an email host from list or click 'Other' from list and fill email host settings.", "Please fill in your email password.",
+            TestWindows.Pump(() => shown.Count == 5 && save.Enabled, "licence check reached");
+            string noHost = "Please select an email host from list or click 'Other' from list and fill email host settings.";
+            Assert.Equal(new[] { "Please fill in your email address.", noHost, noHost, "Please fill in your email password.",
                 "Could not connect to mailbox new@localhost on 127.0.0.1 with filled credentials. Please check filled email address, password and email host settings." }, shown);
             add.Close();
 

@@ -24,7 +24,7 @@ namespace Welvera.Views
 
         private List<EmailProtocol> protocols = new List<EmailProtocol>();
         private Timer timerProviders;
-        private long _protocolsCount;
+        private long _protocolsCount = -1;
         private EmailProtocol chosenProtocol;
 
         public AddAccount()
@@ -219,6 +219,18 @@ namespace Welvera.Views
                 else
                 {
                     imap = DataCache.protocols.getByName(bodySave_comboboxText);
+                    if (imap == null)
+                    {
+                        activateButtons(true);
+
+                        GUIUtils.ControlInvoke(this, () =>
+                        {
+                            MessageBox.Show("Please select an email host from list or click 'Other' from list and fill email host settings.");
+                        });
+
+                        emailOk = false;
+                        return;
+                    }
 
                     bodySave_email.imapId = imap.id;
                 }
@@ -283,8 +295,8 @@ namespace Welvera.Views
 
                 LOGGER.Error(ex1.Message, ex1);
 
-                // Buttons are restored before the rethrow so the form does not stay locked.
-                throw;
+                // Buttons are restored so the form does not stay locked.
+                return;
             }
 
             try
@@ -333,8 +345,6 @@ namespace Welvera.Views
                 activateButtons(true);
 
                 LOGGER.Error(ex1.Message, ex1);
-
-                throw;
             }
         }
 
@@ -356,7 +366,7 @@ namespace Welvera.Views
 
         private void AddAccount_FormClosing(object sender, FormClosingEventArgs e)
         {
-            timerProviders.Dispose();
+            if (timerProviders != null) timerProviders.Dispose();
         }
 
         private void textBoxEmail_Leave(object sender, EventArgs e)
