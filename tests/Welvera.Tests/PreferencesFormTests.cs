@@ -240,6 +240,32 @@ namespace Welvera.Tests
             TestWindows.Pump(() => DataCache.emails.Count == 2 && DataCache.emails.getPrimary().email == Archive, "primary on the server");
         }
 
+        /// <summary>
+        /// A mailbox this device still lists after it was deleted on the server is refused there and
+        /// the primary stays; another row, right-clicked, becomes the primary without a folder of its
+        /// own, and the files are still moved.
+        /// </summary>
+        [Fact]
+        public void MarkingPrimaryKeepsTheFlagsWhenRefusedThenMarksTheRightClickedRowThoughItHasNoFolder()
+        {
+            DataCache.emails.add(new EmailAddress { id = 99, email = "gone@localhost", description = "Gone" });
+            File.WriteAllText(Path.Combine(folder, "old.txt"), "old");
+            Directory.Delete(Path.Combine(folder, Archive), true);
+            OpenPreferences();
+            MethodInfo markPrimary = typeof(FormPreferences).GetMethod("markPrimaryMenuItem", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            SelectRow("gone@localhost");
+            markPrimary.Invoke(form, new object[] { null, EventArgs.Empty });
+            Assert.Equal(new[] { "Server error. Please try again later." }, shown);
+            Assert.Equal(User, DataCache.emails.getPrimary().email);
+
+            // The row's right click, as its handler makes it before the menu.
+            typeof(FormPreferences).GetMethod("dataGridVidew_MouseClick_AdditionalFunc1", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { Grid.Rows.Cast<DataGridViewRow>().Single(r => ((FormPreferences.EMailAccount)r.DataBoundItem).Email == Archive).Index });
+            markPrimary.Invoke(form, new object[] { null, EventArgs.Empty });
+            Assert.True(File.Exists(Path.Combine(folder, User, "old.txt")));
+            Assert.Equal(Archive, DataCache.emails.getPrimary().email);
+        }
+
         [Fact]
         public void InvalidCredentialClickOpensTheAccountsEditorWhichSendsTheNewPassword()
         {

@@ -11,7 +11,7 @@ namespace Welvera.Views
 {
     /// <summary>
     /// Copies the Welvera folder tree to a folder on another volume, file by file with a progress
-    /// bar, then closes. The caller deletes the old folder afterwards.
+    /// bar, then closes, with OK once all was copied. The caller deletes the old folder only then.
     /// </summary>
     public class FmMoveAcrossVolumes : Form
     {
@@ -44,6 +44,7 @@ namespace Welvera.Views
 
         private void copy()
         {
+            bool copied = false;
             try
             {
                 string[] files = Directory.GetFiles(from, "*", SearchOption.AllDirectories);
@@ -63,13 +64,14 @@ namespace Welvera.Views
                     int done = i + 1;
                     this.ControlInvoke(() => progressBar.Value = done);
                 }
+                copied = true;
             }
             catch (Exception ex)
             {
                 LOGGER.Error(ex.Message, ex);
                 this.ControlInvoke(() => MessageBox.Show("Failed to copy contents of old directory to a new place. Error details: " + ex.Message));
             }
-            this.ControlInvoke(Close);
+            this.ControlInvoke(() => DialogResult = copied ? DialogResult.OK : DialogResult.Cancel);
         }
     }
 }

@@ -155,7 +155,8 @@ namespace Welvera.Views
                         // Roots are compared without regard to case, so "c:\" and "C:\" count as
                         // one volume, while "C:\Sync" and "D:\Sync" give "C:\" and "D:\" and go
                         // the cross-volume way. Directory.Move cannot move across volumes, so that
-                        // case goes through FmMoveAcrossVolumes and then deletes the old folder.
+                        // case goes through FmMoveAcrossVolumes and then, once all was copied,
+                        // deletes the old folder.
                         if (Path.GetPathRoot(pref.folderLocation).ToLower() != Path.GetPathRoot(textBoxFolderLocation.Text).ToLower())
                         {
                             crossvolume = true;
@@ -201,12 +202,17 @@ namespace Welvera.Views
                                 Directory.Move(pref.folderLocation, textBoxFolderLocation.Text);
                             else
                             {
-                                new FmMoveAcrossVolumes(pref.folderLocation, textBoxFolderLocation.Text).ShowDialog();
-                                try
+                                if (new FmMoveAcrossVolumes(pref.folderLocation, textBoxFolderLocation.Text).ShowDialog() == DialogResult.OK)
                                 {
-                                    Directory.Delete(pref.folderLocation, true);
+                                    try
+                                    {
+                                        Directory.Delete(pref.folderLocation, true);
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        FormPreferences.LOGGER.Warn(ex.Message, ex);
+                                    }
                                 }
-                                catch { }
                             }
                         }
                         catch (Exception ex)
@@ -683,7 +689,8 @@ namespace Welvera.Views
         }
 
         /// <summary>
-        /// Makes the row under the pointer the only selected row, so the context menu refers to it.
+        /// Makes the row under the pointer the only selected row and the current one (a right click
+        /// leaves the current row as it was), so the context menu refers to it.
         /// </summary>
         private void dataGridVidew_MouseClick_AdditionalFunc1(int currentMouseOverRow)
         {
@@ -695,6 +702,7 @@ namespace Welvera.Views
                 }
                 dgvAccounts.Rows[currentMouseOverRow].Selected = true;
             }
+            dgvAccounts.CurrentCell = dgvAccounts.Rows[currentMouseOverRow].Cells[3];
         }
 
 
@@ -732,7 +740,8 @@ namespace Welvera.Views
         /// <summary>
         /// Order: check the cache and the connection, find the current primary, swap the primary
         /// flags, ask the server, then move files on disk. WaitOne blocks this thread until the
-        /// server reply sets updateFieldSignal. On error the message is shown, and the error is
+        /// server reply sets updateFieldSignal, at most 30 seconds (as login waits); no reply counts
+        /// as an error. On error the flags are swapped back, the message is shown, and the error is
         /// cleared and the signal reset before returning.
         /// </summary>
         private void markPrimaryMenuItem(object a, EventArgs e)
@@ -768,10 +777,13 @@ namespace Welvera.Views
                 // signal set) is not this one's.
                 Program.wsClient.updateFieldSignal.Reset();
                 Program.wsClient.requestUpdateField(acc.id, "email", "primary", "1", "1", "0");
-                Program.wsClient.updateFieldSignal.WaitOne();
+                if (!Program.wsClient.updateFieldSignal.WaitOne(30000))
+                    Program.wsClient.updateFieldError = "Timeout connecting to server. Please try again later.";
 
                 if (Program.wsClient.updateFieldError != null)
                 {
+                    currentEmail.primary = true;
+                    acc.primary = false;
                     this.ControlInvoke(() =>
                     {
                         MessageBox.Show(Program.wsClient.updateFieldError);
@@ -812,16 +824,17 @@ namespace Welvera.Views
                 }
 
                 // The new primary's subfolder files come up to the root, and then the subfolder is
-                // deleted.
+                // deleted once empty (a file whose name is taken at the root stays in it).
                 var src = System.IO.Path.Combine(Program.preferences.folderLocation, acc.email);
-                String[] v = Directory.GetFiles(src);
+                String[] v = Directory.Exists(src) ? Directory.GetFiles(src) : new String[0];
                 foreach (var filePath in v)
                 {
                     FileInfo fi = new FileInfo(filePath);
                     if (!new FileInfo(Program.preferences.folderLocation + @"\" + fi.Name).Exists)
                         fi.MoveTo(Program.preferences.folderLocation + @"\" + fi.Name);
                 }
-                Directory.Delete(src);
+                if (Directory.Exists(src) && Directory.GetFileSystemEntries(src).Length == 0)
+                    Directory.Delete(src);
 
 
                 LoadEmailAccounts();
