@@ -370,6 +370,23 @@ class SignInDriver {
         }
 
         /// <summary>
+        /// A provider the server sent without a name gets no menu item; one listed after it is still
+        /// chosen from the menu.
+        /// </summary>
+        [Fact]
+        public void AProviderListedAfterANamelessOneIsChosenFromTheMenu()
+        {
+            OpenSignIn();
+            DataCache.protocols.add(new EmailProtocol { id = 901 });
+            DataCache.protocols.add(new EmailProtocol { id = 902, name = "Company mail" });
+            TestWindows.Pump(() => Get<long>("_protocolsCount") == DataCache.protocols.Count, "menu reloaded");
+            ToolStripItem item = Get<ContextMenuStrip>("cmsProviders").Items.Cast<ToolStripItem>().Single(i => i.Text == "Company mail");
+            typeof(FmSignIn).GetMethod("CmsProvidersClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, new ToolStripItemClickedEventArgs(item) });
+            Assert.Equal("Company mail", Get<Label>("lProviderName").Text);
+            DataCache.protocols.Clear();
+        }
+
+        /// <summary>
         /// The window's mailbox check stops at Chilkat's licence check ("Could not connect to
         /// mailbox"); behind it, the sign-up the window sends with the chosen provider creates the
         /// user, who can then sign in.

@@ -272,8 +272,8 @@ namespace Welvera.Views {
                     EmailAddress emailAddress = new EmailAddress
                     {
                         description = "Main email address",
-                        email = tbEmail.Text,
-                        password = tbPasswd.Text
+                        email = UserPreference.username,
+                        password = UserPreference.password
                     };
                     try
                     {
@@ -343,8 +343,9 @@ namespace Welvera.Views {
                     
                     Program.wsClient.requestSignup(emailAddress.email, emailAddress.password, emailAddress.accessToken, emailAddress.refreshToken, chosenProtocol);
 
-                    // Unlike login, this waits without a timeout until the client signals.
-                    Program.wsClient.signupSignal.WaitOne();
+                    // As login, this gives up when the server has not answered in about 30 seconds.
+                    if (!Program.wsClient.signupSignal.WaitOne(30000))
+                        Program.wsClient.loginSignupError = "Timeout connecting to server. Please try again later.";
                     if (Program.wsClient.loginSignupError != null)
                     {
                         AutoMeasurement.Client.TrackEvent("SignUp", "Websocket events", "Fail");
@@ -553,7 +554,7 @@ namespace Welvera.Views {
         private void FmSignInFormClosing(object sender, FormClosingEventArgs e)
         {
             SignTour.CheckClosing(sender, e);
-            timerProtocols.Dispose();
+            if (timerProtocols != null) timerProtocols.Dispose();
         }
 
         private void LChangeProviderClick(object sender, EventArgs e) {
@@ -599,7 +600,7 @@ namespace Welvera.Views {
                 // Matching is by exact name, and the first match wins. With no match,
                 // chosenProtocol becomes null and the label keeps its old text.
                 chosenProtocol =
-                        _protocols.FirstOrDefault(entry => (entry != null && entry.name.Equals(menuText)));
+                        _protocols.FirstOrDefault(entry => (entry != null && menuText.Equals(entry.name)));
             }
             if (chosenProtocol != null)
             {
