@@ -240,6 +240,32 @@ namespace Welvera.Tests
             TestWindows.Pump(() => DataCache.emails.Count == 2 && DataCache.emails.getPrimary().email == Archive, "primary on the server");
         }
 
+        /// <summary>
+        /// A mailbox this device still lists after it was deleted on the server is refused there and
+        /// the primary stays; another row, right-clicked, becomes the primary without a folder of its
+        /// own, and the files are still moved.
+        /// </summary>
+        [Fact]
+        public void MarkingPrimaryKeepsTheFlagsWhenRefusedThenMarksTheRightClickedRowThoughItHasNoFolder()
+        {
+            DataCache.emails.add(new EmailAddress { id = 99, email = "gone@localhost", description = "Gone" });
+            File.WriteAllText(Path.Combine(folder, "old.txt"), "old");
+            Directory.Delete(Path.Combine(folder, Archive), true);
+            OpenPreferences();
+            MethodInfo markPrimary = typeof(FormPreferences).GetMethod("markPrimaryMenuItem", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            SelectRow("gone@localhost");
+            markPrimary.Invoke(form, new object[] { null, EventArgs.Empty });
+            Assert.Equal(new[] { "Server error. Please try again later." }, shown);
+            Assert.Equal(User, DataCache.emails.getPrimary().email);
+
+            // The row's right click, as its handler makes it before the menu.
+            typeof(FormPreferences).GetMethod("dataGridVidew_MouseClick_AdditionalFunc1", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { Grid.Rows.Cast<DataGridViewRow>().Single(r => ((FormPreferences.EMailAccount)r.DataBoundItem).Email == Archive).Index });
+            markPrimary.Invoke(form, new object[] { null, EventArgs.Empty });
+            Assert.True(File.Exists(Path.Combine(folder, User, "old.txt")));
+            Assert.Equal(Archive, DataCache.emails.getPrimary().email);
+        }
+
         [Fact]
         public void InvalidCredentialClickOpensTheAccountsEditorWhichSendsTheNewPassword()
         {
@@ -283,17 +309,23 @@ namespace Welvera.Tests
             email.Text = "someone@gmail.com";
             typeof(AddAccount).GetMethod("textBoxEmail_Leave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(add, new object[] { add, EventArgs.Empty });
             Assert.Equal("Gmail", providers.Text);
+            // Renamed on the server since the list was filled: the old name finds no provider.
+            EmailProtocol gmail = DataCache.protocols.getByName("Gmail");
+            gmail.name = "Google Mail";
+            save.PerformClick();
+            TestWindows.Pump(() => shown.Count == 3 && save.Enabled, "renamed provider refused");
+            gmail.name = "Gmail";
 
             providers.SelectedItem = "Local mail server";
             email.Text = "new@localhost";
             save.PerformClick();
-            TestWindows.Pump(() => shown.Count == 3 && save.Enabled, "empty password refused");
+            TestWindows.Pump(() => shown.Count == 4 && save.Enabled, "empty password refused");
 
             Get<TextBox>(add, "textBoxPassword").Text = "new-pass";
             save.PerformClick();
-            TestWindows.Pump(() => shown.Count == 4 && save.Enabled, "licence check reached");
-            Assert.Equal(new[] { "Please fill in your email address.",
-                "Please select an email host from list or click 'Other' from list and fill email host settings.", "Please fill in your email password.",
+            TestWindows.Pump(() => shown.Count == 5 && save.Enabled, "licence check reached");
+            string noHost = "Please select an email host from list or click 'Other' from list and fill email host settings.";
+            Assert.Equal(new[] { "Please fill in your email address.", noHost, noHost, "Please fill in your email password.",
                 "Could not connect to mailbox new@localhost on 127.0.0.1 with filled credentials. Please check filled email address, password and email host settings." }, shown);
             add.Close();
 
