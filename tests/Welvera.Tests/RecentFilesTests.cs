@@ -107,6 +107,26 @@ namespace Welvera.Tests
         }
 
         /// <summary>
+        /// Delete is pressed on the selected rows, and the confirmation answered Yes as soon as it shows.
+        /// </summary>
+        private static void DeleteAnsweringYes(CListView list)
+        {
+            System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 100 };
+            answer.Tick += (s, e) =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Delete Files");
+                Button yes = box == null ? null : box.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Yes");
+                if (yes != null)
+                {
+                    answer.Stop();
+                    yes.PerformClick();
+                }
+            };
+            answer.Start();
+            Call(Grid(list), "OnKeyDown", new KeyEventArgs(Keys.Delete));
+        }
+
+        /// <summary>
         /// The row is clicked (left, or right for its menu) as the user does, at x on the row.
         /// </summary>
         private static void ClickRow(CListView list, int row, int x)
@@ -193,6 +213,48 @@ namespace Welvera.Tests
         }
 
         [Fact]
+        public void TypingInTheListSearchesForTheCharactersTyped()
+        {
+            AddFile(1, "f(1+2).txt", "a", 1700000000);
+            CListView list = OpenWindow(1);
+            DataGridView grid = Grid(list);
+            grid.Focus();
+            foreach (char c in "f(1+2)")
+                Call(grid, "OnKeyPress", new KeyPressEventArgs(c));
+            TestWindows.Pump(() => list.TextBoxSearchText == "f(1+2)" && Field<bool>(list, "stoppedSearching"), "typed: " + list.TextBoxSearchText);
+            Assert.Equal(new[] { "f(1+2).txt" }, Names(list));
+        }
+
+        [Fact]
+        public void ClosingTheWindowDuringASearchEndsTheSearch()
+        {
+            AddFile(1, "a.txt", "a", 1700000000);
+            CListView list = OpenWindow(1);
+            ManualResetEvent searching = new ManualResetEvent(false), closed = new ManualResetEvent(false);
+            bool ended = false;
+            list.SearchFilesContents += word =>
+            {
+                searching.Set();
+                closed.WaitOne();
+                if (ended)
+                    throw new OperationCanceledException();
+                return null;
+            };
+            Field<TextBox>(list, "textBoxSearch").Text = "a";
+            Assert.True(searching.WaitOne(5000));
+            form.Close();
+            closed.Set();
+            try
+            {
+                TestWindows.Pump(() => Field<bool>(list, "stoppedSearching"), "the search went on", 3);
+            }
+            finally
+            {
+                ended = true;
+            }
+        }
+
+        [Fact]
         public void StarClickAndMenuSetTheFavoriteAndItsLinkInFavorites()
         {
             Attachment plan = AddFile(5, "plan.txt", "plan", 1700000100);
@@ -227,25 +289,30 @@ namespace Welvera.Tests
             CListView list = OpenWindow(2);
             Grid(list).Rows[0].Selected = true;
 
-            // The confirmation is answered Yes as soon as it shows.
-            System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 100 };
-            answer.Tick += (s, e) =>
-            {
-                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Delete Files");
-                Button yes = box == null ? null : box.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Yes");
-                if (yes != null)
-                {
-                    answer.Stop();
-                    yes.PerformClick();
-                }
-            };
-            answer.Start();
-            Call(Grid(list), "OnKeyDown", new KeyEventArgs(Keys.Delete));
+            DeleteAnsweringYes(list);
 
             Assert.Equal(new[] { "keep.txt" }, Names(list));
             Assert.False(File.Exists(gone.AbsolutPath()));
             Assert.True(gone.deleted);
             Assert.True(File.Exists(keep.AbsolutPath()));
+        }
+
+        [Fact]
+        public void AfterDeletingRowsTheScrollBarEndsAtTheLastRow()
+        {
+            for (int i = 1; i <= 30; i++)
+                AddFile(i, "file" + i + ".txt", "c", 1700000000 + i);
+            CListView list = OpenWindow(30);
+            DataGridView grid = Grid(list);
+            for (int i = 15; i < 30; i++)
+                grid.Rows[i].Selected = true;
+            DeleteAnsweringYes(list);
+            Assert.Equal(15, list.RowCount);
+
+            // The thumb dragged to the bottom of the bar brings up the last page of rows.
+            VScrollBar bar = Field<VScrollBar>(list, "vScrollBar");
+            Call(bar, "OnScroll", new ScrollEventArgs(ScrollEventType.ThumbTrack, bar.Maximum - bar.LargeChange + 1));
+            Assert.Equal(list.RowCount - bar.LargeChange, grid.FirstDisplayedScrollingRowIndex);
         }
 
         [Fact]

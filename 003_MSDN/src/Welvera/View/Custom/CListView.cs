@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using log4net;
 using Welvera.View.Custom.Properties;
 using Timer=System.Windows.Forms.Timer;
 
@@ -13,6 +14,8 @@ namespace Welvera.View.Custom
 {
 	public class CListView : UserControl
 	{
+	    private static readonly ILog LOGGER = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
 	    private static Bitmap favorite_selected = Resources.favorite_selected;
 	    private static Bitmap favorite_unselected = Resources.favorite_unselected;
 
@@ -338,6 +341,8 @@ namespace Welvera.View.Custom
 			{
 				foreach (DataGridViewRow i in rows)
 					dataGridView.Rows.Remove(i);
+				vScrollBar.Maximum = dataGridView.Rows.Count-1;
+				vScrollBar.Enabled = dataGridView.Rows.Count > dataGridView.DisplayedRowCount(true);
 			}
 		}
 
@@ -402,7 +407,7 @@ namespace Welvera.View.Custom
             try
             {
                 bool done = false;
-                while (!done)
+                while (!done && !IsDisposed)
                 {
                     string textToSearch = TextBoxSearchText;
                     List<SearchFileContentsResultForOneWord> foundFiles = new List<SearchFileContentsResultForOneWord>();
@@ -429,7 +434,8 @@ namespace Welvera.View.Custom
 
                     // Invoke blocks this thread until the lambda has run on the UI thread, so
                     // `done` is set before the loop condition is read again. If the text changed
-                    // meanwhile, `done` stays false and the new text is searched.
+                    // meanwhile, `done` stays false and the new text is searched. A disposed
+                    // control runs no lambda, so the loop ends on IsDisposed instead.
                     ControlInvoke(this, () =>
                     {
                         if (textToSearch == TextBoxSearchText)
@@ -465,7 +471,10 @@ namespace Welvera.View.Custom
 
 
             }
-            catch { }
+            catch (Exception ex)
+            {
+                LOGGER.Error(ex.Message, ex);
+            }
             stoppedSearching = true;
         }
 
@@ -819,7 +828,6 @@ namespace Welvera.View.Custom
             if (e.KeyData == Keys.Delete)
             {
                 deleteMenuItem(null, null);
-                disableNextKeyPressInDataGrid = true;
                 return;
             }
             // With nothing selected, an arrow key selects the first row, and Handled keeps the
@@ -840,9 +848,13 @@ namespace Welvera.View.Custom
                 return;
             }
             // Typing in the grid moves focus to the search box and replays the character there, so
-            // the search starts from the grid.
+            // the search starts from the grid. A printable character goes in as text, as SendKeys
+            // reads some (+^%~(){}[]) as keys of its own; a control key (Backspace) is replayed.
             textBoxSearch.Focus();
-            SendKeys.SendWait(e.KeyChar.ToString());
+            if (char.IsControl(e.KeyChar))
+                SendKeys.SendWait(e.KeyChar.ToString());
+            else
+                textBoxSearch.SelectedText = e.KeyChar.ToString();
         }
 
         private void textBoxSearch_KeyDown(object sender, KeyEventArgs e)
