@@ -23,7 +23,7 @@ namespace Aldedor.COM
         public const int E_POINTER = unchecked((int)0x80004003);
         public const int E_ABORT = unchecked((int)0x80004004);
         public const int E_FAIL = unchecked((int)0x80004005);
-        public const int E_ACCESSDENIED = unchecked((int)0x80070006);
+        public const int E_ACCESSDENIED = unchecked((int)0x80070005);
         public const int E_HANDLE = unchecked((int)0x80070006);
         public const int E_INVALIDARG = unchecked((int)0x80070057);
         public const int E_UNEXPECTED = unchecked((int)0x8000ffff);
@@ -103,7 +103,7 @@ namespace Aldedor.COM
                 ref Guid pguidCmdGroup,                                     // 1  The GUID of the command group
                 uint cCmds,                                                 // 2  The number of commands in the prgCmds array.
                 [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)]
-                OLECMD prgCmds,                                             // 3  An array of OLECMD structures that indicate the commands for which the caller needs status information
+                [In, Out] OLECMD[] prgCmds,                                 // 3  An array of OLECMD structures that indicate the commands for which the caller needs status information
 
                 ref IntPtr pCmdText                                         // 4  A pointer to an OLECMDTEXT structure in which to return name and/or status information of a single command.
             );
