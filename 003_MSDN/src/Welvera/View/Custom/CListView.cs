@@ -828,6 +828,7 @@ namespace Welvera.View.Custom
             if (e.KeyData == Keys.Delete)
             {
                 deleteMenuItem(null, null);
+                disableNextKeyPressInDataGrid = true;
                 return;
             }
             // With nothing selected, an arrow key selects the first row, and Handled keeps the
