@@ -217,7 +217,7 @@ namespace Welvera.WSClient {
 
         public void requestAddFolder(String id) {
             WSAuthRequest message = new WSAuthRequest();
-            message.action = ActionType.DEL_FOLDER;
+            message.action = ActionType.ADD_FOLDER;
             message.accessToken = this.user.accessToken;
             message.request.Add("id", id);
 
