@@ -125,7 +125,7 @@ namespace Welvera.WSClient
         public static String _1009_ACCESS_CODE_FAILED = "1009";
         public static String _1001_INVALID_FIELD_FORMAT = "1001";
         public static String _1005_MISSING_FIELD = "1005";
-        public static String _1003_INVALID_REQUEST_FIELD = "1002";
+        public static String _1003_INVALID_REQUEST_FIELD = "1003";
         public static String _1010_USER_NEED_AUTHENTICATION = "1010";
         public static String _1100_DATABASE_INSERT_ERROR = "1100";
         public static String _1101_DATABASE_UPDATE_ERROR = "1101";
