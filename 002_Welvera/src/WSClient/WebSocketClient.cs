@@ -657,12 +657,15 @@ namespace Welvera.WSClient {
                         if (wsRes.response.ContainsKey("attachment_version")) {
                             // Duplicate notifications are detected by their whole trimmed text, so
                             // the exact same payload is handled only once. Entries are never
-                            // removed here.
-                            if (this.ignoredResponse.Contains(x)) {
-                                return;
-                            }
+                            // removed here. Notifications are handled on several tasks at once, so
+                            // the test and the add hold the list's lock.
+                            lock (this.ignoredResponse) {
+                                if (this.ignoredResponse.Contains(x)) {
+                                    return;
+                                }
 
-                            this.ignoredResponse.Add(x);
+                                this.ignoredResponse.Add(x);
+                            }
 
                             // If "attachment_version" is not an array, the cast throws and the
                             // outer catch logs it.
