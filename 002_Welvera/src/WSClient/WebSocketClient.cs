@@ -788,11 +788,14 @@ namespace Welvera.WSClient {
 
                             // One state stands for the pending password requests: the first
                             // GET_MAILBOX_PASS answer releases it, so a second would be left on.
-                            if (iconStateRequestMailboxPass == null) {
-                                iconStateRequestMailboxPass = new IconState();
-                                iconStateRequestMailboxPass.iconState = AppIconState.Synchronizing;
-                                iconStateRequestMailboxPass.additionalText_canBeNull = "Synchronizing settings...";
-                                Program.appIcon.AddState(iconStateRequestMailboxPass);
+                            // The answers are handled on other tasks, so both sides hold the lock.
+                            lock (this) {
+                                if (iconStateRequestMailboxPass == null) {
+                                    iconStateRequestMailboxPass = new IconState();
+                                    iconStateRequestMailboxPass.iconState = AppIconState.Synchronizing;
+                                    iconStateRequestMailboxPass.additionalText_canBeNull = "Synchronizing settings...";
+                                    Program.appIcon.AddState(iconStateRequestMailboxPass);
+                                }
                             }
 
                             requestGetMailboxPass(address);
@@ -926,9 +929,11 @@ namespace Welvera.WSClient {
                     } else if (wsRes.action == ActionType.GET_MAILBOX_PASS) {
                         System.Threading.ThreadStart t = null;
                         {
-                            if (iconStateRequestMailboxPass != null) {
-                                Program.appIcon.ReleaseState(iconStateRequestMailboxPass);
-                                iconStateRequestMailboxPass = null;
+                            lock (this) {
+                                if (iconStateRequestMailboxPass != null) {
+                                    Program.appIcon.ReleaseState(iconStateRequestMailboxPass);
+                                    iconStateRequestMailboxPass = null;
+                                }
                             }
 
                             Dictionary<String, Object> mp = wsRes.response;
