@@ -121,7 +121,7 @@ namespace Welvera.WSClient
 
             if (path.EndsWith(attachmentVersion.parent.name))
             {
-                path = path.Replace(attachmentVersion.parent.name,"");
+                path = path.Substring(0, path.Length - attachmentVersion.parent.name.Length);
             }
 
             request.request.Add("folderName", path);
