@@ -42,7 +42,7 @@ namespace Welvera
                         i++;
                         string name = all[i];
                         i++;
-                        string id = all[i];
+                        string id = long.Parse(all[i]).ToString();
 
                         #region Do some changes
                         // Extension
@@ -64,8 +64,8 @@ namespace Welvera
 
                         // Set vars.
                         {
-                            // id is spliced in unquoted, so it must be a JSON number. It fills
-                            // attachmentId, id and size.
+                            // id is read as a number, so "09090" gives 9090, and spliced in
+                            // unquoted. It fills attachmentId, id and size.
                             string dummyApp = "{\"folderId\": 123,\"notificationAction\": \"create\",\"attachmentId\": " + id + ",\"fileChecksum\": \"d8ec950ef314639b1c449c725e953ecc\",\"created\": 1399188553132,\"extension\": \"" + ext + "\",\"deleted\": false,\"favorite\": false,\"size\": " + id + ",\"path\": \"none\",\"id\": " + id + ",\"notificationDate\": 1399188553,\"webFile\": \"0\",\"emailId\": 608,\"emailDate\": 1399188396,\"lastModified\": 1399188396,\"name\": \"" + name + "\",\"urlToDownloadFileFromRemoteService\": \"" + urlToDownloadFileFromRemoteService + "\" }";
 
                             JObject node = JObject.Parse(dummyApp);

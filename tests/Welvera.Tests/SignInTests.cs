@@ -199,6 +199,27 @@ namespace Welvera.Tests
         }
 
         /// <summary>
+        /// A virtual file listed in the items file with a leading zero in its id, as the file's
+        /// format example has it: Download fetches it from its address, it takes its place in the
+        /// folder and the program ends with its window.
+        /// </summary>
+        [Fact]
+        public void AVirtualItemWithALeadingZeroInItsIdIsDownloaded()
+        {
+            string root = StoredUser(out string data, out string home);
+            File.WriteAllText(Path.Combine(root, "remote.txt"), "remote text");
+            // The items file, under both names Mono looks for (the literal one can't be written
+            // here, where MONO_IOMAP maps the backslash).
+            Directory.CreateDirectory(Path.Combine(root, "C:"));
+            File.WriteAllLines(Path.Combine(root, "C:", "welveraVirtualItemsTest.txt"), new[] { new Uri(Path.Combine(root, "remote.txt")).AbsoluteUri, "text.txt", "09090" });
+            Run("cp", @"C:/welveraVirtualItemsTest.txt 'C:\welveraVirtualItemsTest.txt'", root, null);
+
+            Run("mono", Path.Combine(Driver(root), "SignInDriver.exe") + " openVirtualItem id=9090 fileName=text.txt download", root, data, home);
+            Assert.Equal("remote text", File.ReadAllText(Path.Combine(home, "Welvera", "text.txt")));
+            Directory.Delete(root, true);
+        }
+
+        /// <summary>
         /// A root folder with data and home folders (the Welvera folder in home), the seeded user
         /// stored as a signed-in program leaves it.
         /// </summary>
@@ -226,8 +247,8 @@ namespace Welvera.Tests
         /// <summary>
         /// Starts Program.Main. With "--change-user": once the tray is there, a single click on it
         /// opens Recently Received Files and, from there, the tray menu's Change User is answered
-        /// Yes; with "openVirtualItem …": that start, its window's Cancel pressed; else the
-        /// sign-in window gets the user and password given.
+        /// Yes; with "openVirtualItem …": that start, its window's Cancel pressed (Download with a
+        /// fourth argument); else the sign-in window gets the user and password given.
         /// </summary>
         private const string DriverSource = @"
 using System; using System.Linq; using System.Reflection; using System.Threading; using System.Windows.Forms;
@@ -252,7 +273,7 @@ class SignInDriver {
             icon.GetType().GetMethod(""_notification_MouseDown"", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(icon, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
         };
         if (args[0] == ""--change-user"") timer.Start();
-        else if (args[0] == ""openVirtualItem"") When(""FmOpenOrDownloadVirtualAttachment"", item => ((Button)item.CancelButton).PerformClick());
+        else if (args[0] == ""openVirtualItem"") When(""FmOpenOrDownloadVirtualAttachment"", item => ((Button)(args.Length > 3 ? item.AcceptButton : item.CancelButton)).PerformClick());
         else new Thread(() => {
             Form form = null;
             while (form == null || form.GetType().GetProperty(""UserPreference"").GetValue(form) == null) {
