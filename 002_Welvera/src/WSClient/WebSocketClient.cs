@@ -217,7 +217,7 @@ namespace Welvera.WSClient {
 
         public void requestAddFolder(String id) {
             WSAuthRequest message = new WSAuthRequest();
-            message.action = ActionType.DEL_FOLDER;
+            message.action = ActionType.ADD_FOLDER;
             message.accessToken = this.user.accessToken;
             message.request.Add("id", id);
 
@@ -657,12 +657,15 @@ namespace Welvera.WSClient {
                         if (wsRes.response.ContainsKey("attachment_version")) {
                             // Duplicate notifications are detected by their whole trimmed text, so
                             // the exact same payload is handled only once. Entries are never
-                            // removed here.
-                            if (this.ignoredResponse.Contains(x)) {
-                                return;
-                            }
+                            // removed here. Notifications are handled on several tasks at once, so
+                            // the test and the add hold the list's lock.
+                            lock (this.ignoredResponse) {
+                                if (this.ignoredResponse.Contains(x)) {
+                                    return;
+                                }
 
-                            this.ignoredResponse.Add(x);
+                                this.ignoredResponse.Add(x);
+                            }
 
                             // If "attachment_version" is not an array, the cast throws and the
                             // outer catch logs it.
@@ -785,11 +788,14 @@ namespace Welvera.WSClient {
 
                             // One state stands for the pending password requests: the first
                             // GET_MAILBOX_PASS answer releases it, so a second would be left on.
-                            if (iconStateRequestMailboxPass == null) {
-                                iconStateRequestMailboxPass = new IconState();
-                                iconStateRequestMailboxPass.iconState = AppIconState.Synchronizing;
-                                iconStateRequestMailboxPass.additionalText_canBeNull = "Synchronizing settings...";
-                                Program.appIcon.AddState(iconStateRequestMailboxPass);
+                            // The answers are handled on other tasks, so both sides hold the lock.
+                            lock (this) {
+                                if (iconStateRequestMailboxPass == null) {
+                                    iconStateRequestMailboxPass = new IconState();
+                                    iconStateRequestMailboxPass.iconState = AppIconState.Synchronizing;
+                                    iconStateRequestMailboxPass.additionalText_canBeNull = "Synchronizing settings...";
+                                    Program.appIcon.AddState(iconStateRequestMailboxPass);
+                                }
                             }
 
                             requestGetMailboxPass(address);
@@ -923,9 +929,11 @@ namespace Welvera.WSClient {
                     } else if (wsRes.action == ActionType.GET_MAILBOX_PASS) {
                         System.Threading.ThreadStart t = null;
                         {
-                            if (iconStateRequestMailboxPass != null) {
-                                Program.appIcon.ReleaseState(iconStateRequestMailboxPass);
-                                iconStateRequestMailboxPass = null;
+                            lock (this) {
+                                if (iconStateRequestMailboxPass != null) {
+                                    Program.appIcon.ReleaseState(iconStateRequestMailboxPass);
+                                    iconStateRequestMailboxPass = null;
+                                }
                             }
 
                             Dictionary<String, Object> mp = wsRes.response;
