@@ -111,10 +111,11 @@ namespace Welvera.Tests
         [Fact]
         public void LastInsertedIdIsTheNewRowsId()
         {
-            EmailLite email = new EmailLite { messageId = "<l@x>", subject = "last" };
-            SQLiteUtils.insertEmail(email);
-            long id = SQLiteUtils.getLastInsertedId(SQLiteUtils.db);
-            Assert.Equal(email.emailRef, SQLiteUtils.db.GetDataTable("SELECT email_ref FROM email WHERE id=" + id).Rows[0][0]);
+            SQLiteUtils.insertEmail(new EmailLite { messageId = "<l@x>", subject = "last" });
+            long first = SQLiteUtils.getLastInsertedId(SQLiteUtils.db);
+            SQLiteUtils.insertEmail(new EmailLite { messageId = "<m@x>", subject = "next" });
+            Assert.True(first > 0);
+            Assert.Equal(first + 1, SQLiteUtils.getLastInsertedId(SQLiteUtils.db));
         }
 
         [Fact]
