@@ -119,16 +119,14 @@ namespace Welvera.Imap
         public bool close(string emailID)
         {
             bool b = false;
-            // Waits for a running tick, which could otherwise put the entry back.
-            lock (this)
+            // Not under the ticks' lock, which a tick holds for seconds while exit waits here. A
+            // tick puts its reconnected entry back only while the old one is still in the pool.
+            IMAPConnection pool;
+            EmailAddress email;
+            emails.TryRemove(emailID, out email);
+            if (pools.TryRemove(emailID, out pool))
             {
-                IMAPConnection pool;
-                EmailAddress email;
-                emails.TryRemove(emailID, out email);
-                if (pools.TryRemove(emailID, out pool))
-                {
-                    b = pool.close();
-                }
+                b = pool.close();
             }
 
             return b;
@@ -230,11 +228,12 @@ namespace Welvera.Imap
                             imap.Tag = counter;
                             imap.Tag2 = lastknownUid;
                             imap.Tag3 = lastFetch;
-                            IMAPConnection removedConnection;
                             // Enumerating a ConcurrentDictionary tolerates this replace under the
-                            // same key.
-                            pools.TryRemove(key, out removedConnection);
-                            pools.TryAdd(key, imap);
+                            // same key. An entry that close() took out meanwhile stays out.
+                            if (!pools.TryUpdate(key, imap, entry.Value))
+                            {
+                                continue;
+                            }
                             // With maxretries 2, the first and second failures use Connect(true)
                             // and raise the count to 1 and 2. The third sets it to 3 once, logs
                             // once, and switches to polling. Later reconnects use Connect(false).
