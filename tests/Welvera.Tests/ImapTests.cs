@@ -245,5 +245,23 @@ namespace Welvera.Tests
                 appIcon.SetValue(null, null);
             }
         }
+
+        /// <summary>
+        /// Exit or Change User while a mailbox's scan starts: the pools give no connection any
+        /// more, and the scan's thread ends without an error that would end the program.
+        /// </summary>
+        [Fact]
+        public void AScanStartedAtExitEndsQuietly()
+        {
+            Program.pleaseExit = true;
+            try
+            {
+                new ImapOperations().scan_synchronous(email);
+            }
+            finally
+            {
+                Program.pleaseExit = false;
+            }
+        }
     }
 }

@@ -165,7 +165,8 @@ namespace Welvera.Imap
             }
             finally
             {
-                conns.Release(imap);
+                // Null once the program exits (getConnection gives no pool then).
+                if (conns != null) conns.Release(imap);
             }
             return count;
         }
@@ -186,7 +187,7 @@ namespace Welvera.Imap
             }
             finally
             {
-                conns.Release(imap);
+                if (conns != null) conns.Release(imap);
             }
         }
         public static void RenameMailbox(string oldName, string newName, string emailId)
@@ -205,7 +206,7 @@ namespace Welvera.Imap
             }
             finally
             {
-                conns.Release(imap);
+                if (conns != null) conns.Release(imap);
             }
         }
         public static void DeleteFolder(string name, string emailId)
@@ -226,7 +227,7 @@ namespace Welvera.Imap
             }
             finally
             {
-                conns.Release(imap);
+                if (conns != null) conns.Release(imap);
             }
         }
 
@@ -278,7 +279,7 @@ namespace Welvera.Imap
             }
             finally
             {
-                conns.Release(imap);
+                if (conns != null) conns.Release(imap);
             }
             return null;
         }
@@ -378,7 +379,7 @@ namespace Welvera.Imap
             }
             finally
             {
-                conns.Release(imap);
+                if (conns != null) conns.Release(imap);
                 conns2.Release(imap);
             }
             return null;
@@ -483,7 +484,7 @@ namespace Welvera.Imap
             }
             finally
             {
-                conns.Release(imap);
+                if (conns != null) conns.Release(imap);
                 conns2.Release(imap);
             }
             return null;
@@ -571,7 +572,7 @@ namespace Welvera.Imap
             }
             finally
             {
-                conns.Release(imap);
+                if (conns != null) conns.Release(imap);
                 conns2.Release(imap);
             }
             return null;
@@ -651,7 +652,7 @@ namespace Welvera.Imap
             }
             finally
             {
-                conns.Release(imap);
+                if (conns != null) conns.Release(imap);
                 conns2.Release(imap);
             }
             return null;
@@ -746,7 +747,7 @@ namespace Welvera.Imap
             }
             finally
             {
-                conns.Release(imap);
+                if (conns != null) conns.Release(imap);
                 conns2.Release(imap);
             }
             return null;
@@ -831,7 +832,7 @@ namespace Welvera.Imap
             }
             finally
             {
-                conns.Release(imap);
+                if (conns != null) conns.Release(imap);
             }
         }
 
