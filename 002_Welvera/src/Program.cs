@@ -241,7 +241,17 @@ namespace Welvera
             }
             if (shellHost != null)
             {
-                shellHost.Abort();
+                // Closed, not aborted: Mono's Abort closes its listener loop's stop signal without
+                // waiting for the loop, whose last Set of that signal then ended the program.
+                try
+                {
+                    shellHost.Close(TimeSpan.FromSeconds(1));
+                }
+                catch (Exception ex)
+                {
+                    LOGGER.Error(ex.Message, ex);
+                    shellHost.Abort();
+                }
                 shellHost = null;
             }
             if (appIcon != null)
