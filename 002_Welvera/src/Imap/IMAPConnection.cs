@@ -172,7 +172,7 @@ namespace Welvera.Imap
                         LOGGER.Debug("Login  using " + email.email + " with access token");
                         string response = imap.SendRawCommand("AUTHENTICATE XOAUTH " + base64Str);
                         LOGGER.Debug("Oauth login response: " + response);
-                        if (response == null || !System.Text.RegularExpressions.Regex.IsMatch(response, @"^(\S+ )?OK\b", System.Text.RegularExpressions.RegexOptions.Multiline))
+                        if (!IMAPUtils.isOkReply(response))
                         {
                             imap.Disconnect();
                             imap = null;

@@ -66,6 +66,14 @@ namespace Welvera.Imap
         }
 
 
+        /// <summary>
+        /// A raw command's reply holding an OK status line, tagged or not ("a1 OK ..." or "OK ...").
+        /// </summary>
+        public static bool isOkReply(string reply)
+        {
+            return reply != null && System.Text.RegularExpressions.Regex.IsMatch(reply, @"^(\S+ )?OK\b", System.Text.RegularExpressions.RegexOptions.Multiline);
+        }
+
         public static  bool checkEmail(EmailAddress email, EmailProtocol emailP)
         {
             Chilkat.Imap imap = null;
@@ -122,7 +130,7 @@ namespace Welvera.Imap
                     LOGGER.Debug("Login  using " + email.email + " with access token");
                     string response = imap.SendRawCommand("AUTHENTICATE XOAUTH " + base64Str);
                     LOGGER.Debug("Oauth login response: "+response);
-                    if (response == null || !System.Text.RegularExpressions.Regex.IsMatch(response, @"^(\S+ )?OK\b", System.Text.RegularExpressions.RegexOptions.Multiline))
+                    if (!isOkReply(response))
                     {
                         imap.Disconnect();
                         return false;
