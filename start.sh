@@ -29,5 +29,5 @@ if ! pgrep -f WelveraServer.exe >/dev/null; then
     mono stubs/WelveraServer/bin/Debug/net48/WelveraServer.exe > /tmp/welvera-server.log 2>&1 &
 fi
 
-cd 002_Welvera/bin/Debug/net48
+cd Welvera/bin/Debug/net48
 MONO_IOMAP=all exec mono Welvera.exe "$@"

@@ -4,7 +4,7 @@
 # Usage: DISPLAY=:17 tests/try/try-email-versions.sh [FOLDER]
 set -eu
 here="$(cd "$(dirname "$0")" && pwd)"
-bin="$here/../../002_Welvera/bin/Debug/net48"
+bin="$here/../../Welvera/bin/Debug/net48"
 folder="${1:-$(mktemp -d)}"
 mkdir -p "$folder"
 refs=""

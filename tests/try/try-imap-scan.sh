@@ -3,7 +3,7 @@
 # tests/start-hosts.sh first. Usage: tests/try/try-imap-scan.sh [FOLDER]
 set -eu
 here="$(cd "$(dirname "$0")" && pwd)"
-bin="$here/../../002_Welvera/bin/Debug/net48"
+bin="$here/../../Welvera/bin/Debug/net48"
 folder="${1:-$(mktemp -d)}"
 refs=""
 for dll in Welvera.exe Chilkat.dll MailKit.dll MimeKit.dll log4net.dll; do refs="$refs -r:$bin/$dll"; done
