@@ -50,7 +50,7 @@ namespace Welvera.ContextMenuExtension
             EventLog.WriteEntry(sSource, message, EventLogEntryType.Error);
         }
         
-        private void MyFunc()
+        private void showTestMessage()
         {
             MessageBox.Show("Test");
         }
@@ -59,18 +59,17 @@ namespace Welvera.ContextMenuExtension
         {
             ContextMenuStrip menu = new ContextMenuStrip();
 
-            ToolStripMenuItem menuItem = new ToolStripMenuItem
+            ToolStripMenuItem testItem = new ToolStripMenuItem
             {
                 Text = "Just test of Welvera"
             };
 
-            menuItem.Click += (sender, args) => MyFunc();
-            menu.Items.Add(menuItem);
+            testItem.Click += (sender, args) => showTestMessage();
+            menu.Items.Add(testItem);
             
             // The test item is always added, and the service entries appear only when the service
             // answers.
-            bool connected = client.isConnected();
-            if (connected)
+            if (client.isConnected())
             {
                 try {
                     string path = null;
@@ -78,9 +77,9 @@ namespace Welvera.ContextMenuExtension
 
                     // The selection is copied into a list that the "Forward to..." click handler
                     // captures and sends later.
-                    foreach (var t in SelectedItemPaths)
+                    foreach (var selectedPath in SelectedItemPaths)
                     {
-                        paths.Add(t);
+                        paths.Add(selectedPath);
                     }
 
                     if(paths.Count == 1)
@@ -92,42 +91,40 @@ namespace Welvera.ContextMenuExtension
                     // selections get only "Forward to...".
                     if (string.IsNullOrEmpty(path))
                     {
-                        bool enabled1 = paths.Count > 0 && paths.TrueForAll(FileUtils.isFile);
-
-                        ToolStripMenuItem menuItem1 = new ToolStripMenuItem
+                        ToolStripMenuItem forwardToItem = new ToolStripMenuItem
                         {
                             Text = "Forward to...",
-                            Enabled = enabled1,
+                            Enabled = paths.Count > 0 && paths.TrueForAll(FileUtils.isFile),
                             Image = Resource.Logo16
                         };
                         // On click, the captured paths are sent to the service as one JSON-encoded
                         // list.
-                        menuItem1.Click += (sender, args) => forwardTo(paths);
-                        menu.Items.Add(menuItem1);
+                        forwardToItem.Click += (sender, args) => forwardTo(paths);
+                        menu.Items.Add(forwardToItem);
 
                         return menu;
                     }
 
-                    bool enabled2 = FileUtils.isFile(path);
+                    bool isFile = FileUtils.isFile(path);
 
-                    ToolStripMenuItem menuItem3 = new ToolStripMenuItem
+                    ToolStripMenuItem fileVersionsItem = new ToolStripMenuItem
                     {
                         Text = "File Versions...",
-                        Enabled = enabled2,
+                        Enabled = isFile,
                         Image = Resource.Logo16
                     };
-                    menuItem3.Click += (sender, args) => fileVersions(path);
+                    fileVersionsItem.Click += (sender, args) => fileVersions(path);
 
-                    ToolStripMenuItem menuItem4 = new ToolStripMenuItem
+                    ToolStripMenuItem emailContentItem = new ToolStripMenuItem
                     {
                         Text = "View Email Content...",
-                        Enabled = enabled2,
+                        Enabled = isFile,
                         Image = Resource.Logo16
                     };
-                    menuItem4.Click += (sender, args) => emailContent(path);
+                    emailContentItem.Click += (sender, args) => emailContent(path);
 
-                    menu.Items.Add(menuItem3);
-                    menu.Items.Add(menuItem4);
+                    menu.Items.Add(fileVersionsItem);
+                    menu.Items.Add(emailContentItem);
 
                     return menu;
                 }
@@ -152,7 +149,7 @@ namespace Welvera.ContextMenuExtension
         private ToolStripMenuItem createVersions(string path)
         {
             try {
-                ToolStripMenuItem menuItem = new ToolStripMenuItem
+                ToolStripMenuItem versionsItem = new ToolStripMenuItem
                 {
                     Text = "Versions",
                     Enabled = FileUtils.isFile(path)
@@ -170,24 +167,24 @@ namespace Welvera.ContextMenuExtension
                         // throws and is logged below.
                         foreach (string item in array)
                         {
-                            ToolStripMenuItem menuItem1 = new ToolStripMenuItem
+                            ToolStripMenuItem versionItem = new ToolStripMenuItem
                             {
                                 Text = item
                             };
-                            menuItem.DropDownItems.Add(menuItem1);
+                            versionsItem.DropDownItems.Add(versionItem);
                         }
                     }
                     else
                     {
-                        menuItem.Enabled = false;
+                        versionsItem.Enabled = false;
                     }
                 }
                 else
                 {
-                    menuItem.Enabled = false;
+                    versionsItem.Enabled = false;
                 }
 
-                return menuItem;
+                return versionsItem;
             }
             catch (Exception ex)
             {
