@@ -12,14 +12,13 @@ namespace Welvera.ShellCommunication {
         /// Opens a fresh channel for every call. Any failure is logged to the Application event log
         /// and turns into null, so callers treat null and empty alike as "no answer".
         /// </summary>
-        private string process(string str) {
-            ChannelFactory<IShellMessage> cf = null;
+        private string process(string request) {
+            ChannelFactory<IShellMessage> factory = null;
             IShellMessage channel = null;
             try {
-                cf = new ChannelFactory<IShellMessage>(new NetTcpBinding(), new EndpointAddress("net.tcp://localhost:8000"));
-                channel = cf.CreateChannel();
-                string res = channel.proccess(str);
-                return res;
+                factory = new ChannelFactory<IShellMessage>(new NetTcpBinding(), new EndpointAddress("net.tcp://localhost:8000"));
+                channel = factory.CreateChannel();
+                return channel.proccess(request);
             }
             catch (Exception e) {
                 // Creating an event source needs administrative rights; without them the entry is
@@ -50,9 +49,9 @@ namespace Welvera.ShellCommunication {
                 {
                     ((ICommunicationObject)channel).Abort();
                 }
-                if (cf != null)
+                if (factory != null)
                 {
-                    cf.Abort();
+                    factory.Abort();
                 }
             }
              
@@ -64,18 +63,18 @@ namespace Welvera.ShellCommunication {
         /// </summary>
         public bool isConnected() {
             try {
-                ShellAction a = new ShellAction();
-                a.action = "connect";
-                a.message = "connect";
+                ShellAction request = new ShellAction();
+                request.action = "connect";
+                request.message = "connect";
 
-                String res = process(a.toJson());
-                if (String.IsNullOrEmpty(res)) return false;
+                String replyJson = process(request.toJson());
+                if (String.IsNullOrEmpty(replyJson)) return false;
 
-                ShellAction sr = JSONUtils.decode<ShellAction>(res);
-                if (sr == null) return false;
+                ShellAction reply = JSONUtils.decode<ShellAction>(replyJson);
+                if (reply == null) return false;
                 // A reply whose message is null throws here and is caught below, which also yields
                 // false.
-                if (!sr.message.Equals("true")) return false;
+                if (!reply.message.Equals("true")) return false;
 
                 return true;
             }
@@ -96,16 +95,16 @@ namespace Welvera.ShellCommunication {
         /// </summary>
         public bool isWelveraFolder(string path) {
             try {
-                ShellAction a = new ShellAction();
-                a.action = "folder";
-                a.message = path;
+                ShellAction request = new ShellAction();
+                request.action = "folder";
+                request.message = path;
 
-                String res = process(a.toJson());
-                if (String.IsNullOrEmpty(res)) return false;
+                String replyJson = process(request.toJson());
+                if (String.IsNullOrEmpty(replyJson)) return false;
 
-                ShellAction sr = JSONUtils.decode<ShellAction>(res);
-                if (sr == null) return false;
-                if (!sr.message.Equals("true")) return false;
+                ShellAction reply = JSONUtils.decode<ShellAction>(replyJson);
+                if (reply == null) return false;
+                if (!reply.message.Equals("true")) return false;
 
                 return true;
             }
@@ -125,8 +124,8 @@ namespace Welvera.ShellCommunication {
         /// "true".
         /// </summary>
         public bool execute(string action, string path) {
-            ShellAction res = getAction(action, path);
-            if (res == null) return false;
+            ShellAction reply = getAction(action, path);
+            if (reply == null) return false;
             return true;
         }
 
@@ -136,12 +135,12 @@ namespace Welvera.ShellCommunication {
         /// </summary>
         public ShellAction getAction(string action, string path) {
             try {
-                ShellAction a = new ShellAction();
-                a.action = action;
-                a.message = path;
+                ShellAction request = new ShellAction();
+                request.action = action;
+                request.message = path;
 
-                String res = process(a.toJson());
-                if (String.IsNullOrEmpty(res)) return null;
+                String replyJson = process(request.toJson());
+                if (String.IsNullOrEmpty(replyJson)) return null;
                 // Every non-empty raw reply is written to the event log with Error type before it
                 // is decoded, unless the source can't be created (no administrative rights).
                 try {
@@ -150,15 +149,15 @@ namespace Welvera.ShellCommunication {
                     {
                         System.Diagnostics.EventLog.CreateEventSource(source, "Application");
                     }
-                    System.Diagnostics.EventLog.WriteEntry(source, res, System.Diagnostics.EventLogEntryType.Error);
+                    System.Diagnostics.EventLog.WriteEntry(source, replyJson, System.Diagnostics.EventLogEntryType.Error);
                 }
                 catch (Exception) {
                 }
-                ShellAction sr = JSONUtils.decode<ShellAction>(res);
-                if (sr == null) return null;
-                if (!sr.message.Equals("true")) return null;
+                ShellAction reply = JSONUtils.decode<ShellAction>(replyJson);
+                if (reply == null) return null;
+                if (!reply.message.Equals("true")) return null;
 
-                return sr;
+                return reply;
             }
             catch (Exception e) {
                 string source = "Welvera";
