@@ -74,62 +74,62 @@ namespace Welvera.ShellCommunication{
         /// </summary>
         public String proccess(String msg) {
             try {
-                ShellAction a = JSONUtils.decode<ShellAction>(msg);
+                ShellAction request = JSONUtils.decode<ShellAction>(msg);
                 // A request that cannot be decoded gets an empty reply instead of an error.
-                if (a == null) return "";
+                if (request == null) return "";
 
-                if("connect".Equals(a.action)){
-                    ShellAction m = new ShellAction();
-                    m.action = "connect";
-                    m.message = "true";
-                    return m.toJson();
+                if("connect".Equals(request.action)){
+                    ShellAction reply = new ShellAction();
+                    reply.action = "connect";
+                    reply.message = "true";
+                    return reply.toJson();
                 }
 
-                if("folder".Equals(a.action)){
-                    ShellAction m = new ShellAction();
-                    m.action = "folder";
+                if("folder".Equals(request.action)){
+                    ShellAction reply = new ShellAction();
+                    reply.action = "folder";
                     if (String.IsNullOrEmpty(welveraFolder)) {
-                        m.message = "false";
-                        return m.toJson();
+                        reply.message = "false";
+                        return reply.toJson();
                     }
 
                     // The root itself or a path beneath it, with the separator appended so that
                     // "C:\Database\x" is not under "C:\Data"; case is ignored, as Windows paths do.
                     String root = welveraFolder.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-                    if ((a.message + Path.DirectorySeparatorChar).StartsWith(root, StringComparison.OrdinalIgnoreCase)){
-                        m.message = "true";
+                    if ((request.message + Path.DirectorySeparatorChar).StartsWith(root, StringComparison.OrdinalIgnoreCase)){
+                        reply.message = "true";
                     }
                     else {
-                        m.message = "false";
+                        reply.message = "false";
                     }
-                    return m.toJson();
+                    return reply.toJson();
                 }
-                if ("versions".Equals(a.action))
+                if ("versions".Equals(request.action))
                 {
                     // The callback's return value goes back to the client unchanged. For the
                     // client to accept it, it must decode to a ShellAction whose message is
                     // "true".
-                    return VersionsCallback(a.message);
+                    return VersionsCallback(request.message);
                 }
-                if ("file_versions".Equals(a.action))
+                if ("file_versions".Equals(request.action))
                 {
-                    FireFileVersionsCallback(a.message);
+                    FireFileVersionsCallback(request.message);
                 }
-                else if ("email_content".Equals(a.action))
+                else if ("email_content".Equals(request.action))
                 {
-                    FireEmailContentCallback(a.message);
+                    FireEmailContentCallback(request.message);
                 }
-                else if ("email_forward".Equals(a.action))
+                else if ("email_forward".Equals(request.action))
                 {
-                    FireForwardCallback(a.message);
+                    FireForwardCallback(request.message);
                 }
-                else if ("email_reply".Equals(a.action))
+                else if ("email_reply".Equals(request.action))
                 {
-                    FireReplyCallback(a.message);
+                    FireReplyCallback(request.message);
                 }
-                else if ("forward_to".Equals(a.action))
+                else if ("forward_to".Equals(request.action))
                 {
-                    FireForwardToCallback(a.message);
+                    FireForwardToCallback(request.message);
                 }
 
                 return "";
