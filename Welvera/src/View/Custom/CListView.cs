@@ -238,7 +238,7 @@ namespace Welvera.View.Custom
 			}
 		}
 		
-		private void addFavoriteMenuItem(object a, EventArgs e)
+		private void addFavoriteMenuItem(object sender, EventArgs e)
 		{
 			DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
 			List<object> objs = new List<object>();
@@ -264,7 +264,7 @@ namespace Welvera.View.Custom
 			dataGridView.Refresh();
 		}
 
-        private void copyMenuItem(object a, EventArgs e)
+        private void copyMenuItem(object sender, EventArgs e)
 		{
 			DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
 			List<object> objs = new List<object>();
@@ -277,7 +277,7 @@ namespace Welvera.View.Custom
 			objRow.Copy = objs;
 		}
 
-		private void emailContentMenuItem(object a, EventArgs e)
+		private void emailContentMenuItem(object sender, EventArgs e)
 		{
 			DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
 			List<object> objs = new List<object>();
@@ -290,7 +290,7 @@ namespace Welvera.View.Custom
 			objRow.EmailContent = objs;
 		}
 
-	    private void replyMenuItem(object a, EventArgs e)
+	    private void replyMenuItem(object sender, EventArgs e)
         {
             DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
             List<object> objs = new List<object>();
@@ -302,7 +302,7 @@ namespace Welvera.View.Custom
             objRow.Reply = objs;
         }
 
-        private void forwardMenuItem(object a, EventArgs e)
+        private void forwardMenuItem(object sender, EventArgs e)
         {
             DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
             List<object> objs = new List<object>();
@@ -314,7 +314,7 @@ namespace Welvera.View.Custom
             objRow.Forward = objs;
         }
 
-        private void fileVersionsMenuItem(object a, EventArgs e)
+        private void fileVersionsMenuItem(object sender, EventArgs e)
         {
             DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
             List<object> objs = new List<object>();
@@ -326,7 +326,7 @@ namespace Welvera.View.Custom
             objRow.FileVersion = objs;
         }
 
-	    private void deleteMenuItem(object a, EventArgs e)
+	    private void deleteMenuItem(object sender, EventArgs e)
 		{
 			DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
 			List<object> objs = new List<object>();
