@@ -571,52 +571,52 @@ namespace Welvera.View.Custom
 			    // The menu's favourite action is fixed at right-click time from the clicked row
 			    // and applied to the whole selection.
 			    addFavoriteMenuItem_setThisFavoriteValueToSelected = !((CFileItemCommon)dataGridView.Rows[currentMouseOverRow].Cells[0].Value).Favorite;
-				string meinTextLike = "Add to Favorite";
+				string favoriteItemText = "Add to Favorite";
 				if (!addFavoriteMenuItem_setThisFavoriteValueToSelected)
-					meinTextLike = "Remove from Favorite";
-				ContextMenu buttonmenu = new ContextMenu();
+					favoriteItemText = "Remove from Favorite";
+				ContextMenu contextMenu = new ContextMenu();
 				
-				MenuItem mnu0 = new MenuItem(meinTextLike);
-				mnu0.Click += addFavoriteMenuItem;
-				buttonmenu.MenuItems.Add(mnu0);
+				MenuItem favoriteItem = new MenuItem(favoriteItemText);
+				favoriteItem.Click += addFavoriteMenuItem;
+				contextMenu.MenuItems.Add(favoriteItem);
 				
-				buttonmenu.MenuItems.Add("-");
+				contextMenu.MenuItems.Add("-");
 
-				MenuItem mnu1 = new MenuItem("Copy");
-				mnu1.Click += copyMenuItem;
-				buttonmenu.MenuItems.Add(mnu1);
+				MenuItem copyItem = new MenuItem("Copy");
+				copyItem.Click += copyMenuItem;
+				contextMenu.MenuItems.Add(copyItem);
 				
-				MenuItem mnu2 = new MenuItem("Delete");
-				mnu2.Click += deleteMenuItem;
-				buttonmenu.MenuItems.Add(mnu2);
+				MenuItem deleteItem = new MenuItem("Delete");
+				deleteItem.Click += deleteMenuItem;
+				contextMenu.MenuItems.Add(deleteItem);
 
                 DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
                 // Version, email, reply and forward entries are offered only for a single selected
                 // row.
                 if (rows.Count == 1)
                 {
-                    MenuItem mnu4 = new MenuItem("-");
-                    buttonmenu.MenuItems.Add(mnu4);
+                    MenuItem separator = new MenuItem("-");
+                    contextMenu.MenuItems.Add(separator);
 
-                    MenuItem mnu5 = new MenuItem("File Versions...");
-                    mnu5.Click += fileVersionsMenuItem;
-                    buttonmenu.MenuItems.Add(mnu5);
+                    MenuItem fileVersionsItem = new MenuItem("File Versions...");
+                    fileVersionsItem.Click += fileVersionsMenuItem;
+                    contextMenu.MenuItems.Add(fileVersionsItem);
 
-                    MenuItem mnu6 = new MenuItem("View Email...");
-                    mnu6.Click += emailContentMenuItem;
-                    buttonmenu.MenuItems.Add(mnu6);
+                    MenuItem viewEmailItem = new MenuItem("View Email...");
+                    viewEmailItem.Click += emailContentMenuItem;
+                    contextMenu.MenuItems.Add(viewEmailItem);
 
-                    MenuItem mnu7 = new MenuItem("Reply...");
-                    mnu7.Click += replyMenuItem;
-                    buttonmenu.MenuItems.Add(mnu7);
+                    MenuItem replyItem = new MenuItem("Reply...");
+                    replyItem.Click += replyMenuItem;
+                    contextMenu.MenuItems.Add(replyItem);
 
-                    MenuItem mnu8 = new MenuItem("Forward...");
-                    mnu8.Click += forwardMenuItem;
-                    buttonmenu.MenuItems.Add(mnu8);
+                    MenuItem forwardItem = new MenuItem("Forward...");
+                    forwardItem.Click += forwardMenuItem;
+                    contextMenu.MenuItems.Add(forwardItem);
                 }
 
 
-			    buttonmenu.Show(dataGridView, new Point(e.X, e.Y));
+			    contextMenu.Show(dataGridView, new Point(e.X, e.Y));
 			}
 
             return;
