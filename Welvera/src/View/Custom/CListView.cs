@@ -538,7 +538,7 @@ namespace Welvera.View.Custom
             {
                 bool currentSate = ((CFileItemCommon)dataGridView.Rows[currentMouseOverRow].Cells[0].Value).Favorite;
 
-                dataGridVidew_MouseClick_AdditionalFunc1(currentMouseOverRow);
+                selectClickedRow(currentMouseOverRow);
 
                 DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
 
@@ -566,7 +566,7 @@ namespace Welvera.View.Custom
             
             if (e.Button == MouseButtons.Right)
             {
-                dataGridVidew_MouseClick_AdditionalFunc1(currentMouseOverRow);
+                selectClickedRow(currentMouseOverRow);
 
 			    // The menu's favourite action is fixed at right-click time from the clicked row
 			    // and applied to the whole selection.
@@ -626,7 +626,7 @@ namespace Welvera.View.Custom
         /// A click on a row outside the selection replaces the selection with that row. A click
         /// inside keeps a multi-selection, so menu actions cover every selected row.
         /// </summary>
-        private void dataGridVidew_MouseClick_AdditionalFunc1(int currentMouseOverRow)
+        private void selectClickedRow(int currentMouseOverRow)
         {
             if (!dataGridView.Rows[currentMouseOverRow].Selected)
             {
