@@ -421,10 +421,10 @@ namespace Welvera.View.Custom
                             if (word != "" && word != " " && word != ".")
                             {
                                 List<string> foundPathsList = SearchFilesContents(word);
-                                SearchFileContentsResultForOneWord ss = new SearchFileContentsResultForOneWord();
-                                ss.word = word;
-                                ss.foundPathsList = foundPathsList;
-                                foundFiles.Add(ss);
+                                SearchFileContentsResultForOneWord wordResult = new SearchFileContentsResultForOneWord();
+                                wordResult.word = word;
+                                wordResult.foundPathsList = foundPathsList;
+                                foundFiles.Add(wordResult);
                             }
                         }
                     }
@@ -536,7 +536,7 @@ namespace Welvera.View.Custom
             // false.
             if (e.Button == MouseButtons.Left && (e.X >= 400))
             {
-                bool currentSate = ((CFileItemCommon)dataGridView.Rows[currentMouseOverRow].Cells[0].Value).Favorite;
+                bool currentState = ((CFileItemCommon)dataGridView.Rows[currentMouseOverRow].Cells[0].Value).Favorite;
 
                 selectClickedRow(currentMouseOverRow);
 
@@ -544,14 +544,14 @@ namespace Welvera.View.Custom
 
 				foreach (DataGridViewRow row in rows)
 				{
-                    CFileItemCommon row2 = (CFileItemCommon) row.Cells[0].Value;
-				    row2.Favorite = !currentSate;
+                    CFileItemCommon item = (CFileItemCommon) row.Cells[0].Value;
+				    item.Favorite = !currentState;
 				    CRowObject.Favorite arg = new CRowObject.Favorite();
-				    arg.state = row2.Favorite;
-				    arg.paths = new List<object>() { row2.attachment };
+				    arg.state = item.Favorite;
+				    arg.paths = new List<object>() { item.attachment };
 				    if (!objRow.SetFavorite(arg))
 				    {
-                        row2.Favorite = currentSate;
+                        item.Favorite = currentState;
 				    }
 				}
 
