@@ -392,7 +392,7 @@ namespace Welvera.View.Custom
         }
         public event OnTextBoxSearchTextChangedDelegate OnTextBoxSearchTextChanged;
 
-        string sSearchConditions = "";
+        string lastReportedSearchText = "";
         /// <summary>
         /// Volatile because the worker thread writes it and the UI thread reads it in TextChanged.
         /// </summary>
@@ -448,9 +448,9 @@ namespace Welvera.View.Custom
                                 // Subscribers are told only when the query differs from the last
                                 // one reported, so a search that ends on the same text adds no
                                 // second notification.
-                                if (sSearchConditions != textToSearch)
+                                if (lastReportedSearchText != textToSearch)
                                 {
-                                    sSearchConditions = textToSearch;
+                                    lastReportedSearchText = textToSearch;
                                     OnTextBoxSearchTextChanged(this, textToSearch, foundFiles);
                                     // The handler is expected to refill the grid, so an empty grid
                                     // after it returns means nothing matched.
@@ -693,7 +693,7 @@ namespace Welvera.View.Custom
         }
 
         
-        private bool scrollToDownListEventWas; 
+        private bool nextPagePending; 
         public delegate bool AskIfMorePagesExistsDelegate();
         public event AskIfMorePagesExistsDelegate AskIfMorePagesExists;
 
@@ -731,7 +731,7 @@ namespace Welvera.View.Custom
         /// </summary>
         private void paginationCode_OnScroll(ScrollEventArgs e)
         {
-            scrollToDownListEventWas = false;
+            nextPagePending = false;
             labelBottomInformationAboutReleaseMouseButton.Visible = false;
 
             // At the end when the visible rows reach the last one. Example: 20 rows, first shown
@@ -742,7 +742,7 @@ namespace Welvera.View.Custom
             {
                 if (AskIfMorePagesExists())
                 {
-                    scrollToDownListEventWas = true;
+                    nextPagePending = true;
                     labelBottomInformationAboutReleaseMouseButton.Visible = true;
                 }
             }
@@ -798,10 +798,10 @@ namespace Welvera.View.Custom
         {
             // Polls once a second. The next page is requested only after the mouse is released
             // while the end-of-list flag is still set.
-            if (scrollToDownListEventWas && Control.MouseButtons == MouseButtons.None)
+            if (nextPagePending && Control.MouseButtons == MouseButtons.None)
             {
                 labelBottomInformationAboutReleaseMouseButton.Visible = false;
-                scrollToDownListEventWas = false;
+                nextPagePending = false;
                 if (OnScrolledToEndOfList != null)
                     OnScrolledToEndOfList(this, null); //otwieramy kolejna strone
             }
