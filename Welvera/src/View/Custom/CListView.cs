@@ -350,8 +350,7 @@ namespace Welvera.View.Custom
         {
             for (int i = 0; i < dataGridView.RowCount; ++i)
             {
-                DataGridViewRow r = dataGridView.Rows[i];
-                r.Dispose();
+                dataGridView.Rows[i].Dispose();
             }
             dataGridView.Rows.Clear();
         }
@@ -877,15 +876,13 @@ namespace Welvera.View.Custom
         private ToolTip tooltipReply = new ToolTip();
         private void dataGridView_CellMouseMove(object sender, DataGridViewCellMouseEventArgs e)
         {
-            int xx = e.X;
-            int yy = e.Y;
 
 
 
 
             // Cell-relative coordinates of the sent-marker area. The tooltip appears only for
             // items marked Sent.
-            if ((xx > 380 && xx < 400) && (yy > 6 && yy < 26))
+            if ((e.X > 380 && e.X < 400) && (e.Y > 6 && e.Y < 26))
             {
                 DataGridViewRow row = dataGridView.Rows[e.RowIndex];
                 if (row != null)
