@@ -238,7 +238,7 @@ namespace Welvera.View.Custom
 			}
 		}
 		
-		private void addFavoriteMenuItem(object a, EventArgs e)
+		private void addFavoriteMenuItem(object sender, EventArgs e)
 		{
 			DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
 			List<object> objs = new List<object>();
@@ -264,7 +264,7 @@ namespace Welvera.View.Custom
 			dataGridView.Refresh();
 		}
 
-        private void copyMenuItem(object a, EventArgs e)
+        private void copyMenuItem(object sender, EventArgs e)
 		{
 			DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
 			List<object> objs = new List<object>();
@@ -277,7 +277,7 @@ namespace Welvera.View.Custom
 			objRow.Copy = objs;
 		}
 
-		private void emailContentMenuItem(object a, EventArgs e)
+		private void emailContentMenuItem(object sender, EventArgs e)
 		{
 			DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
 			List<object> objs = new List<object>();
@@ -290,7 +290,7 @@ namespace Welvera.View.Custom
 			objRow.EmailContent = objs;
 		}
 
-	    private void replyMenuItem(object a, EventArgs e)
+	    private void replyMenuItem(object sender, EventArgs e)
         {
             DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
             List<object> objs = new List<object>();
@@ -302,7 +302,7 @@ namespace Welvera.View.Custom
             objRow.Reply = objs;
         }
 
-        private void forwardMenuItem(object a, EventArgs e)
+        private void forwardMenuItem(object sender, EventArgs e)
         {
             DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
             List<object> objs = new List<object>();
@@ -314,7 +314,7 @@ namespace Welvera.View.Custom
             objRow.Forward = objs;
         }
 
-        private void fileVersionsMenuItem(object a, EventArgs e)
+        private void fileVersionsMenuItem(object sender, EventArgs e)
         {
             DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
             List<object> objs = new List<object>();
@@ -326,7 +326,7 @@ namespace Welvera.View.Custom
             objRow.FileVersion = objs;
         }
 
-	    private void deleteMenuItem(object a, EventArgs e)
+	    private void deleteMenuItem(object sender, EventArgs e)
 		{
 			DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
 			List<object> objs = new List<object>();
@@ -350,8 +350,7 @@ namespace Welvera.View.Custom
         {
             for (int i = 0; i < dataGridView.RowCount; ++i)
             {
-                DataGridViewRow r = dataGridView.Rows[i];
-                r.Dispose();
+                dataGridView.Rows[i].Dispose();
             }
             dataGridView.Rows.Clear();
         }
@@ -392,7 +391,7 @@ namespace Welvera.View.Custom
         }
         public event OnTextBoxSearchTextChangedDelegate OnTextBoxSearchTextChanged;
 
-        string sSearchConditions = "";
+        string lastReportedSearchText = "";
         /// <summary>
         /// Volatile because the worker thread writes it and the UI thread reads it in TextChanged.
         /// </summary>
@@ -421,10 +420,10 @@ namespace Welvera.View.Custom
                             if (word != "" && word != " " && word != ".")
                             {
                                 List<string> foundPathsList = SearchFilesContents(word);
-                                SearchFileContentsResultForOneWord ss = new SearchFileContentsResultForOneWord();
-                                ss.word = word;
-                                ss.foundPathsList = foundPathsList;
-                                foundFiles.Add(ss);
+                                SearchFileContentsResultForOneWord wordResult = new SearchFileContentsResultForOneWord();
+                                wordResult.word = word;
+                                wordResult.foundPathsList = foundPathsList;
+                                foundFiles.Add(wordResult);
                             }
                         }
                     }
@@ -448,9 +447,9 @@ namespace Welvera.View.Custom
                                 // Subscribers are told only when the query differs from the last
                                 // one reported, so a search that ends on the same text adds no
                                 // second notification.
-                                if (sSearchConditions != textToSearch)
+                                if (lastReportedSearchText != textToSearch)
                                 {
-                                    sSearchConditions = textToSearch;
+                                    lastReportedSearchText = textToSearch;
                                     OnTextBoxSearchTextChanged(this, textToSearch, foundFiles);
                                     // The handler is expected to refill the grid, so an empty grid
                                     // after it returns means nothing matched.
@@ -536,22 +535,22 @@ namespace Welvera.View.Custom
             // false.
             if (e.Button == MouseButtons.Left && (e.X >= 400))
             {
-                bool currentSate = ((CFileItemCommon)dataGridView.Rows[currentMouseOverRow].Cells[0].Value).Favorite;
+                bool currentState = ((CFileItemCommon)dataGridView.Rows[currentMouseOverRow].Cells[0].Value).Favorite;
 
-                dataGridVidew_MouseClick_AdditionalFunc1(currentMouseOverRow);
+                selectClickedRow(currentMouseOverRow);
 
                 DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
 
 				foreach (DataGridViewRow row in rows)
 				{
-                    CFileItemCommon row2 = (CFileItemCommon) row.Cells[0].Value;
-				    row2.Favorite = !currentSate;
+                    CFileItemCommon item = (CFileItemCommon) row.Cells[0].Value;
+				    item.Favorite = !currentState;
 				    CRowObject.Favorite arg = new CRowObject.Favorite();
-				    arg.state = row2.Favorite;
-				    arg.paths = new List<object>() { row2.attachment };
+				    arg.state = item.Favorite;
+				    arg.paths = new List<object>() { item.attachment };
 				    if (!objRow.SetFavorite(arg))
 				    {
-                        row2.Favorite = currentSate;
+                        item.Favorite = currentState;
 				    }
 				}
 
@@ -566,57 +565,57 @@ namespace Welvera.View.Custom
             
             if (e.Button == MouseButtons.Right)
             {
-                dataGridVidew_MouseClick_AdditionalFunc1(currentMouseOverRow);
+                selectClickedRow(currentMouseOverRow);
 
 			    // The menu's favourite action is fixed at right-click time from the clicked row
 			    // and applied to the whole selection.
 			    addFavoriteMenuItem_setThisFavoriteValueToSelected = !((CFileItemCommon)dataGridView.Rows[currentMouseOverRow].Cells[0].Value).Favorite;
-				string meinTextLike = "Add to Favorite";
+				string favoriteItemText = "Add to Favorite";
 				if (!addFavoriteMenuItem_setThisFavoriteValueToSelected)
-					meinTextLike = "Remove from Favorite";
-				ContextMenu buttonmenu = new ContextMenu();
+					favoriteItemText = "Remove from Favorite";
+				ContextMenu contextMenu = new ContextMenu();
 				
-				MenuItem mnu0 = new MenuItem(meinTextLike);
-				mnu0.Click += addFavoriteMenuItem;
-				buttonmenu.MenuItems.Add(mnu0);
+				MenuItem favoriteItem = new MenuItem(favoriteItemText);
+				favoriteItem.Click += addFavoriteMenuItem;
+				contextMenu.MenuItems.Add(favoriteItem);
 				
-				buttonmenu.MenuItems.Add("-");
+				contextMenu.MenuItems.Add("-");
 
-				MenuItem mnu1 = new MenuItem("Copy");
-				mnu1.Click += copyMenuItem;
-				buttonmenu.MenuItems.Add(mnu1);
+				MenuItem copyItem = new MenuItem("Copy");
+				copyItem.Click += copyMenuItem;
+				contextMenu.MenuItems.Add(copyItem);
 				
-				MenuItem mnu2 = new MenuItem("Delete");
-				mnu2.Click += deleteMenuItem;
-				buttonmenu.MenuItems.Add(mnu2);
+				MenuItem deleteItem = new MenuItem("Delete");
+				deleteItem.Click += deleteMenuItem;
+				contextMenu.MenuItems.Add(deleteItem);
 
                 DataGridViewSelectedRowCollection rows = dataGridView.SelectedRows;
                 // Version, email, reply and forward entries are offered only for a single selected
                 // row.
                 if (rows.Count == 1)
                 {
-                    MenuItem mnu4 = new MenuItem("-");
-                    buttonmenu.MenuItems.Add(mnu4);
+                    MenuItem separator = new MenuItem("-");
+                    contextMenu.MenuItems.Add(separator);
 
-                    MenuItem mnu5 = new MenuItem("File Versions...");
-                    mnu5.Click += fileVersionsMenuItem;
-                    buttonmenu.MenuItems.Add(mnu5);
+                    MenuItem fileVersionsItem = new MenuItem("File Versions...");
+                    fileVersionsItem.Click += fileVersionsMenuItem;
+                    contextMenu.MenuItems.Add(fileVersionsItem);
 
-                    MenuItem mnu6 = new MenuItem("View Email...");
-                    mnu6.Click += emailContentMenuItem;
-                    buttonmenu.MenuItems.Add(mnu6);
+                    MenuItem viewEmailItem = new MenuItem("View Email...");
+                    viewEmailItem.Click += emailContentMenuItem;
+                    contextMenu.MenuItems.Add(viewEmailItem);
 
-                    MenuItem mnu7 = new MenuItem("Reply...");
-                    mnu7.Click += replyMenuItem;
-                    buttonmenu.MenuItems.Add(mnu7);
+                    MenuItem replyItem = new MenuItem("Reply...");
+                    replyItem.Click += replyMenuItem;
+                    contextMenu.MenuItems.Add(replyItem);
 
-                    MenuItem mnu8 = new MenuItem("Forward...");
-                    mnu8.Click += forwardMenuItem;
-                    buttonmenu.MenuItems.Add(mnu8);
+                    MenuItem forwardItem = new MenuItem("Forward...");
+                    forwardItem.Click += forwardMenuItem;
+                    contextMenu.MenuItems.Add(forwardItem);
                 }
 
 
-			    buttonmenu.Show(dataGridView, new Point(e.X, e.Y));
+			    contextMenu.Show(dataGridView, new Point(e.X, e.Y));
 			}
 
             return;
@@ -626,7 +625,7 @@ namespace Welvera.View.Custom
         /// A click on a row outside the selection replaces the selection with that row. A click
         /// inside keeps a multi-selection, so menu actions cover every selected row.
         /// </summary>
-        private void dataGridVidew_MouseClick_AdditionalFunc1(int currentMouseOverRow)
+        private void selectClickedRow(int currentMouseOverRow)
         {
             if (!dataGridView.Rows[currentMouseOverRow].Selected)
             {
@@ -693,7 +692,7 @@ namespace Welvera.View.Custom
         }
 
         
-        private bool scrollToDownListEventWas; 
+        private bool nextPagePending; 
         public delegate bool AskIfMorePagesExistsDelegate();
         public event AskIfMorePagesExistsDelegate AskIfMorePagesExists;
 
@@ -731,7 +730,7 @@ namespace Welvera.View.Custom
         /// </summary>
         private void paginationCode_OnScroll(ScrollEventArgs e)
         {
-            scrollToDownListEventWas = false;
+            nextPagePending = false;
             labelBottomInformationAboutReleaseMouseButton.Visible = false;
 
             // At the end when the visible rows reach the last one. Example: 20 rows, first shown
@@ -742,7 +741,7 @@ namespace Welvera.View.Custom
             {
                 if (AskIfMorePagesExists())
                 {
-                    scrollToDownListEventWas = true;
+                    nextPagePending = true;
                     labelBottomInformationAboutReleaseMouseButton.Visible = true;
                 }
             }
@@ -798,10 +797,10 @@ namespace Welvera.View.Custom
         {
             // Polls once a second. The next page is requested only after the mouse is released
             // while the end-of-list flag is still set.
-            if (scrollToDownListEventWas && Control.MouseButtons == MouseButtons.None)
+            if (nextPagePending && Control.MouseButtons == MouseButtons.None)
             {
                 labelBottomInformationAboutReleaseMouseButton.Visible = false;
-                scrollToDownListEventWas = false;
+                nextPagePending = false;
                 if (OnScrolledToEndOfList != null)
                     OnScrolledToEndOfList(this, null); //otwieramy kolejna strone
             }
@@ -877,15 +876,13 @@ namespace Welvera.View.Custom
         private ToolTip tooltipReply = new ToolTip();
         private void dataGridView_CellMouseMove(object sender, DataGridViewCellMouseEventArgs e)
         {
-            int xx = e.X;
-            int yy = e.Y;
 
 
 
 
             // Cell-relative coordinates of the sent-marker area. The tooltip appears only for
             // items marked Sent.
-            if ((xx > 380 && xx < 400) && (yy > 6 && yy < 26))
+            if ((e.X > 380 && e.X < 400) && (e.Y > 6 && e.Y < 26))
             {
                 DataGridViewRow row = dataGridView.Rows[e.RowIndex];
                 if (row != null)
