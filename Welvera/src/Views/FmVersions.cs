@@ -20,14 +20,14 @@ namespace Welvera.Views
         /// <summary>
         /// The attachment whose versions are listed. AbsolutPath gives its local file.
         /// </summary>
-        private Attachment path;
+        private Attachment attachment;
         private static readonly ILog LOGGER = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        public FmVersions(Attachment path)
+        public FmVersions(Attachment attachment)
         {
             InitializeComponent();
             Client.TrackScreenView(GetType().Name);
-            this.path = path;
+            this.attachment = attachment;
             // Toggling TopMost brings the dialog to the front without keeping it above other
             // windows.
             TopMost = true;
@@ -45,7 +45,7 @@ namespace Welvera.Views
             this.listViewVersions.Items.Clear();
             // Without a matching account the list stays empty and the set-current button stays
             // disabled.
-            EmailAddress accountAddress = DataCache.emails.getByLocalPath(this.path.AbsolutPath());
+            EmailAddress accountAddress = DataCache.emails.getByLocalPath(this.attachment.AbsolutPath());
             if (accountAddress == null)
             {
                 return;
@@ -55,7 +55,7 @@ namespace Welvera.Views
             imageList.Images.Add("1", Properties.Resources.btnOk);
             this.listViewVersions.SmallImageList = imageList;
 
-            List<AttachmentVersion> versions = this.path.versions;
+            List<AttachmentVersion> versions = this.attachment.versions;
             int i = 0;
             foreach (var version in versions)
             {
@@ -74,17 +74,17 @@ namespace Welvera.Views
                     recipients = accountAddress.email;
                 }
 
-                ListViewItem item = new ListViewItem(new string[] { this.path.name, 
+                ListViewItem item = new ListViewItem(new string[] { this.attachment.name, 
                                   sender, recipients, 
                     DateUtil.timeStampToLocaDateTimeToShowForUserOrSetFileProperties(version.emailDate).ToString()
                 });
                 // Each row keeps its version in Tag, which the click, double-click and set-current
                 // handlers read back.
                 item.Tag = version;
-                MD5Checksum.getMD5Checksum(this.path.AbsolutPath());
+                MD5Checksum.getMD5Checksum(this.attachment.AbsolutPath());
                 // The counter i is 1-based and the version index 0-based. For example, index 2
                 // makes the third row bold. The double-click handler relies on this bold font.
-                if (i == (this.path.getCurrentVersionIndex() + 1))
+                if (i == (this.attachment.getCurrentVersionIndex() + 1))
                 {
                     item.Font = new Font(item.Font, FontStyle.Bold);
                 }
@@ -102,7 +102,7 @@ namespace Welvera.Views
             ListViewItem item = this.listViewVersions.SelectedItems[0];
             AttachmentVersion ver = (AttachmentVersion)item.Tag;
 
-            string md5Checksum = MD5Checksum.getMD5Checksum(this.path.AbsolutPath());
+            string md5Checksum = MD5Checksum.getMD5Checksum(this.attachment.AbsolutPath());
 
             // The local file is opened as-is when its checksum matches the chosen version or the
             // row is bold (the current version). Any other version is first fetched from the mail
@@ -332,21 +332,21 @@ namespace Welvera.Views
 
                 // All versions are cleared before the chosen one is flagged, so only this version
                 // is marked current when the attachment is stored.
-                this.path.resetCurrentVersion();
+                this.attachment.resetCurrentVersion();
                 ver.currentVersion = true;
-                this.path.addVersion(ver);
-                DataCache.files.add(this.path);
+                this.attachment.addVersion(ver);
+                DataCache.files.add(this.attachment);
                 try
                 {
                     // The old local copy is removed so the download writes the new current
                     // version. A failed delete, such as a missing file, is ignored.
-                    File.Delete(this.path.AbsolutPath());
+                    File.Delete(this.attachment.AbsolutPath());
                 }
                 catch { }
-                ImapOperations.DownloadFile_WhichExistsInDataCache(this.path, this.path.getCurrentVersionIndex(), false);
+                ImapOperations.DownloadFile_WhichExistsInDataCache(this.attachment, this.attachment.getCurrentVersionIndex(), false);
                 // The cached thumbnail belongs to the previous file content, so it is dropped.
-                DataCache.thumbnails.remove(this.path.AbsolutPath());
-                this.path.CreateOrRemoveHardLinkInFavoriteFolder();
+                DataCache.thumbnails.remove(this.attachment.AbsolutPath());
+                this.attachment.CreateOrRemoveHardLinkInFavoriteFolder();
                 // loadData touches the list and button, so it is marshalled onto the UI thread.
                 this.pictureBoxLoading.ControlInvoke(delegate()
                 {
@@ -371,7 +371,7 @@ namespace Welvera.Views
             ListViewItem item = this.listViewVersions.SelectedItems[0];
             AttachmentVersion ver = (AttachmentVersion)item.Tag;
             // The button is disabled when the chosen row is already the current version.
-            if (ver != null && this.path.getCurrentVersion().id == ver.id)
+            if (ver != null && this.attachment.getCurrentVersion().id == ver.id)
             {
                 this.buttonSetCurrent.Enabled = false;
                 return;
