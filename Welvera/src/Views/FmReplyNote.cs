@@ -141,9 +141,9 @@ namespace Welvera.Views
         /// <summary>
         /// Only the first element is used, so the list must not be empty.
         /// </summary>
-        public FmReplyNote(List<Attachment> message)
+        public FmReplyNote(List<Attachment> attachments)
         {
-            attachment = message[0];
+            attachment = attachments[0];
             InitializeComponent();
 
             labelTitle.Text = "Loading Email data...";
@@ -477,11 +477,11 @@ namespace Welvera.Views
             {
                 // The editor keeps its current content when the message has neither an HTML nor a
                 // plain body.
-                string temp = emailContent.GetHtmlBody();
-                if (string.IsNullOrEmpty(temp)) { temp = emailContent.Body; }
-                if (!string.IsNullOrEmpty(temp))
+                string body = emailContent.GetHtmlBody();
+                if (string.IsNullOrEmpty(body)) { body = emailContent.Body; }
+                if (!string.IsNullOrEmpty(body))
                 {
-                    htmlEditorControl.BodyHtml = temp;
+                    htmlEditorControl.BodyHtml = body;
                 }
             });
             #endregion
@@ -652,14 +652,14 @@ namespace Welvera.Views
                 {
                     #region populate To: Cc: Bcc:
                     string u = "";
-                    EmailAddress temp = DataCache.emails.getByLocalPath(att.AbsolutPath());
+                    EmailAddress account = DataCache.emails.getByLocalPath(att.AbsolutPath());
                     string userEmail = "";
                     // The own address comes from the cached account for this file, or else from
                     // the version's emailFolder. Null becomes "", so the ToLower calls below
                     // always have a string.
-                    if (temp != null)
+                    if (account != null)
                     {
-                        userEmail = temp.email;
+                        userEmail = account.email;
                     }
                     else
                     {
@@ -751,16 +751,16 @@ namespace Welvera.Views
         {
             if (emailContent.HasHtmlBody())
             {
-                string tem = emailContent.GetHtmlBody();
+                string html = emailContent.GetHtmlBody();
                 // The index is found in a lower-cased copy so "<BODY>" matches too, then used on
                 // the original text. Three line breaks go right after the tag. Only a bare
                 // "<body>" without attributes matches; otherwise the HTML is returned as is.
-                int indexOfHtmlTag = tem.ToLower().IndexOf("<body>");
-                if (indexOfHtmlTag != -1)
+                int indexOfBodyTag = html.ToLower().IndexOf("<body>");
+                if (indexOfBodyTag != -1)
                 {
-                    tem = tem.Insert(indexOfHtmlTag + "<body>".Length, "<br><br><br>");
+                    html = html.Insert(indexOfBodyTag + "<body>".Length, "<br><br><br>");
                 }
-                return tem;
+                return html;
             }
             else
             {
@@ -936,7 +936,7 @@ namespace Welvera.Views
             }
 
             bool result = false;
-            string tmp = labelTitle.Text;
+            string savedTitle = labelTitle.Text;
             labelTitle.Text = "Sending...";
             pictureBoxLoading.Visible = true;
             enableTextBoxes(false, false, true);
@@ -953,7 +953,7 @@ namespace Welvera.Views
                     {
                         pictureBoxLoading.Visible = false;                   
                         enableTextBoxes(true, true, false);
-                        labelTitle.Text = tmp;
+                        labelTitle.Text = savedTitle;
                         if (!result)
                         {
                             error();
