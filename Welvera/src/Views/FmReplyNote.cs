@@ -278,14 +278,12 @@ namespace Welvera.Views
 
         private void error()
         {
-            string message = "Your message could not be sent at this time.  Please try again.";
-            MessageBox.Show(message, "Error");
+            MessageBox.Show("Your message could not be sent at this time.  Please try again.", "Error");
         }
 
         private void success()
         {
-            string message = "Your message has been sent.";
-            MessageBox.Show(message, "Success");
+            MessageBox.Show("Your message has been sent.", "Success");
         }
 
         /// <summary>
@@ -651,7 +649,6 @@ namespace Welvera.Views
                 if (att != null)
                 {
                     #region populate To: Cc: Bcc:
-                    string u = "";
                     EmailAddress account = DataCache.emails.getByLocalPath(att.AbsolutPath());
                     string userEmail = "";
                     // The own address comes from the cached account for this file, or else from
@@ -666,7 +663,6 @@ namespace Welvera.Views
                         userEmail = att.getCurrentVersion().emailFolder;
                     }
                     if (String.IsNullOrEmpty(userEmail)) { userEmail = ""; }
-                    u = userEmail;
                     List<AttachmentAddress> recipients = att.getCurrentVersion().recipients;
                     autoCompleteTextBoxCC.Text = "";
                     autoCompleteTextBoxBCC.Text = "";
@@ -681,15 +677,15 @@ namespace Welvera.Views
                         {
                             autoCompleteTextBoxTO.Text = autoCompleteTextBoxTO.Text + ", <" + a.email + ">";
                         }
-                        if (a.type == AttachmentAddress.TypeOfAttachmentAddress.TO && a.email.ToLower() != u.ToLower())
+                        if (a.type == AttachmentAddress.TypeOfAttachmentAddress.TO && a.email.ToLower() != userEmail.ToLower())
                         {
                             autoCompleteTextBoxTO.Text = autoCompleteTextBoxTO.Text + ", <" + a.email + ">";
                         }
-                        if (a.type == AttachmentAddress.TypeOfAttachmentAddress.CC && a.email.ToLower() != u.ToLower())
+                        if (a.type == AttachmentAddress.TypeOfAttachmentAddress.CC && a.email.ToLower() != userEmail.ToLower())
                         {
                             autoCompleteTextBoxCC.Text = autoCompleteTextBoxCC.Text + ", <" + a.email + ">";
                         }
-                        if (a.type == AttachmentAddress.TypeOfAttachmentAddress.BCC && a.email.ToLower() != u.ToLower())
+                        if (a.type == AttachmentAddress.TypeOfAttachmentAddress.BCC && a.email.ToLower() != userEmail.ToLower())
                         {
                             autoCompleteTextBoxBCC.Text = autoCompleteTextBoxBCC.Text + ", <" + a.email + ">";
                         }
@@ -891,8 +887,7 @@ namespace Welvera.Views
 
             if (toAddressMultiple == null || Array.TrueForAll(toAddressMultiple, a => a.Trim().Length == 0))
             {
-                string tempMsg = "Missing 'To' field.";
-                MessageBox.Show(tempMsg, "Error");
+                MessageBox.Show("Missing 'To' field.", "Error");
                 return;
             }
 
