@@ -381,15 +381,15 @@ namespace Welvera.Views
             {
                 if (stateOfMostTextBoxes)
                 {
-                    (autoCompleteTextBoxTO).BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
-                    (autoCompleteTextBoxCC).BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
-                    (autoCompleteTextBoxBCC).BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
+                    autoCompleteTextBoxTO.BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
+                    autoCompleteTextBoxCC.BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
+                    autoCompleteTextBoxBCC.BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
                 }
                 else
                 {
-                    (autoCompleteTextBoxTO).BackColor = System.Drawing.Color.White;
-                    (autoCompleteTextBoxCC).BackColor = System.Drawing.Color.White;
-                    (autoCompleteTextBoxBCC).BackColor = System.Drawing.Color.White;
+                    autoCompleteTextBoxTO.BackColor = System.Drawing.Color.White;
+                    autoCompleteTextBoxCC.BackColor = System.Drawing.Color.White;
+                    autoCompleteTextBoxBCC.BackColor = System.Drawing.Color.White;
                 }
             });
         }
