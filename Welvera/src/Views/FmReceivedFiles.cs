@@ -109,10 +109,10 @@ namespace Welvera.Views {
             // Only an invalid credential makes the red label blink, toggling every 500 ms from its
             // hidden designer state.
             if (iconState != null && iconState.iconState == AppIconState.InvalidCredential) {
-                System.Windows.Forms.Timer myTimer = new System.Windows.Forms.Timer(components);
-                myTimer.Interval = 500;
-                myTimer.Tick += new EventHandler(blinkTimer_Tick);
-                myTimer.Start();
+                System.Windows.Forms.Timer blinkTimer = new System.Windows.Forms.Timer(components);
+                blinkTimer.Interval = 500;
+                blinkTimer.Tick += new EventHandler(blinkTimer_Tick);
+                blinkTimer.Start();
 
                 labelWarnErrors.Text = iconState.additionalText_canBeNull;
             }
@@ -165,18 +165,18 @@ namespace Welvera.Views {
         }
 
         private void cListView_ItemDoubleClickedEvent(object sender, int rowId, CFileItemCommon fileItem) {
-            string l_path = null;
+            string filePath = null;
             if (fileItem is CFileItemMailAttachment) {
                 if (!string.IsNullOrEmpty(fileItem.Path)) {
-                    l_path = fileItem.Path;
+                    filePath = fileItem.Path;
                 }
             } else if (fileItem is CFileItemVirtualAttachment) {
                 // A virtual attachment is looked for by file name directly under folderLocation.
                 // When it is absent, the download dialog is shown and nothing is opened in this
                 // call.
-                l_path = Path.Combine(Program.preferences.folderLocation, fileItem.FileName);
-                if (!File.Exists(l_path)) {
-                    l_path = null;
+                filePath = Path.Combine(Program.preferences.folderLocation, fileItem.FileName);
+                if (!File.Exists(filePath)) {
+                    filePath = null;
 
                     //open download dialogbox
                     FmOpenOrDownloadVirtualAttachment f = new FmOpenOrDownloadVirtualAttachment(fileItem.id, fileItem.FileName);
@@ -188,13 +188,13 @@ namespace Welvera.Views {
 
             }
 
-            if (l_path != null) {
+            if (filePath != null) {
                 AutoMeasurement.Client.TrackEvent("Item double click (open file)", "Usage Monitoring");
                 // The file opens through its shell association on a background thread, and any
                 // exception from starting it is ignored.
                 new Thread(() =>  {
                     try {
-                        FileUtils.openWithShell(l_path);    
+                        FileUtils.openWithShell(filePath);    
                     } catch (Exception) { }
                 }) { IsBackground = true }.Start();
                 
@@ -227,25 +227,25 @@ namespace Welvera.Views {
             }
 
             //suppose that if its a primary email it's in the receiving files
-            String retour = Program.preferences.folderLocation;
+            String path = Program.preferences.folderLocation;
 
             //if it's not a primary email add the account folder
             if (!emailModel.primary) {
-                retour = Path.Combine(retour, emailModel.email);
+                path = Path.Combine(path, emailModel.email);
             }
 
             //add the file's folder
             if (!"inbox".Equals(attVers.emailFolder.ToLower())) {
-                retour = Path.Combine(retour, attVers.emailFolder);
+                path = Path.Combine(path, attVers.emailFolder);
             }
 
             //add the file path
             String fileName = attVers.name;
             if (!String.IsNullOrWhiteSpace(fileName)) {
-                retour = Path.Combine(retour, fileName);
+                path = Path.Combine(path, fileName);
             }
 
-            return retour;
+            return path;
         }
 
         private bool addToFavorite_Click(object sender, ClickArgs e) {
@@ -313,8 +313,8 @@ namespace Welvera.Views {
                     pseudoForm.Show();
                     pseudoForm.TopMost = true;
                     pseudoForm.TopMost = false; // To fix Minimizing Main Window
-                    using (var splash = new FmReplyNote((Attachment)((List<object>)e.Path)[0])) {
-                        splash.ShowDialog(pseudoForm);
+                    using (var replyNote = new FmReplyNote((Attachment)((List<object>)e.Path)[0])) {
+                        replyNote.ShowDialog(pseudoForm);
                     }
                     pseudoForm.Dispose();
                 } catch (Exception ex) {
@@ -334,8 +334,8 @@ namespace Welvera.Views {
                     pseudoForm.Show();
                     pseudoForm.TopMost = true;
                     pseudoForm.TopMost = false; // To fix Minimizing Main Window
-                    using (var splash = new FmReplyNote((Attachment)((List<Object>)e.Path)[0], FmReplyNote.FormType.REPLY)) {
-                        splash.ShowDialog(pseudoForm);
+                    using (var replyNote = new FmReplyNote((Attachment)((List<Object>)e.Path)[0], FmReplyNote.FormType.REPLY)) {
+                        replyNote.ShowDialog(pseudoForm);
                     }
                     pseudoForm.Dispose();
                 } catch (Exception ex) {
@@ -355,8 +355,8 @@ namespace Welvera.Views {
                     pseudoForm.Show();
                     pseudoForm.TopMost = true;
                     pseudoForm.TopMost = false; // To fix Minimizing Main Window
-                    using (var splash = new FmReplyNote((Attachment)((List<Object>)e.Path)[0], FmReplyNote.FormType.FORWARD)) {
-                        splash.ShowDialog(pseudoForm);
+                    using (var replyNote = new FmReplyNote((Attachment)((List<Object>)e.Path)[0], FmReplyNote.FormType.FORWARD)) {
+                        replyNote.ShowDialog(pseudoForm);
                     }
                     pseudoForm.Dispose();
                 } catch (Exception ex) {
@@ -407,9 +407,9 @@ namespace Welvera.Views {
             AutoMeasurement.Client.TrackEvent("Delete file click", "Usage Monitoring");
             
             // The confirmation wording switches between singular and plural by selection count.
-            String auxMessage = ((List<Object>)e.Path).Count == 1 ? "the selected file" : "the selected files";
+            String selectionText = ((List<Object>)e.Path).Count == 1 ? "the selected file" : "the selected files";
             //can reach here by rightclicking and also from the properties window
-            if (MessageBox.Show("Are you sure you want to delete " + auxMessage + "?", "Delete Files", MessageBoxButtons.YesNo) != DialogResult.Yes) {
+            if (MessageBox.Show("Are you sure you want to delete " + selectionText + "?", "Delete Files", MessageBoxButtons.YesNo) != DialogResult.Yes) {
                 return false;
             }
 
@@ -435,11 +435,11 @@ namespace Welvera.Views {
                     lock (FmReplyNote.listOfShownFmReplyNotes_useLock) {
                         foreach (FmReplyNote fm in FmReplyNote.listOfShownFmReplyNotes_useLock) {
                             if (fm.attachment.Equals(att)) {
-                                Action DoAction = delegate () {
+                                Action closeNote = delegate () {
                                     fm.removeFromlist = false;
                                     fm.Close();
                                 };
-                                GUIUtils.ControlInvoke(fm, DoAction);
+                                GUIUtils.ControlInvoke(fm, closeNote);
                                 FmReplyNote.listOfShownFmReplyNotes_useLock.Remove(fm);
                                 break;
                             }
@@ -470,18 +470,18 @@ namespace Welvera.Views {
 
             if (searchText == "") { searchText = null; }
 
-            int cpt = 0;
+            int pageRowCount = 0;
             // Rows are collected here and added in one ControlInvoke call rather than one call per
             // row.
             List<CFileItemCommon> cFileItemsToDisplay = new List<CFileItemCommon>(); // to mearge clistview writes to avoid create GUI race conditions
 
             int i;
             for ( i =  listPopulatedLastIndex; i < allItems.Count; i++) {
-                IBaseModel att0 = allItems[i];
+                IBaseModel model = allItems[i];
                 
 
                 try {
-                    Attachment att = (Attachment)att0;
+                    Attachment att = (Attachment)model;
                     if (att.deleted) { continue; }
                     var path = att.AbsolutPath();
 
@@ -513,7 +513,7 @@ namespace Welvera.Views {
 
                     // Virtual items carry placeholder texts and take their thumbnail by file name,
                     // while mail attachments take theirs by full path.
-                    if (att0 is VirtualAttachment) {  
+                    if (model is VirtualAttachment) {  
                         item = new CFileItemVirtualAttachment() {
                             Image = DataCache.thumbnails.get(att.name),
                             Sender = "no sender available in virtual item",
@@ -522,10 +522,10 @@ namespace Welvera.Views {
                             Subject = "no subject available in virtual item",
                         };
                     } else {
-                        var aux = new CFileItemMailAttachment();
-                        aux.Path = path;
-                        aux.Image = DataCache.thumbnails.get(path);
-                        aux.Subject = att.getCurrentVersion().subject;
+                        var mailItem = new CFileItemMailAttachment();
+                        mailItem.Path = path;
+                        mailItem.Image = DataCache.thumbnails.get(path);
+                        mailItem.Subject = att.getCurrentVersion().subject;
                         string senderAndMail = att.getCurrentVersion().getSenderName();
                         // Falls back from the sender name to the sender address, then to an empty
                         // string.
@@ -535,19 +535,19 @@ namespace Welvera.Views {
                         if (String.IsNullOrEmpty(senderAndMail)) {
                             senderAndMail = "";
                         }
-                        aux.Sender = senderAndMail;
-                        aux.Email = emailFolder;
+                        mailItem.Sender = senderAndMail;
+                        mailItem.Email = emailFolder;
 
-                        item = aux;
+                        item = mailItem;
                     }
 
 
 
                     //we are sure that the item is used 
                     {
-                        string auxAttDate = att.GetAttachmentStringDateAsUserString();
-                        if (String.IsNullOrEmpty(auxAttDate)) {
-                            auxAttDate = "";
+                        string attDate = att.GetAttachmentStringDateAsUserString();
+                        if (String.IsNullOrEmpty(attDate)) {
+                            attDate = "";
                         }
                         string attExtension = att.extension;
                         if (String.IsNullOrEmpty(attExtension)) {
@@ -559,7 +559,7 @@ namespace Welvera.Views {
                             attExtension = attExtension.Substring(1);
                         }
 
-                        var attDetails = auxAttDate + " | " + attExtension + " | " + FileUtils.getShortFileSize(att.getCurrentVersion().size);
+                        var attDetails = attDate + " | " + attExtension + " | " + FileUtils.getShortFileSize(att.getCurrentVersion().size);
 
                         item.Details = attDetails;
                         item.Favorite = att.favorite;
@@ -567,11 +567,11 @@ namespace Welvera.Views {
                         item.attachment = att;
 
                         string sendingMail = att.getCurrentVersion().getEmailSender();
-                        EmailAddress senderAttMail = DataCache.emails.get(sendingMail);
+                        EmailAddress senderAccount = DataCache.emails.get(sendingMail);
 
                         // Marked as sent when the sender address is one of the accounts held in
                         // DataCache.emails.
-                        item.Sent = (senderAttMail != null);
+                        item.Sent = (senderAccount != null);
                         item.DateTimeCreated = att.getCurrentVersion().emailDate;
                         item.id = att.id;
                         cFileItemsToDisplay.Add(item);
@@ -584,8 +584,8 @@ namespace Welvera.Views {
                 // `continue` (deleted, filtered out, missing on disk or changed) do not count, but
                 // rows that threw do. A page therefore holds at most pageSize rows and may scan
                 // many more items.
-                cpt++;
-                if (cpt >= pageSize) {
+                pageRowCount++;
+                if (pageRowCount >= pageSize) {
                     break;
                 }
 
@@ -647,14 +647,14 @@ namespace Welvera.Views {
                 // are skipped. Every word must match somewhere (AND). Each word uses only the
                 // content-search result stored for that exact word.
                 var words = searchText.Split(' ');
-                bool aux_fullmatch = true;
+                bool allWordsMatch = true;
                 foreach (var oneWordToSearch in words) {
                     if (oneWordToSearch != "" && oneWordToSearch != " ") {
                         CListView.SearchFileContentsResultForOneWord searchInExternalFiles_results_forOneWord = null;
                         if(foundFilePathsWithMatchingContent_nullToNotUse != null) {
-                            foreach (var searchInExternalFiles_results_forOneWord0 in foundFilePathsWithMatchingContent_nullToNotUse) {
-                                if (searchInExternalFiles_results_forOneWord0.word == oneWordToSearch) {
-                                    searchInExternalFiles_results_forOneWord = searchInExternalFiles_results_forOneWord0;
+                            foreach (var wordResults in foundFilePathsWithMatchingContent_nullToNotUse) {
+                                if (wordResults.word == oneWordToSearch) {
+                                    searchInExternalFiles_results_forOneWord = wordResults;
                                     break;
                                 }
                             }
@@ -666,12 +666,12 @@ namespace Welvera.Views {
                         
                         var aux_word_match = searchFilterIsMatchForOneWord(att, oneWordToSearch, att_email_field, searchInExternalFiles_results_forCurrentWord);
                         if (aux_word_match == false) {
-                            aux_fullmatch = false;
+                            allWordsMatch = false;
                             break;
                         }
                     }
                 }
-                return aux_fullmatch;                
+                return allWordsMatch;                
             } catch (Exception ex) {
                 LOGGER.Error(ex.Message, ex);
                 // Any exception, for example a null subject or email folder in the lookups below,
@@ -692,13 +692,13 @@ namespace Welvera.Views {
                 attachments = DataCache.files.getAll(loadedAscending);
                 virtualAttachments = DataCache.virtualFiles.getAll(loadedAscending);
 
-                var allItems0 = new List<IBaseModel>();
-                allItems0.AddRange(attachments);
-                allItems0.AddRange(virtualAttachments);
+                var loadedItems = new List<IBaseModel>();
+                loadedItems.AddRange(attachments);
+                loadedItems.AddRange(virtualAttachments);
                 // allItems is replaced only once the full list is built, so readers see either the
                 // previous list or a complete new one. It stays null until the first load
                 // finishes.
-                this.allItems = allItems0;
+                this.allItems = loadedItems;
 
                 this.foundFilePathsWithMatchingContentToUse = null;
                 GUIUtils.ControlInvoke(this, () => {
@@ -718,7 +718,7 @@ namespace Welvera.Views {
                 if (availableHeight > 768) {
                     availableHeight = 768;
                 }
-                var offsetHeight = cListView.TopHeaderHeight + 3; //some space used must be removed to not have 3 full rows and a little plus of the third row ( in this case cpt value must be adjusted)
+                var offsetHeight = cListView.TopHeaderHeight + 3; //some space used must be removed to not have 3 full rows and a little plus of the third row ( in this case pageRowCount value must be adjusted)
                 // The height is snapped to whole 84-pixel rows below the header, using at most 768
                 // pixels of working area. For example, with a 1040-pixel working area and
                 // offsetHeight 43: (768 - 43) / 84 = 8 rows, so Height = 43 + 672 = 715.
