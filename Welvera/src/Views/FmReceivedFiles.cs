@@ -390,8 +390,7 @@ namespace Welvera.Views {
 
            
             try {
-                List<string> res = WindowsSearchUtils.getFilesContent(Program.preferences.folderLocation, searchText);                
-                return res;
+                return WindowsSearchUtils.getFilesContent(Program.preferences.folderLocation, searchText);
             }
             catch (Exception ex) {
                 LOGGER.Error(ex.Message, ex);
@@ -489,16 +488,14 @@ namespace Welvera.Views {
                     // The email column shows the owning account's address when the path maps to a
                     // known account, otherwise the version's email folder, and never null.
                     EmailAddress emailBelongTo = DataCache.emails.getByLocalPath(path);
-                    string emailFolder_l = "";
                     if (emailBelongTo != null) {
-                        emailFolder_l = emailBelongTo.email;
+                        emailFolder = emailBelongTo.email;
                     } else {
-                        emailFolder_l = att.getCurrentVersion().emailFolder;
+                        emailFolder = att.getCurrentVersion().emailFolder;
                     }
-                    if (String.IsNullOrEmpty(emailFolder_l) == true) {
-                        emailFolder_l = "";
+                    if (String.IsNullOrEmpty(emailFolder) == true) {
+                        emailFolder = "";
                     }
-                    emailFolder = emailFolder_l;
                     // The search filter runs before the disk checks. An empty search text was
                     // already turned into null, meaning no filtering.
                     if (searchText != null && !searchFilterIsMatch(att, searchText, emailFolder, foundFilePathsWithMatchingContent_nullToNotUse)) { continue; }
@@ -559,9 +556,7 @@ namespace Welvera.Views {
                             attExtension = attExtension.Substring(1);
                         }
 
-                        var attDetails = attDate + " | " + attExtension + " | " + FileUtils.getShortFileSize(att.getCurrentVersion().size);
-
-                        item.Details = attDetails;
+                        item.Details = attDate + " | " + attExtension + " | " + FileUtils.getShortFileSize(att.getCurrentVersion().size);
                         item.Favorite = att.favorite;
                         item.FileName = att.name;
                         item.attachment = att;
@@ -664,8 +659,7 @@ namespace Welvera.Views {
                             searchInExternalFiles_results_forCurrentWord = searchInExternalFiles_results_forOneWord.foundPathsList;
                         }
                         
-                        var aux_word_match = searchFilterIsMatchForOneWord(att, oneWordToSearch, att_email_field, searchInExternalFiles_results_forCurrentWord);
-                        if (aux_word_match == false) {
+                        if (!searchFilterIsMatchForOneWord(att, oneWordToSearch, att_email_field, searchInExternalFiles_results_forCurrentWord)) {
                             allWordsMatch = false;
                             break;
                         }
