@@ -284,10 +284,9 @@ namespace Welvera.Views {
             if (((List<Object>)e.Path).Count != 1) { return false; }
             new Thread(new ThreadStart(delegate {
                 try {
-                    Form pseudoForm = null;
                     // Each dialog runs on its own STA thread with a message loop, owned by a
                     // minimized form hidden from the taskbar.
-                    pseudoForm = new Form() { ShowInTaskbar = false, WindowState = FormWindowState.Minimized, StartPosition = FormStartPosition.CenterScreen, Icon = Resources.Logo };
+                    Form pseudoForm = new Form() { ShowInTaskbar = false, WindowState = FormWindowState.Minimized, StartPosition = FormStartPosition.CenterScreen, Icon = Resources.Logo };
                     pseudoForm.Show();
                     pseudoForm.TopMost = true;
                     pseudoForm.TopMost = false; // To fix Minimizing Main Window
@@ -308,8 +307,7 @@ namespace Welvera.Views {
             if (((List<Object>)e.Path).Count != 1) { return false; }
             new Thread(new ThreadStart(delegate {
                 try {
-                    Form pseudoForm = null;
-                    pseudoForm = new Form() { ShowInTaskbar = false, WindowState = FormWindowState.Minimized, StartPosition = FormStartPosition.CenterScreen, Icon = Resources.Logo };
+                    Form pseudoForm = new Form() { ShowInTaskbar = false, WindowState = FormWindowState.Minimized, StartPosition = FormStartPosition.CenterScreen, Icon = Resources.Logo };
                     pseudoForm.Show();
                     pseudoForm.TopMost = true;
                     pseudoForm.TopMost = false; // To fix Minimizing Main Window
@@ -329,8 +327,7 @@ namespace Welvera.Views {
             if (((List<Object>)e.Path).Count != 1) { return false; }
             new Thread(new ThreadStart(delegate {
                 try {
-                    Form pseudoForm = null;
-                    pseudoForm = new Form() { ShowInTaskbar = false, WindowState = FormWindowState.Minimized, StartPosition = FormStartPosition.CenterScreen, Icon = Resources.Logo };
+                    Form pseudoForm = new Form() { ShowInTaskbar = false, WindowState = FormWindowState.Minimized, StartPosition = FormStartPosition.CenterScreen, Icon = Resources.Logo };
                     pseudoForm.Show();
                     pseudoForm.TopMost = true;
                     pseudoForm.TopMost = false; // To fix Minimizing Main Window
@@ -350,8 +347,7 @@ namespace Welvera.Views {
             if (((List<Object>)e.Path).Count != 1) { return false; }
             new Thread(new ThreadStart(delegate {
                 try {
-                    Form pseudoForm = null;
-                    pseudoForm = new Form() { ShowInTaskbar = false, WindowState = FormWindowState.Minimized, StartPosition = FormStartPosition.CenterScreen, Icon = Resources.Logo };
+                    Form pseudoForm = new Form() { ShowInTaskbar = false, WindowState = FormWindowState.Minimized, StartPosition = FormStartPosition.CenterScreen, Icon = Resources.Logo };
                     pseudoForm.Show();
                     pseudoForm.TopMost = true;
                     pseudoForm.TopMost = false; // To fix Minimizing Main Window
