@@ -141,9 +141,9 @@ namespace Welvera.Views
         /// <summary>
         /// Only the first element is used, so the list must not be empty.
         /// </summary>
-        public FmReplyNote(List<Attachment> message)
+        public FmReplyNote(List<Attachment> attachments)
         {
-            attachment = message[0];
+            attachment = attachments[0];
             InitializeComponent();
 
             labelTitle.Text = "Loading Email data...";
@@ -278,14 +278,12 @@ namespace Welvera.Views
 
         private void error()
         {
-            string message = "Your message could not be sent at this time.  Please try again.";
-            MessageBox.Show(message, "Error");
+            MessageBox.Show("Your message could not be sent at this time.  Please try again.", "Error");
         }
 
         private void success()
         {
-            string message = "Your message has been sent.";
-            MessageBox.Show(message, "Success");
+            MessageBox.Show("Your message has been sent.", "Success");
         }
 
         /// <summary>
@@ -383,15 +381,15 @@ namespace Welvera.Views
             {
                 if (stateOfMostTextBoxes)
                 {
-                    (autoCompleteTextBoxTO).BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
-                    (autoCompleteTextBoxCC).BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
-                    (autoCompleteTextBoxBCC).BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
+                    autoCompleteTextBoxTO.BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
+                    autoCompleteTextBoxCC.BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
+                    autoCompleteTextBoxBCC.BackColor = System.Drawing.Color.FromArgb(249, 249, 249);
                 }
                 else
                 {
-                    (autoCompleteTextBoxTO).BackColor = System.Drawing.Color.White;
-                    (autoCompleteTextBoxCC).BackColor = System.Drawing.Color.White;
-                    (autoCompleteTextBoxBCC).BackColor = System.Drawing.Color.White;
+                    autoCompleteTextBoxTO.BackColor = System.Drawing.Color.White;
+                    autoCompleteTextBoxCC.BackColor = System.Drawing.Color.White;
+                    autoCompleteTextBoxBCC.BackColor = System.Drawing.Color.White;
                 }
             });
         }
@@ -477,11 +475,11 @@ namespace Welvera.Views
             {
                 // The editor keeps its current content when the message has neither an HTML nor a
                 // plain body.
-                string temp = emailContent.GetHtmlBody();
-                if (string.IsNullOrEmpty(temp)) { temp = emailContent.Body; }
-                if (!string.IsNullOrEmpty(temp))
+                string body = emailContent.GetHtmlBody();
+                if (string.IsNullOrEmpty(body)) { body = emailContent.Body; }
+                if (!string.IsNullOrEmpty(body))
                 {
-                    htmlEditorControl.BodyHtml = temp;
+                    htmlEditorControl.BodyHtml = body;
                 }
             });
             #endregion
@@ -651,22 +649,20 @@ namespace Welvera.Views
                 if (att != null)
                 {
                     #region populate To: Cc: Bcc:
-                    string u = "";
-                    EmailAddress temp = DataCache.emails.getByLocalPath(att.AbsolutPath());
+                    EmailAddress account = DataCache.emails.getByLocalPath(att.AbsolutPath());
                     string userEmail = "";
                     // The own address comes from the cached account for this file, or else from
                     // the version's emailFolder. Null becomes "", so the ToLower calls below
                     // always have a string.
-                    if (temp != null)
+                    if (account != null)
                     {
-                        userEmail = temp.email;
+                        userEmail = account.email;
                     }
                     else
                     {
                         userEmail = att.getCurrentVersion().emailFolder;
                     }
                     if (String.IsNullOrEmpty(userEmail)) { userEmail = ""; }
-                    u = userEmail;
                     List<AttachmentAddress> recipients = att.getCurrentVersion().recipients;
                     autoCompleteTextBoxCC.Text = "";
                     autoCompleteTextBoxBCC.Text = "";
@@ -681,15 +677,15 @@ namespace Welvera.Views
                         {
                             autoCompleteTextBoxTO.Text = autoCompleteTextBoxTO.Text + ", <" + a.email + ">";
                         }
-                        if (a.type == AttachmentAddress.TypeOfAttachmentAddress.TO && a.email.ToLower() != u.ToLower())
+                        if (a.type == AttachmentAddress.TypeOfAttachmentAddress.TO && a.email.ToLower() != userEmail.ToLower())
                         {
                             autoCompleteTextBoxTO.Text = autoCompleteTextBoxTO.Text + ", <" + a.email + ">";
                         }
-                        if (a.type == AttachmentAddress.TypeOfAttachmentAddress.CC && a.email.ToLower() != u.ToLower())
+                        if (a.type == AttachmentAddress.TypeOfAttachmentAddress.CC && a.email.ToLower() != userEmail.ToLower())
                         {
                             autoCompleteTextBoxCC.Text = autoCompleteTextBoxCC.Text + ", <" + a.email + ">";
                         }
-                        if (a.type == AttachmentAddress.TypeOfAttachmentAddress.BCC && a.email.ToLower() != u.ToLower())
+                        if (a.type == AttachmentAddress.TypeOfAttachmentAddress.BCC && a.email.ToLower() != userEmail.ToLower())
                         {
                             autoCompleteTextBoxBCC.Text = autoCompleteTextBoxBCC.Text + ", <" + a.email + ">";
                         }
@@ -751,16 +747,16 @@ namespace Welvera.Views
         {
             if (emailContent.HasHtmlBody())
             {
-                string tem = emailContent.GetHtmlBody();
+                string html = emailContent.GetHtmlBody();
                 // The index is found in a lower-cased copy so "<BODY>" matches too, then used on
                 // the original text. Three line breaks go right after the tag. Only a bare
                 // "<body>" without attributes matches; otherwise the HTML is returned as is.
-                int indexOfHtmlTag = tem.ToLower().IndexOf("<body>");
-                if (indexOfHtmlTag != -1)
+                int indexOfBodyTag = html.ToLower().IndexOf("<body>");
+                if (indexOfBodyTag != -1)
                 {
-                    tem = tem.Insert(indexOfHtmlTag + "<body>".Length, "<br><br><br>");
+                    html = html.Insert(indexOfBodyTag + "<body>".Length, "<br><br><br>");
                 }
-                return tem;
+                return html;
             }
             else
             {
@@ -891,8 +887,7 @@ namespace Welvera.Views
 
             if (toAddressMultiple == null || Array.TrueForAll(toAddressMultiple, a => a.Trim().Length == 0))
             {
-                string tempMsg = "Missing 'To' field.";
-                MessageBox.Show(tempMsg, "Error");
+                MessageBox.Show("Missing 'To' field.", "Error");
                 return;
             }
 
@@ -936,7 +931,7 @@ namespace Welvera.Views
             }
 
             bool result = false;
-            string tmp = labelTitle.Text;
+            string savedTitle = labelTitle.Text;
             labelTitle.Text = "Sending...";
             pictureBoxLoading.Visible = true;
             enableTextBoxes(false, false, true);
@@ -953,7 +948,7 @@ namespace Welvera.Views
                     {
                         pictureBoxLoading.Visible = false;                   
                         enableTextBoxes(true, true, false);
-                        labelTitle.Text = tmp;
+                        labelTitle.Text = savedTitle;
                         if (!result)
                         {
                             error();
