@@ -23,35 +23,35 @@ namespace Welvera.WSClient
             // All numeric arguments must be boxed Int64. list[2] is sent as "items" and list[3] as
             // "page", and zero or less omits each one.
             long fileId = (Int64)list[1];
-            long page = (Int64)list[2];
-            long pageIndex = (Int64)list[3];
-            bool fileIdActive = false;
-            long fileIdValue = 0;
+            long items = (Int64)list[2];
+            long page = (Int64)list[3];
+            bool hasDate = false;
+            long date = 0;
             // A fifth argument is always sent as "date", even when it is zero.
             if (list.Length >= 5)
             {
-                fileIdActive = true;
-                fileIdValue = (Int64)list[4];
+                hasDate = true;
+                date = (Int64)list[4];
             }
 
             WSAuthRequest request = new WSAuthRequest();
             request.action = ActionType.GET_FILES;
             request.accessToken = accessToken;
-            if (pageIndex > 0)
-            {
-                request.request.Add("page", pageIndex.ToString());
-            }
             if (page > 0)
             {
-                request.request.Add("items", page.ToString());
+                request.request.Add("page", page.ToString());
+            }
+            if (items > 0)
+            {
+                request.request.Add("items", items.ToString());
             }
             if (fileId > 0)
             {
                 request.request.Add("id", fileId.ToString());
             }
-            if (fileIdActive)
+            if (hasDate)
             {
-                request.request.Add("date", fileIdValue.ToString());
+                request.request.Add("date", date.ToString());
             }
 
             return request.toJson();
