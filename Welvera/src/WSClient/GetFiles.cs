@@ -69,7 +69,7 @@ namespace Welvera.WSClient
                 DataCache.files.add(att);
             }
             // An empty page returns null, not an empty list.
-            if (((JContainer)att_files).Count > 0)
+            if (att_files.Count > 0)
             {
                 return attachments;
             }

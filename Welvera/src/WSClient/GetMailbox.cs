@@ -46,7 +46,7 @@ namespace Welvera.WSClient
 
             foreach (JToken objJ in arr_mails)
             {
-                EmailAddress email = (EmailAddress)JSONUtils.decode<EmailAddress>(((object)objJ).ToString());
+                EmailAddress email = JSONUtils.decode<EmailAddress>(objJ.ToString());
                 // Each address is cached and also returned.
                 DataCache.emails.add(email);
                 emails.Add(email);

@@ -67,7 +67,7 @@ namespace Welvera.WSClient
                 foreach (JToken objReci in arr_recipient)
                 {
                     // Each decoded recipient is added to the shared cache as well as returned.
-                    Recipient recp = (Recipient)JSONUtils.decode<Recipient>(((object)objReci).ToString());
+                    Recipient recp = JSONUtils.decode<Recipient>(objReci.ToString());
                     DataCache.recipients.add(recp);
                     recipients.Add(recp);
                 }

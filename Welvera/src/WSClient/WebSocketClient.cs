@@ -552,7 +552,7 @@ namespace Welvera.WSClient {
         }
 
         protected void webSocketClient_Error(Object sender, WebSocketSharp.ErrorEventArgs e) {
-            LOGGER.Error(((Object)e).GetType() + ":" + e.Message + Environment.NewLine + ((Object)e).ToString());
+            LOGGER.Error(e.GetType() + ":" + e.Message + Environment.NewLine + e.ToString());
 
             if (Program.appIcon != null) {
                 Program.appIcon.ReleaseState(connectingToServerState);
