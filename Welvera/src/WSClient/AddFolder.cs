@@ -39,9 +39,7 @@ namespace Welvera.WSClient
         {
             // The folder arrives as JSON text, not as an object, and is decoded here.
             String folderS = (String)param.response["folder"];
-            Folder folder = JSONUtils.decode<Folder>(folderS);
-
-            return folder;
+            return JSONUtils.decode<Folder>(folderS);
         }
     }
 }

@@ -60,8 +60,7 @@ namespace Welvera.WSClient
             if (param.response.ContainsKey("email"))
             {
                 JObject jsonMailbox = (JObject)param.response["email"];
-                String emailId = (String)jsonMailbox["id"];
-                return emailId;
+                return (String)jsonMailbox["id"];
             }
 
             return null;

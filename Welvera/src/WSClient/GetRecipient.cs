@@ -59,7 +59,7 @@ namespace Welvera.WSClient
         {
             Dictionary<String, Object> response = param.response;
             // Never null. A reply without recipients gives an empty list.
-            List<Recipient> recipients = new List<Recipient>(); ;
+            List<Recipient> recipients = new List<Recipient>();
 
             if (response.ContainsKey("recipients"))
             {

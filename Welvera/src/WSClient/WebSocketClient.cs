@@ -211,8 +211,7 @@ namespace Welvera.WSClient {
             message.accessToken = this.user.accessToken;
             message.request.Add("id", id);
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestAddFolder(String id) {
@@ -221,8 +220,7 @@ namespace Welvera.WSClient {
             message.accessToken = this.user.accessToken;
             message.request.Add("id", id);
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestGetFolder(String type) {
@@ -231,8 +229,7 @@ namespace Welvera.WSClient {
             message.accessToken = this.user.accessToken;
             message.request.Add("type", type);
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestAddFavorite(Attachment attachment) {
@@ -252,8 +249,7 @@ namespace Welvera.WSClient {
                 message.request.Add("userId", userId.ToString());
             }
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestAddFolder(String name, Int64 parentId) {
@@ -283,8 +279,7 @@ namespace Welvera.WSClient {
 
             message.request.Add("files", jsArr);
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestAddMailbox(EmailAddress email, EmailProtocol imap) {
@@ -322,8 +317,7 @@ namespace Welvera.WSClient {
             // Recorded before the request is sent. The ADD_MAILBOX response finds this entry by
             // address, and SET_MAILBOX_PASS later finds it by the id set there.
             DataCache.emailsAdded.add(email);
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestSetMailboxPass(EmailAddress email) {
@@ -333,8 +327,7 @@ namespace Welvera.WSClient {
             message.request.Add("id", "" + email.id);
             message.request.Add("password", email.password);
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestAddFile(AttachmentVersion file) {
@@ -366,8 +359,7 @@ namespace Welvera.WSClient {
             wsAuthRequest.request.Add("senderName", name.email);
             wsAuthRequest.request.Add("emailFolder", name.emailStorage);
 
-            String mesJson = wsAuthRequest.toJson();
-            send(mesJson);
+            send(wsAuthRequest.toJson());
         }
 
         public void requestAttachmentRules() {
@@ -375,8 +367,7 @@ namespace Welvera.WSClient {
             wsAuthRequest.action = ActionType.GET_ATTACHMENTRULE;
             wsAuthRequest.accessToken = this.user.accessToken;
 
-            String mesJson = wsAuthRequest.toJson();
-            send(mesJson);
+            send(wsAuthRequest.toJson());
         }
 
         public void responseGetAttachmentRules(JArray rules) {
@@ -532,8 +523,7 @@ namespace Welvera.WSClient {
                 message.request.Add("id", id.ToString());
             }
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestGetMailbox(Int64 id) {
@@ -547,8 +537,7 @@ namespace Welvera.WSClient {
             message.accessToken = this.user.accessToken;
             message.request.Add("id", "" + address.id);
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         protected void webSocketClient_Error(Object sender, WebSocketSharp.ErrorEventArgs e) {
