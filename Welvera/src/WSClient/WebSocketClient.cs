@@ -233,8 +233,8 @@ namespace Welvera.WSClient {
         }
 
         public void requestAddFavorite(Attachment attachment) {
-            AddFavorite addFile = new AddFavorite(this);
-            addFile.processRequest(this.user.accessToken, attachment);
+            AddFavorite addFavorite = new AddFavorite(this);
+            addFavorite.processRequest(this.user.accessToken, attachment);
         }
 
         public void requestGetEmailProtocols(Int64 userId) {
@@ -253,8 +253,8 @@ namespace Welvera.WSClient {
         }
 
         public void requestAddFolder(String name, Int64 parentId) {
-            AddFolder addFile = new AddFolder(this);
-            addFile.processRequest(this.user.accessToken, name, parentId);
+            AddFolder addFolder = new AddFolder(this);
+            addFolder.processRequest(this.user.accessToken, name, parentId);
         }
 
         /// <summary>
@@ -495,22 +495,22 @@ namespace Welvera.WSClient {
         }
 
         public void requestGetFiles(Int64 id, Int64 page, Int64 items, Int64 date, bool useDate) {
-            GetFiles getMessages = new GetFiles(this);
+            GetFiles getFiles = new GetFiles(this);
             if (useDate) {
-                getMessages.processRequest(this.user.accessToken, id, items, page, date);
+                getFiles.processRequest(this.user.accessToken, id, items, page, date);
             } else {
-                getMessages.processRequest(this.user.accessToken, id, items, page);
+                getFiles.processRequest(this.user.accessToken, id, items, page);
             }
         }
         public void requestUpdateField(Int64 id, String type, String field, String value, String makeUnique, String resetValue) {
-            UpdateField request = new UpdateField(this);
+            UpdateField updateField = new UpdateField(this);
 
-            request.processRequest(this.user.accessToken, id, type, field, value, makeUnique, resetValue);
+            updateField.processRequest(this.user.accessToken, id, type, field, value, makeUnique, resetValue);
         }
         public void requestUpdateField(Int64 id, String type, String field, String value, String makeUnique, String resetValue, String uniqueField, String uniqueValue) {
-            UpdateField request = new UpdateField(this);
+            UpdateField updateField = new UpdateField(this);
 
-            request.processRequest(this.user.accessToken, id, type, field, value, makeUnique, resetValue, uniqueField, uniqueValue);
+            updateField.processRequest(this.user.accessToken, id, type, field, value, makeUnique, resetValue, uniqueField, uniqueValue);
         }
 
         public void requestDelFiles(Int64 id) {
@@ -527,8 +527,8 @@ namespace Welvera.WSClient {
         }
 
         public void requestGetMailbox(Int64 id) {
-            GetMailbox getFiles = new GetMailbox(this);
-            getFiles.processRequest(this.user.accessToken, id);
+            GetMailbox getMailbox = new GetMailbox(this);
+            getMailbox.processRequest(this.user.accessToken, id);
         }
 
         public void requestGetMailboxPass(EmailAddress address) {
@@ -823,18 +823,18 @@ namespace Welvera.WSClient {
                         MoveFile moveFile = new MoveFile(this);
                         AttachmentVersion file = (AttachmentVersion)moveFile.processResponse(wsRes);
                     } else if (wsRes.action == ActionType.ADD_FILE) {
-                        AddFile moveFile = new AddFile(this);
-                        AttachmentVersion file = (AttachmentVersion)moveFile.processResponse(wsRes);
+                        AddFile addFile = new AddFile(this);
+                        AttachmentVersion file = (AttachmentVersion)addFile.processResponse(wsRes);
                         DataCache.files.addDetails(file);
                     } else if (wsRes.action == ActionType.ADD_FAVORITE) {
-                        AddFavorite moveFile = new AddFavorite(this);
-                        moveFile.processResponse(wsRes);
+                        AddFavorite addFavorite = new AddFavorite(this);
+                        addFavorite.processResponse(wsRes);
                     } else if (wsRes.action == ActionType.UPDATE_FIELD) {
-                        UpdateField moveFile = new UpdateField(this);
-                        moveFile.processResponse(wsRes);
+                        UpdateField updateField = new UpdateField(this);
+                        updateField.processResponse(wsRes);
                     } else if (wsRes.action == ActionType.ADD_FOLDER) {
-                        AddFolder moveFile = new AddFolder(this);
-                        Folder folder = (Folder)moveFile.processResponse(wsRes);
+                        AddFolder addFolder = new AddFolder(this);
+                        Folder folder = (Folder)addFolder.processResponse(wsRes);
                         if (folder != null) {
                             // Folders are grouped by mailbox id as a string, the same keys
                             // GET_FOLDER uses.
@@ -1086,7 +1086,7 @@ namespace Welvera.WSClient {
                             DataCache.protocols.add(address);
                         }
                     } else if (wsRes.action == ActionType.GET_FILES) {
-                        GetFiles processGetFiles = new GetFiles(this);
+                        GetFiles getFiles = new GetFiles(this);
                         // This relies on ACCESS_TOKEN having already created
                         // iconStateSyncingAfterConnect. GET_FILES is only requested from that
                         // branch and from this one.
@@ -1096,7 +1096,7 @@ namespace Welvera.WSClient {
                             Program.appIcon.UpdateState_oneOfStatesUpdatedSoUpdateIcon();
                         }
 
-                        List<Attachment> filesInput = (List<Attachment>)processGetFiles.processResponse(wsRes);
+                        List<Attachment> filesInput = (List<Attachment>)getFiles.processResponse(wsRes);
                         
                         if (filesInput != null) {
                             if (!Program.preferences.firstFullSynchronizationOfGetFilesWasMade) {
