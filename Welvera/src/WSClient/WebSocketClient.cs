@@ -32,7 +32,7 @@ namespace Welvera.WSClient {
 
         public event EventHandler OnConnectedOrError;
         IconState connectingToServerState;
-        private bool login;
+        private bool onlyLogin;
         bool fakeVirtualItemAddedOnce;
         IconState iconStateSyncingAfterConnect;
         IconState iconStateLoggingIn;
@@ -178,17 +178,17 @@ namespace Welvera.WSClient {
         /// The flag is read when the LOGIN response arrives and again on automatic login after a
         /// reconnect.
         /// </summary>
-        public void requestLogin(String user, String password, bool onlyLogin) {
-            this.login = onlyLogin;
+        public void requestLogin(String email, String password, bool onlyLogin) {
+            this.onlyLogin = onlyLogin;
 
             Login login = new Login(this);
 
-            login.processRequest(user, password, Program.preferences);
+            login.processRequest(email, password, Program.preferences);
         }
 
-        public void requestSignup(String user, String password, String accessToken, String refreshToken, EmailProtocol imap) {
+        public void requestSignup(String email, String password, String accessToken, String refreshToken, EmailProtocol imap) {
             Signup signup = new Signup(this);
-            signup.processRequest(user, password, accessToken, refreshToken, Program.preferences, imap);
+            signup.processRequest(email, password, accessToken, refreshToken, Program.preferences, imap);
         }
         public void requestGetAccessToken(LoggedUser user) {
             AccessToken accessToken = new AccessToken(this);
@@ -624,7 +624,7 @@ namespace Welvera.WSClient {
                                 // A reconnect logs in again with the stored credentials and the
                                 // last onlyLogin value. This happens only when no access token is
                                 // held yet.
-                                this.requestLogin(Program.preferences.username, Program.preferences.password, this.login);
+                                this.requestLogin(Program.preferences.username, Program.preferences.password, this.onlyLogin);
                             }
                         } else {
                             // Without stored credentials only the protocol list is fetched. The
@@ -686,7 +686,7 @@ namespace Welvera.WSClient {
                         // When onlyLogin is false and a code came back, the code is exchanged for
                         // an access token and loginSignal waits for ACCESS_TOKEN. Otherwise
                         // waiters are released now.
-                        if (!this.login && !String.IsNullOrEmpty(this.user.code)) {
+                        if (!this.onlyLogin && !String.IsNullOrEmpty(this.user.code)) {
                             this.requestGetAccessToken(this.user);
                         } else {
                             this.loginSignal.Set();
