@@ -348,16 +348,16 @@ namespace Welvera.WSClient {
             // The mailbox fields come from the pool's current email, not from the file. senderName
             // repeats the address.
             IMAPPool pool = Pools.getPool();
-            EmailAddress name = pool.getEmail();
+            EmailAddress mailbox = pool.getEmail();
 
-            wsAuthRequest.request.Add("emailId", name.id.ToString());
+            wsAuthRequest.request.Add("emailId", mailbox.id.ToString());
             wsAuthRequest.request.Add("id", file.id.ToString());
             wsAuthRequest.request.Add("emailToken", file.messageId);
             wsAuthRequest.request.Add("fileChecksum", file.fileChecksum);
             wsAuthRequest.request.Add("subject", file.name);
-            wsAuthRequest.request.Add("emailSender", name.email);
-            wsAuthRequest.request.Add("senderName", name.email);
-            wsAuthRequest.request.Add("emailFolder", name.emailStorage);
+            wsAuthRequest.request.Add("emailSender", mailbox.email);
+            wsAuthRequest.request.Add("senderName", mailbox.email);
+            wsAuthRequest.request.Add("emailFolder", mailbox.emailStorage);
 
             send(wsAuthRequest.toJson());
         }
@@ -372,10 +372,10 @@ namespace Welvera.WSClient {
 
         public void responseGetAttachmentRules(JArray rules) {
             // Every rule is stored with the move action, whatever the server sent.
-            foreach (JObject job in rules) {
-                AttachmentRule ar = JSONUtils.decode<AttachmentRule>("" + job);
-                ar.action = AttachmentRule.Operation.move;
-                DataCache.rules.add(ar);
+            foreach (JObject jsonRule in rules) {
+                AttachmentRule rule = JSONUtils.decode<AttachmentRule>("" + jsonRule);
+                rule.action = AttachmentRule.Operation.move;
+                DataCache.rules.add(rule);
             }
         }
 
@@ -386,11 +386,11 @@ namespace Welvera.WSClient {
                 // When the file is already cached, its cached entry is used to build the version.
                 // The version is still added to the new object, and that object is what goes into
                 // the cache.
-                VirtualAttachment f = DataCache.virtualFiles.getById(file.id);
+                VirtualAttachment cachedFile = DataCache.virtualFiles.getById(file.id);
 
                 AttachmentVersion rightVersion = null;
-                if (f != null) {
-                    rightVersion = new AttachmentVersion(f, obj);
+                if (cachedFile != null) {
+                    rightVersion = new AttachmentVersion(cachedFile, obj);
                 } else {
                     rightVersion = new AttachmentVersion(file, obj);
                 }
@@ -404,15 +404,15 @@ namespace Welvera.WSClient {
                 // If file.name is rooted, Path.Combine returns file.name alone, and ".." segments
                 // can climb out of the sync folder. That is why the containment check follows
                 // before anything is written.
-                String newUrlDownload = Path.Combine(Program.preferences.folderLocation, file.name);
-                if (!isInsideFolder(Program.preferences.folderLocation, newUrlDownload)) {
+                String localPath = Path.Combine(Program.preferences.folderLocation, file.name);
+                if (!isInsideFolder(Program.preferences.folderLocation, localPath)) {
                     LOGGER.Error("Virtual file name points outside of the sync folder: " + file.name);
                     return;
                 }
-                if (!File.Exists(newUrlDownload)) {
+                if (!File.Exists(localPath)) {
                     // The shortcut is written only when no real file of that name exists. The name
                     // is URL-encoded so spaces and quotes do not split the argument string.
-                    WindowsShortcutCreator.Create("openVirtualItem id=" + file.id + " fileName=" + System.Web.HttpUtility.UrlEncode(file.name), newUrlDownload + ".lnk");
+                    WindowsShortcutCreator.Create("openVirtualItem id=" + file.id + " fileName=" + System.Web.HttpUtility.UrlEncode(file.name), localPath + ".lnk");
                 }
             }
         }
@@ -421,21 +421,21 @@ namespace Welvera.WSClient {
             String notificationAction = JSONUtils.getString(obj, "notificationAction");
             if (!String.IsNullOrEmpty(notificationAction)) {
                 Attachment file = new Attachment(obj);
-                Attachment f = DataCache.files.getById(file.id);
-                if (f == null) {
-                    f = file;
+                Attachment attachment = DataCache.files.getById(file.id);
+                if (attachment == null) {
+                    attachment = file;
                 }
 
-                AttachmentVersion rightVersion = new AttachmentVersion(f, obj);
+                AttachmentVersion rightVersion = new AttachmentVersion(attachment, obj);
                 
                 String absolutPath = null;
 
                 // The path is read before addVersion, so it is the path as it stood before this
                 // notification. A file with no versions is not checked.
-                if (f.versions.Count > 0) {
-                    absolutPath = f.AbsolutPath();
+                if (attachment.versions.Count > 0) {
+                    absolutPath = attachment.AbsolutPath();
                 }
-                int savedVersion = f.addVersion(rightVersion);
+                int savedVersion = attachment.addVersion(rightVersion);
                 
                 // The checksum test runs only for a non-null path inside the sync folder. The
                 // local copy is removed only when its MD5 differs from the incoming version, so
@@ -444,33 +444,33 @@ namespace Welvera.WSClient {
                 if (MD5Checksum.getMD5Checksum(absolutPath) != rightVersion.fileChecksum) {
                     File.Delete(absolutPath);
 
-                    DB.SQLiteUtils.doublicateFileNames.SpecialFileName_Remove(f, System.IO.Path.GetFileName(absolutPath));
+                    DB.SQLiteUtils.doublicateFileNames.SpecialFileName_Remove(attachment, System.IO.Path.GetFileName(absolutPath));
 
                     DataCache.thumbnails.remove(absolutPath);
                 }
 
                 if ("delete".Equals(notificationAction)) {
-                    DataCache.files.add(f);
+                    DataCache.files.add(attachment);
 
                     // Recomputed after addVersion, so the deletion targets the path for the
                     // version just added.
-                    String deletePath = f.AbsolutPath();
+                    String deletePath = attachment.AbsolutPath();
                     if (isInsideFolder(Program.preferences.folderLocation, deletePath)) {
                         File.Delete(deletePath);
                     } else {
                         LOGGER.Error("File path points outside of the sync folder: " + deletePath);
                     }
                 } else {
-                    DataCache.files.add(f);
-                    WebSocketClient.LOGGER.Debug("responseFileNotification: added file " + f.name + " from mail " + f.getCurrentVersion().messageId);
+                    DataCache.files.add(attachment);
+                    WebSocketClient.LOGGER.Debug("responseFileNotification: added file " + attachment.name + " from mail " + attachment.getCurrentVersion().messageId);
 
                     // savedVersion is the value addVersion returned for this notification's
                     // version.
-                    ImapOperations.DownloadFile_WhichExistsInDataCache(f, savedVersion, true);
+                    ImapOperations.DownloadFile_WhichExistsInDataCache(attachment, savedVersion, true);
                 }
 
                 // Runs for both deletions and updates.
-                f.CreateOrRemoveHardLinkInFavoriteFolder();
+                attachment.CreateOrRemoveHardLinkInFavoriteFolder();
             }
         }
 
