@@ -567,7 +567,7 @@ namespace Welvera.WSClient {
                 }
             }
 
-            Action code = () => {
+            Action handleMessage = () => {
                 try {
                     String dataCopy = String.Copy(e.Data);
                     if (!dataCopy.Contains("\"action\":\"get_mailbox_pass\"")) { //skip this pass request - too many passwords
@@ -582,22 +582,22 @@ namespace Welvera.WSClient {
                         return;
                     }
 
-                    // Everything up to and including the first '|' is dropped. For "abc|{...}" x
+                    // Everything up to and including the first '|' is dropped. For "abc|{...}" json
                     // becomes "{...}". With no '|', IndexOf gives -1, so +1 keeps the whole
                     // string.
-                    String x = dataCopy.Substring(dataCopy.IndexOf('|') + 1);
-                    if (String.IsNullOrEmpty(x)) {
+                    String json = dataCopy.Substring(dataCopy.IndexOf('|') + 1);
+                    if (String.IsNullOrEmpty(json)) {
                         return;
                     }
-                    if (x.Trim().Length == 0) {
+                    if (json.Trim().Length == 0) {
                         return;
                     }
 
-                    x = x.Trim();
+                    json = json.Trim();
 
                     WSResponse wsRes = null;
                     try {
-                        wsRes = JSONUtils.decode<WSResponse>(x);
+                        wsRes = JSONUtils.decode<WSResponse>(json);
                     } catch (Exception ex) {
                         LOGGER.Error(ex.Message, ex);
 
@@ -649,11 +649,11 @@ namespace Welvera.WSClient {
                             // removed here. Notifications are handled on several tasks at once, so
                             // the test and the add hold the list's lock.
                             lock (this.ignoredResponse) {
-                                if (this.ignoredResponse.Contains(x)) {
+                                if (this.ignoredResponse.Contains(json)) {
                                     return;
                                 }
 
-                                this.ignoredResponse.Add(x);
+                                this.ignoredResponse.Add(json);
                             }
 
                             // If "attachment_version" is not an array, the cast throws and the
@@ -852,18 +852,18 @@ namespace Welvera.WSClient {
                             String smtpPort = (String)imapObj["smtpPort"];
                             String iconUrl = (String)imapObj["icon"];
 
-                            EmailProtocol em = new EmailProtocol();
+                            EmailProtocol protocol = new EmailProtocol();
                             // A protocol is stored only when the response carries an id. Missing
                             // or non-numeric ports make Int64.Parse throw into the outer catch.
                             if (!String.IsNullOrEmpty(id)) {
-                                em.id = Int64.Parse(id);
-                                em.imap = imap;
-                                em.smtp = smtp;
-                                em.imapPort = Int64.Parse(imapPort);
-                                em.smtpPort = Int64.Parse(smtpPort);
-                                em.iconUrl = iconUrl;
-                                em.name = name;
-                                DataCache.protocols.add(em);
+                                protocol.id = Int64.Parse(id);
+                                protocol.imap = imap;
+                                protocol.smtp = smtp;
+                                protocol.imapPort = Int64.Parse(imapPort);
+                                protocol.smtpPort = Int64.Parse(smtpPort);
+                                protocol.iconUrl = iconUrl;
+                                protocol.name = name;
+                                DataCache.protocols.add(protocol);
                             }
                         }
 
@@ -874,37 +874,35 @@ namespace Welvera.WSClient {
                             String name = (String)emailObj["name"];
 
                             if (!String.IsNullOrEmpty(id) && !String.IsNullOrEmpty(name)) {
-                                Action x1 = null;
+                                Action scanAction = null;
 
                                 {
                                     // Matched by the address the server returns in "name". Only
                                     // entries recorded by requestAddMailbox can be found.
-                                    EmailAddress etemp = DataCache.emailsAdded.get(name);
+                                    EmailAddress address = DataCache.emailsAdded.get(name);
 
-                                    if (etemp != null) {
-                                        etemp.email = name;
-                                        etemp.id = int.Parse(id);
+                                    if (address != null) {
+                                        address.email = name;
+                                        address.id = int.Parse(id);
 
-                                        if (!etemp.primary) {
-                                            String emailFolder = Path.Combine(Program.preferences.folderLocation, etemp.email);
+                                        if (!address.primary) {
+                                            String emailFolder = Path.Combine(Program.preferences.folderLocation, address.email);
                                             System.IO.Directory.CreateDirectory(emailFolder);
                                         }
                                     }
 
-                                    EmailAddress address = etemp;
                                     if (address != null) {
                                         if (!String.IsNullOrEmpty(address.email) && !String.IsNullOrEmpty(address.password)) {
                                             Pools.addEmail(address);
                                             DataCache.emails.add(address);
 
-                                            if (x1 == null) {
-                                                x1 = () => {
+                                            if (scanAction == null) {
+                                                scanAction = () => {
                                                     System.Threading.Thread.Sleep(5000);
                                                     ImapOperations imapOperations = new ImapOperations();
                                                     imapOperations.scan_synchronous(address);
                                                 };
                                             }
-                                            Action scanAction = x1;
                                             System.Threading.Tasks.Task.Factory.StartNew(scanAction);
                                         }
                                     }
@@ -916,7 +914,7 @@ namespace Welvera.WSClient {
                         // set it from processErrors together with addMailboxError.
                         addMailboxSignal.Set();
                     } else if (wsRes.action == ActionType.GET_MAILBOX_PASS) {
-                        System.Threading.ThreadStart t = null;
+                        System.Threading.ThreadStart scanThreadStart = null;
                         {
                             lock (this) {
                                 if (iconStateRequestMailboxPass != null) {
@@ -925,9 +923,9 @@ namespace Welvera.WSClient {
                                 }
                             }
 
-                            Dictionary<String, Object> mp = wsRes.response;
+                            Dictionary<String, Object> response = wsRes.response;
                             // A missing "id" key throws here instead of reaching the empty check.
-                            String id = (String)mp["id"];
+                            String id = (String)response["id"];
                             if (String.IsNullOrEmpty(id)) {
                                 return;
                             }
@@ -936,14 +934,14 @@ namespace Welvera.WSClient {
                             String accessToken = null;
                             String refreshToken = null;
 
-                            if (mp.ContainsKey("password")) {
-                                password = (String)mp["password"];
+                            if (response.ContainsKey("password")) {
+                                password = (String)response["password"];
                             }
-                            if (mp.ContainsKey("accessToken")) {
-                                accessToken = (String)mp["accessToken"];
+                            if (response.ContainsKey("accessToken")) {
+                                accessToken = (String)response["accessToken"];
                             }
-                            if (mp.ContainsKey("refreshToken")) {
-                                refreshToken = (String)mp["refreshToken"];
+                            if (response.ContainsKey("refreshToken")) {
+                                refreshToken = (String)response["refreshToken"];
                             }
 
                             EmailAddress address = DataCache.emails.getById(id);
@@ -960,13 +958,13 @@ namespace Welvera.WSClient {
                                     Pools.addEmail(address);
                                     DataCache.emails.add(address);
 
-                                    if (t == null) {
-                                        t = () => {
+                                    if (scanThreadStart == null) {
+                                        scanThreadStart = () => {
                                             ImapOperations imapOperations = new ImapOperations();
                                             imapOperations.scan_synchronous(address);
                                         };
                                     }
-                                    new System.Threading.Thread(t) { IsBackground = true }.Start();
+                                    new System.Threading.Thread(scanThreadStart) { IsBackground = true }.Start();
                                 }
                             }
                         }
@@ -977,7 +975,7 @@ namespace Welvera.WSClient {
                             if (!fullScanStarted) {
                                 fullScanStarted = true;
 
-                                var thread = new System.Threading.Thread(() =>
+                                var fullScanThread = new System.Threading.Thread(() =>
                                 {
                                     // A fixed 100-second wait, checked every second so exit is not
                                     // delayed.
@@ -1036,15 +1034,15 @@ namespace Welvera.WSClient {
                                 });
                                 // This thread is not marked background, so the process does not
                                 // end while it runs.
-                                thread.Start();
+                                fullScanThread.Start();
                             }
                         }
                     } else if (wsRes.action == ActionType.SET_MAILBOX_PASS) {
-                        Action af = null;
+                        Action scanAction = null;
                         {
-                            Dictionary<String, Object> mp = wsRes.response;
+                            Dictionary<String, Object> response = wsRes.response;
                             // A missing "id" key throws here before the empty check.
-                            String id = (String)mp["id"];
+                            String id = (String)response["id"];
                             if (String.IsNullOrEmpty(id)) {
                                 return;
                             }
@@ -1057,13 +1055,13 @@ namespace Welvera.WSClient {
                                 Pools.addEmail(address);
                                 DataCache.emails.add(address);
 
-                                if (af == null) {
-                                    af = () => {
+                                if (scanAction == null) {
+                                    scanAction = () => {
                                         ImapOperations imapOperations = new ImapOperations();
                                         imapOperations.scan_synchronous(address);
                                     };
                                 }
-                                System.Threading.Tasks.Task.Factory.StartNew(af);
+                                System.Threading.Tasks.Task.Factory.StartNew(scanAction);
                             }
                         }
                         // Set whenever the status is "00", even when no matching mailbox was
@@ -1072,18 +1070,18 @@ namespace Welvera.WSClient {
                     } else if (wsRes.action == ActionType.GET_FOLDER) {
                         JObject folders = (JObject)wsRes.response["folders"];
 
-                        foreach (KeyValuePair<String, JToken> a in folders) {
+                        foreach (KeyValuePair<String, JToken> mailboxFolders in folders) {
                             // Each key's value is a list of folders stored under that key.
-                            List<Folder> foldersInput = JSONUtils.decode<List<Folder>>("" + a.Value);
-                            DataCache.folders.addAll(a.Key, foldersInput);
+                            List<Folder> foldersInput = JSONUtils.decode<List<Folder>>("" + mailboxFolders.Value);
+                            DataCache.folders.addAll(mailboxFolders.Key, foldersInput);
                         }
                         LOGGER.Debug(folders);
                     } else if (wsRes.action == ActionType.GET_EMAIL_PROTOCOL) {
                         JArray protocols = (JArray)wsRes.response["servers"];
 
                         foreach (JObject row in protocols) {
-                            EmailProtocol address = JSONUtils.decode<EmailProtocol>("" + row);
-                            DataCache.protocols.add(address);
+                            EmailProtocol protocol = JSONUtils.decode<EmailProtocol>("" + row);
+                            DataCache.protocols.add(protocol);
                         }
                     } else if (wsRes.action == ActionType.GET_FILES) {
                         GetFiles getFiles = new GetFiles(this);
@@ -1145,7 +1143,7 @@ namespace Welvera.WSClient {
             // Each message is handled on a thread-pool task so the socket's receive thread is not
             // blocked. Messages can therefore be handled concurrently and in a different order
             // than they arrived.
-            System.Threading.Tasks.Task.Factory.StartNew(code);
+            System.Threading.Tasks.Task.Factory.StartNew(handleMessage);
         }
 
         /// <summary>
