@@ -152,9 +152,9 @@ namespace Welvera.WSClient
                 JObject file = (JObject)param.response["file"];
                 // The reply carries no parent, so a new Attachment is built around the version and
                 // takes its name.
-                Attachment attachement = new Welvera.Models.Attachment();
-                AttachmentVersion attachmentVersion = new Welvera.Models.AttachmentVersion(attachement, file);
-                attachement.name = attachmentVersion.name;
+                Attachment attachment = new Welvera.Models.Attachment();
+                AttachmentVersion attachmentVersion = new Welvera.Models.AttachmentVersion(attachment, file);
+                attachment.name = attachmentVersion.name;
                 return attachmentVersion;
             }
 

@@ -38,8 +38,8 @@ namespace Welvera.WSClient
         public override Object processResponse(WSResponse param)
         {
             // The folder arrives as JSON text, not as an object, and is decoded here.
-            String folderS = (String)param.response["folder"];
-            return JSONUtils.decode<Folder>(folderS);
+            String folderJson = (String)param.response["folder"];
+            return JSONUtils.decode<Folder>(folderJson);
         }
     }
 }

@@ -44,9 +44,9 @@ namespace Welvera.WSClient
 
             List<EmailAddress> emails = new List<EmailAddress>();
 
-            foreach (JToken objJ in arr_mails)
+            foreach (JToken jsonEmail in arr_mails)
             {
-                EmailAddress email = JSONUtils.decode<EmailAddress>(objJ.ToString());
+                EmailAddress email = JSONUtils.decode<EmailAddress>(jsonEmail.ToString());
                 // Each address is cached and also returned.
                 DataCache.emails.add(email);
                 emails.Add(email);

@@ -64,10 +64,10 @@ namespace Welvera.WSClient
             if (response.ContainsKey("recipients"))
             {
                 JArray arr_recipient = (JArray)response["recipients"];
-                foreach (JToken objReci in arr_recipient)
+                foreach (JToken jsonRecipient in arr_recipient)
                 {
                     // Each decoded recipient is added to the shared cache as well as returned.
-                    Recipient recp = JSONUtils.decode<Recipient>(objReci.ToString());
+                    Recipient recp = JSONUtils.decode<Recipient>(jsonRecipient.ToString());
                     DataCache.recipients.add(recp);
                     recipients.Add(recp);
                 }

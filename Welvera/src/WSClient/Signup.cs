@@ -31,10 +31,10 @@ namespace Welvera.WSClient
             }
 
             WSNonAuthRequest request = new WSNonAuthRequest();
-            Preferences file_preferences = (Preferences)list[4];
+            Preferences preferences = (Preferences)list[4];
             request.action = ActionType.SIGNUP;
-            request.clientId = file_preferences.clientId;
-            request.clientSecret = file_preferences.clientSecret;
+            request.clientId = preferences.clientId;
+            request.clientSecret = preferences.clientSecret;
             // These profile fields are always fixed. Only the email and password come from the
             // caller, and the email is also used as the username.
             request.request.Add("birthdayDay","01");

@@ -15,9 +15,9 @@ namespace Welvera.WSClient
         protected WSRequest request;
         protected WebSocketClient ws;
        
-        public WSAction(ActionType t, WebSocketClient wsClient)
+        public WSAction(ActionType actionType, WebSocketClient wsClient)
         {
-            type = t;
+            type = actionType;
             ws = wsClient;    
         }
 
