@@ -613,12 +613,12 @@ namespace Welvera.WSClient {
 
                     // Any status other than "00" goes to processErrors, and the message is not
                     // dispatched further.
-                    if (!wsRes.status.code.Equals("00", StringComparison.Ordinal)) {
+                    if (!wsRes.status.code.Equals(StatusCodes._00_SUCCESS, StringComparison.Ordinal)) {
                         processErrors(wsRes);
                         return;
                     }
 
-                    if (("00".Equals(wsRes.status.code)) && wsRes.status.message.Equals("Connected successful")) {
+                    if ((StatusCodes._00_SUCCESS.Equals(wsRes.status.code)) && wsRes.status.message.Equals("Connected successful")) {
                         if (!String.IsNullOrEmpty(Program.preferences.username) && !String.IsNullOrEmpty(Program.preferences.password)) {
                             if (String.IsNullOrEmpty(this.user.accessToken)) {
                                 // A reconnect logs in again with the stored credentials and the
