@@ -59,15 +59,15 @@ namespace Welvera.WSClient
         {
             Dictionary<String, Object> response = param.response;
             // Never null. A reply without recipients gives an empty list.
-            List<Recipient> recipients = new List<Recipient>(); ;
+            List<Recipient> recipients = new List<Recipient>();
 
             if (response.ContainsKey("recipients"))
             {
                 JArray arr_recipient = (JArray)response["recipients"];
-                foreach (JToken objReci in arr_recipient)
+                foreach (JToken jsonRecipient in arr_recipient)
                 {
                     // Each decoded recipient is added to the shared cache as well as returned.
-                    Recipient recp = (Recipient)JSONUtils.decode<Recipient>(((object)objReci).ToString());
+                    Recipient recp = JSONUtils.decode<Recipient>(jsonRecipient.ToString());
                     DataCache.recipients.add(recp);
                     recipients.Add(recp);
                 }

@@ -32,7 +32,7 @@ namespace Welvera.WSClient {
 
         public event EventHandler OnConnectedOrError;
         IconState connectingToServerState;
-        private bool login;
+        private bool onlyLogin;
         bool fakeVirtualItemAddedOnce;
         IconState iconStateSyncingAfterConnect;
         IconState iconStateLoggingIn;
@@ -178,17 +178,17 @@ namespace Welvera.WSClient {
         /// The flag is read when the LOGIN response arrives and again on automatic login after a
         /// reconnect.
         /// </summary>
-        public void requestLogin(String user, String password, bool onlyLogin) {
-            this.login = onlyLogin;
+        public void requestLogin(String email, String password, bool onlyLogin) {
+            this.onlyLogin = onlyLogin;
 
             Login login = new Login(this);
 
-            login.processRequest(user, password, Program.preferences);
+            login.processRequest(email, password, Program.preferences);
         }
 
-        public void requestSignup(String user, String password, String accessToken, String refreshToken, EmailProtocol imap) {
+        public void requestSignup(String email, String password, String accessToken, String refreshToken, EmailProtocol imap) {
             Signup signup = new Signup(this);
-            signup.processRequest(user, password, accessToken, refreshToken, Program.preferences, imap);
+            signup.processRequest(email, password, accessToken, refreshToken, Program.preferences, imap);
         }
         public void requestGetAccessToken(LoggedUser user) {
             AccessToken accessToken = new AccessToken(this);
@@ -211,8 +211,7 @@ namespace Welvera.WSClient {
             message.accessToken = this.user.accessToken;
             message.request.Add("id", id);
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestAddFolder(String id) {
@@ -221,8 +220,7 @@ namespace Welvera.WSClient {
             message.accessToken = this.user.accessToken;
             message.request.Add("id", id);
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestGetFolder(String type) {
@@ -231,13 +229,12 @@ namespace Welvera.WSClient {
             message.accessToken = this.user.accessToken;
             message.request.Add("type", type);
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestAddFavorite(Attachment attachment) {
-            AddFavorite addFile = new AddFavorite(this);
-            addFile.processRequest(this.user.accessToken, attachment);
+            AddFavorite addFavorite = new AddFavorite(this);
+            addFavorite.processRequest(this.user.accessToken, attachment);
         }
 
         public void requestGetEmailProtocols(Int64 userId) {
@@ -252,13 +249,12 @@ namespace Welvera.WSClient {
                 message.request.Add("userId", userId.ToString());
             }
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestAddFolder(String name, Int64 parentId) {
-            AddFolder addFile = new AddFolder(this);
-            addFile.processRequest(this.user.accessToken, name, parentId);
+            AddFolder addFolder = new AddFolder(this);
+            addFolder.processRequest(this.user.accessToken, name, parentId);
         }
 
         /// <summary>
@@ -283,8 +279,7 @@ namespace Welvera.WSClient {
 
             message.request.Add("files", jsArr);
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestAddMailbox(EmailAddress email, EmailProtocol imap) {
@@ -322,8 +317,7 @@ namespace Welvera.WSClient {
             // Recorded before the request is sent. The ADD_MAILBOX response finds this entry by
             // address, and SET_MAILBOX_PASS later finds it by the id set there.
             DataCache.emailsAdded.add(email);
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestSetMailboxPass(EmailAddress email) {
@@ -333,8 +327,7 @@ namespace Welvera.WSClient {
             message.request.Add("id", "" + email.id);
             message.request.Add("password", email.password);
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestAddFile(AttachmentVersion file) {
@@ -355,19 +348,18 @@ namespace Welvera.WSClient {
             // The mailbox fields come from the pool's current email, not from the file. senderName
             // repeats the address.
             IMAPPool pool = Pools.getPool();
-            EmailAddress name = pool.getEmail();
+            EmailAddress mailbox = pool.getEmail();
 
-            wsAuthRequest.request.Add("emailId", name.id.ToString());
+            wsAuthRequest.request.Add("emailId", mailbox.id.ToString());
             wsAuthRequest.request.Add("id", file.id.ToString());
             wsAuthRequest.request.Add("emailToken", file.messageId);
             wsAuthRequest.request.Add("fileChecksum", file.fileChecksum);
             wsAuthRequest.request.Add("subject", file.name);
-            wsAuthRequest.request.Add("emailSender", name.email);
-            wsAuthRequest.request.Add("senderName", name.email);
-            wsAuthRequest.request.Add("emailFolder", name.emailStorage);
+            wsAuthRequest.request.Add("emailSender", mailbox.email);
+            wsAuthRequest.request.Add("senderName", mailbox.email);
+            wsAuthRequest.request.Add("emailFolder", mailbox.emailStorage);
 
-            String mesJson = wsAuthRequest.toJson();
-            send(mesJson);
+            send(wsAuthRequest.toJson());
         }
 
         public void requestAttachmentRules() {
@@ -375,16 +367,15 @@ namespace Welvera.WSClient {
             wsAuthRequest.action = ActionType.GET_ATTACHMENTRULE;
             wsAuthRequest.accessToken = this.user.accessToken;
 
-            String mesJson = wsAuthRequest.toJson();
-            send(mesJson);
+            send(wsAuthRequest.toJson());
         }
 
         public void responseGetAttachmentRules(JArray rules) {
             // Every rule is stored with the move action, whatever the server sent.
-            foreach (JObject job in rules) {
-                AttachmentRule ar = JSONUtils.decode<AttachmentRule>("" + job);
-                ar.action = AttachmentRule.Operation.move;
-                DataCache.rules.add(ar);
+            foreach (JObject jsonRule in rules) {
+                AttachmentRule rule = JSONUtils.decode<AttachmentRule>("" + jsonRule);
+                rule.action = AttachmentRule.Operation.move;
+                DataCache.rules.add(rule);
             }
         }
 
@@ -395,11 +386,11 @@ namespace Welvera.WSClient {
                 // When the file is already cached, its cached entry is used to build the version.
                 // The version is still added to the new object, and that object is what goes into
                 // the cache.
-                VirtualAttachment f = DataCache.virtualFiles.getById(file.id);
+                VirtualAttachment cachedFile = DataCache.virtualFiles.getById(file.id);
 
                 AttachmentVersion rightVersion = null;
-                if (f != null) {
-                    rightVersion = new AttachmentVersion(f, obj);
+                if (cachedFile != null) {
+                    rightVersion = new AttachmentVersion(cachedFile, obj);
                 } else {
                     rightVersion = new AttachmentVersion(file, obj);
                 }
@@ -413,15 +404,15 @@ namespace Welvera.WSClient {
                 // If file.name is rooted, Path.Combine returns file.name alone, and ".." segments
                 // can climb out of the sync folder. That is why the containment check follows
                 // before anything is written.
-                String newUrlDownload = Path.Combine(Program.preferences.folderLocation, file.name);
-                if (!isInsideFolder(Program.preferences.folderLocation, newUrlDownload)) {
+                String localPath = Path.Combine(Program.preferences.folderLocation, file.name);
+                if (!isInsideFolder(Program.preferences.folderLocation, localPath)) {
                     LOGGER.Error("Virtual file name points outside of the sync folder: " + file.name);
                     return;
                 }
-                if (!File.Exists(newUrlDownload)) {
+                if (!File.Exists(localPath)) {
                     // The shortcut is written only when no real file of that name exists. The name
                     // is URL-encoded so spaces and quotes do not split the argument string.
-                    WindowsShortcutCreator.Create("openVirtualItem id=" + file.id + " fileName=" + System.Web.HttpUtility.UrlEncode(file.name), newUrlDownload + ".lnk");
+                    WindowsShortcutCreator.Create("openVirtualItem id=" + file.id + " fileName=" + System.Web.HttpUtility.UrlEncode(file.name), localPath + ".lnk");
                 }
             }
         }
@@ -430,21 +421,21 @@ namespace Welvera.WSClient {
             String notificationAction = JSONUtils.getString(obj, "notificationAction");
             if (!String.IsNullOrEmpty(notificationAction)) {
                 Attachment file = new Attachment(obj);
-                Attachment f = DataCache.files.getById(file.id);
-                if (f == null) {
-                    f = file;
+                Attachment attachment = DataCache.files.getById(file.id);
+                if (attachment == null) {
+                    attachment = file;
                 }
 
-                AttachmentVersion rightVersion = new AttachmentVersion(f, obj);
+                AttachmentVersion rightVersion = new AttachmentVersion(attachment, obj);
                 
                 String absolutPath = null;
 
                 // The path is read before addVersion, so it is the path as it stood before this
                 // notification. A file with no versions is not checked.
-                if (f.versions.Count > 0) {
-                    absolutPath = f.AbsolutPath();
+                if (attachment.versions.Count > 0) {
+                    absolutPath = attachment.AbsolutPath();
                 }
-                int savedVersion = f.addVersion(rightVersion);
+                int savedVersion = attachment.addVersion(rightVersion);
                 
                 // The checksum test runs only for a non-null path inside the sync folder. The
                 // local copy is removed only when its MD5 differs from the incoming version, so
@@ -453,33 +444,33 @@ namespace Welvera.WSClient {
                 if (MD5Checksum.getMD5Checksum(absolutPath) != rightVersion.fileChecksum) {
                     File.Delete(absolutPath);
 
-                    DB.SQLiteUtils.doublicateFileNames.SpecialFileName_Remove(f, System.IO.Path.GetFileName(absolutPath));
+                    DB.SQLiteUtils.doublicateFileNames.SpecialFileName_Remove(attachment, System.IO.Path.GetFileName(absolutPath));
 
                     DataCache.thumbnails.remove(absolutPath);
                 }
 
                 if ("delete".Equals(notificationAction)) {
-                    DataCache.files.add(f);
+                    DataCache.files.add(attachment);
 
                     // Recomputed after addVersion, so the deletion targets the path for the
                     // version just added.
-                    String deletePath = f.AbsolutPath();
+                    String deletePath = attachment.AbsolutPath();
                     if (isInsideFolder(Program.preferences.folderLocation, deletePath)) {
                         File.Delete(deletePath);
                     } else {
                         LOGGER.Error("File path points outside of the sync folder: " + deletePath);
                     }
                 } else {
-                    DataCache.files.add(f);
-                    WebSocketClient.LOGGER.Debug("responseFileNotification: added file " + f.name + " from mail " + f.getCurrentVersion().messageId);
+                    DataCache.files.add(attachment);
+                    WebSocketClient.LOGGER.Debug("responseFileNotification: added file " + attachment.name + " from mail " + attachment.getCurrentVersion().messageId);
 
                     // savedVersion is the value addVersion returned for this notification's
                     // version.
-                    ImapOperations.DownloadFile_WhichExistsInDataCache(f, savedVersion, true);
+                    ImapOperations.DownloadFile_WhichExistsInDataCache(attachment, savedVersion, true);
                 }
 
                 // Runs for both deletions and updates.
-                f.CreateOrRemoveHardLinkInFavoriteFolder();
+                attachment.CreateOrRemoveHardLinkInFavoriteFolder();
             }
         }
 
@@ -504,22 +495,22 @@ namespace Welvera.WSClient {
         }
 
         public void requestGetFiles(Int64 id, Int64 page, Int64 items, Int64 date, bool useDate) {
-            GetFiles getMessages = new GetFiles(this);
+            GetFiles getFiles = new GetFiles(this);
             if (useDate) {
-                getMessages.processRequest(this.user.accessToken, id, items, page, date);
+                getFiles.processRequest(this.user.accessToken, id, items, page, date);
             } else {
-                getMessages.processRequest(this.user.accessToken, id, items, page);
+                getFiles.processRequest(this.user.accessToken, id, items, page);
             }
         }
         public void requestUpdateField(Int64 id, String type, String field, String value, String makeUnique, String resetValue) {
-            UpdateField request = new UpdateField(this);
+            UpdateField updateField = new UpdateField(this);
 
-            request.processRequest(this.user.accessToken, id, type, field, value, makeUnique, resetValue);
+            updateField.processRequest(this.user.accessToken, id, type, field, value, makeUnique, resetValue);
         }
         public void requestUpdateField(Int64 id, String type, String field, String value, String makeUnique, String resetValue, String uniqueField, String uniqueValue) {
-            UpdateField request = new UpdateField(this);
+            UpdateField updateField = new UpdateField(this);
 
-            request.processRequest(this.user.accessToken, id, type, field, value, makeUnique, resetValue, uniqueField, uniqueValue);
+            updateField.processRequest(this.user.accessToken, id, type, field, value, makeUnique, resetValue, uniqueField, uniqueValue);
         }
 
         public void requestDelFiles(Int64 id) {
@@ -532,13 +523,12 @@ namespace Welvera.WSClient {
                 message.request.Add("id", id.ToString());
             }
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         public void requestGetMailbox(Int64 id) {
-            GetMailbox getFiles = new GetMailbox(this);
-            getFiles.processRequest(this.user.accessToken, id);
+            GetMailbox getMailbox = new GetMailbox(this);
+            getMailbox.processRequest(this.user.accessToken, id);
         }
 
         public void requestGetMailboxPass(EmailAddress address) {
@@ -547,12 +537,11 @@ namespace Welvera.WSClient {
             message.accessToken = this.user.accessToken;
             message.request.Add("id", "" + address.id);
 
-            String mesJson = message.toJson();
-            send(mesJson);
+            send(message.toJson());
         }
 
         protected void webSocketClient_Error(Object sender, WebSocketSharp.ErrorEventArgs e) {
-            LOGGER.Error(((Object)e).GetType() + ":" + e.Message + Environment.NewLine + ((Object)e).ToString());
+            LOGGER.Error(e.GetType() + ":" + e.Message + Environment.NewLine + e.ToString());
 
             if (Program.appIcon != null) {
                 Program.appIcon.ReleaseState(connectingToServerState);
@@ -578,7 +567,7 @@ namespace Welvera.WSClient {
                 }
             }
 
-            Action code = () => {
+            Action handleMessage = () => {
                 try {
                     String dataCopy = String.Copy(e.Data);
                     if (!dataCopy.Contains("\"action\":\"get_mailbox_pass\"")) { //skip this pass request - too many passwords
@@ -593,22 +582,22 @@ namespace Welvera.WSClient {
                         return;
                     }
 
-                    // Everything up to and including the first '|' is dropped. For "abc|{...}" x
+                    // Everything up to and including the first '|' is dropped. For "abc|{...}" json
                     // becomes "{...}". With no '|', IndexOf gives -1, so +1 keeps the whole
                     // string.
-                    String x = dataCopy.Substring(dataCopy.IndexOf('|') + 1);
-                    if (String.IsNullOrEmpty(x)) {
+                    String json = dataCopy.Substring(dataCopy.IndexOf('|') + 1);
+                    if (String.IsNullOrEmpty(json)) {
                         return;
                     }
-                    if (x.Trim().Length == 0) {
+                    if (json.Trim().Length == 0) {
                         return;
                     }
 
-                    x = x.Trim();
+                    json = json.Trim();
 
                     WSResponse wsRes = null;
                     try {
-                        wsRes = JSONUtils.decode<WSResponse>(x);
+                        wsRes = JSONUtils.decode<WSResponse>(json);
                     } catch (Exception ex) {
                         LOGGER.Error(ex.Message, ex);
 
@@ -624,18 +613,18 @@ namespace Welvera.WSClient {
 
                     // Any status other than "00" goes to processErrors, and the message is not
                     // dispatched further.
-                    if (!wsRes.status.code.Equals("00", StringComparison.Ordinal)) {
+                    if (!wsRes.status.code.Equals(StatusCodes._00_SUCCESS, StringComparison.Ordinal)) {
                         processErrors(wsRes);
                         return;
                     }
 
-                    if (("00".Equals(wsRes.status.code)) && wsRes.status.message.Equals("Connected successful")) {
+                    if ((StatusCodes._00_SUCCESS.Equals(wsRes.status.code)) && wsRes.status.message.Equals("Connected successful")) {
                         if (!String.IsNullOrEmpty(Program.preferences.username) && !String.IsNullOrEmpty(Program.preferences.password)) {
                             if (String.IsNullOrEmpty(this.user.accessToken)) {
                                 // A reconnect logs in again with the stored credentials and the
                                 // last onlyLogin value. This happens only when no access token is
                                 // held yet.
-                                this.requestLogin(Program.preferences.username, Program.preferences.password, this.login);
+                                this.requestLogin(Program.preferences.username, Program.preferences.password, this.onlyLogin);
                             }
                         } else {
                             // Without stored credentials only the protocol list is fetched. The
@@ -660,11 +649,11 @@ namespace Welvera.WSClient {
                             // removed here. Notifications are handled on several tasks at once, so
                             // the test and the add hold the list's lock.
                             lock (this.ignoredResponse) {
-                                if (this.ignoredResponse.Contains(x)) {
+                                if (this.ignoredResponse.Contains(json)) {
                                     return;
                                 }
 
-                                this.ignoredResponse.Add(x);
+                                this.ignoredResponse.Add(json);
                             }
 
                             // If "attachment_version" is not an array, the cast throws and the
@@ -697,7 +686,7 @@ namespace Welvera.WSClient {
                         // When onlyLogin is false and a code came back, the code is exchanged for
                         // an access token and loginSignal waits for ACCESS_TOKEN. Otherwise
                         // waiters are released now.
-                        if (!this.login && !String.IsNullOrEmpty(this.user.code)) {
+                        if (!this.onlyLogin && !String.IsNullOrEmpty(this.user.code)) {
                             this.requestGetAccessToken(this.user);
                         } else {
                             this.loginSignal.Set();
@@ -834,18 +823,18 @@ namespace Welvera.WSClient {
                         MoveFile moveFile = new MoveFile(this);
                         AttachmentVersion file = (AttachmentVersion)moveFile.processResponse(wsRes);
                     } else if (wsRes.action == ActionType.ADD_FILE) {
-                        AddFile moveFile = new AddFile(this);
-                        AttachmentVersion file = (AttachmentVersion)moveFile.processResponse(wsRes);
+                        AddFile addFile = new AddFile(this);
+                        AttachmentVersion file = (AttachmentVersion)addFile.processResponse(wsRes);
                         DataCache.files.addDetails(file);
                     } else if (wsRes.action == ActionType.ADD_FAVORITE) {
-                        AddFavorite moveFile = new AddFavorite(this);
-                        moveFile.processResponse(wsRes);
+                        AddFavorite addFavorite = new AddFavorite(this);
+                        addFavorite.processResponse(wsRes);
                     } else if (wsRes.action == ActionType.UPDATE_FIELD) {
-                        UpdateField moveFile = new UpdateField(this);
-                        moveFile.processResponse(wsRes);
+                        UpdateField updateField = new UpdateField(this);
+                        updateField.processResponse(wsRes);
                     } else if (wsRes.action == ActionType.ADD_FOLDER) {
-                        AddFolder moveFile = new AddFolder(this);
-                        Folder folder = (Folder)moveFile.processResponse(wsRes);
+                        AddFolder addFolder = new AddFolder(this);
+                        Folder folder = (Folder)addFolder.processResponse(wsRes);
                         if (folder != null) {
                             // Folders are grouped by mailbox id as a string, the same keys
                             // GET_FOLDER uses.
@@ -863,18 +852,18 @@ namespace Welvera.WSClient {
                             String smtpPort = (String)imapObj["smtpPort"];
                             String iconUrl = (String)imapObj["icon"];
 
-                            EmailProtocol em = new EmailProtocol();
+                            EmailProtocol protocol = new EmailProtocol();
                             // A protocol is stored only when the response carries an id. Missing
                             // or non-numeric ports make Int64.Parse throw into the outer catch.
                             if (!String.IsNullOrEmpty(id)) {
-                                em.id = Int64.Parse(id);
-                                em.imap = imap;
-                                em.smtp = smtp;
-                                em.imapPort = Int64.Parse(imapPort);
-                                em.smtpPort = Int64.Parse(smtpPort);
-                                em.iconUrl = iconUrl;
-                                em.name = name;
-                                DataCache.protocols.add(em);
+                                protocol.id = Int64.Parse(id);
+                                protocol.imap = imap;
+                                protocol.smtp = smtp;
+                                protocol.imapPort = Int64.Parse(imapPort);
+                                protocol.smtpPort = Int64.Parse(smtpPort);
+                                protocol.iconUrl = iconUrl;
+                                protocol.name = name;
+                                DataCache.protocols.add(protocol);
                             }
                         }
 
@@ -885,37 +874,35 @@ namespace Welvera.WSClient {
                             String name = (String)emailObj["name"];
 
                             if (!String.IsNullOrEmpty(id) && !String.IsNullOrEmpty(name)) {
-                                Action x1 = null;
+                                Action scanAction = null;
 
                                 {
                                     // Matched by the address the server returns in "name". Only
                                     // entries recorded by requestAddMailbox can be found.
-                                    EmailAddress etemp = DataCache.emailsAdded.get(name);
+                                    EmailAddress address = DataCache.emailsAdded.get(name);
 
-                                    if (etemp != null) {
-                                        etemp.email = name;
-                                        etemp.id = int.Parse(id);
+                                    if (address != null) {
+                                        address.email = name;
+                                        address.id = int.Parse(id);
 
-                                        if (!etemp.primary) {
-                                            String emailFolder = Path.Combine(Program.preferences.folderLocation, etemp.email);
+                                        if (!address.primary) {
+                                            String emailFolder = Path.Combine(Program.preferences.folderLocation, address.email);
                                             System.IO.Directory.CreateDirectory(emailFolder);
                                         }
                                     }
 
-                                    EmailAddress address = etemp;
                                     if (address != null) {
                                         if (!String.IsNullOrEmpty(address.email) && !String.IsNullOrEmpty(address.password)) {
                                             Pools.addEmail(address);
                                             DataCache.emails.add(address);
 
-                                            if (x1 == null) {
-                                                x1 = () => {
+                                            if (scanAction == null) {
+                                                scanAction = () => {
                                                     System.Threading.Thread.Sleep(5000);
                                                     ImapOperations imapOperations = new ImapOperations();
                                                     imapOperations.scan_synchronous(address);
                                                 };
                                             }
-                                            Action scanAction = x1;
                                             System.Threading.Tasks.Task.Factory.StartNew(scanAction);
                                         }
                                     }
@@ -927,7 +914,7 @@ namespace Welvera.WSClient {
                         // set it from processErrors together with addMailboxError.
                         addMailboxSignal.Set();
                     } else if (wsRes.action == ActionType.GET_MAILBOX_PASS) {
-                        System.Threading.ThreadStart t = null;
+                        System.Threading.ThreadStart scanThreadStart = null;
                         {
                             lock (this) {
                                 if (iconStateRequestMailboxPass != null) {
@@ -936,9 +923,9 @@ namespace Welvera.WSClient {
                                 }
                             }
 
-                            Dictionary<String, Object> mp = wsRes.response;
+                            Dictionary<String, Object> response = wsRes.response;
                             // A missing "id" key throws here instead of reaching the empty check.
-                            String id = (String)mp["id"];
+                            String id = (String)response["id"];
                             if (String.IsNullOrEmpty(id)) {
                                 return;
                             }
@@ -947,14 +934,14 @@ namespace Welvera.WSClient {
                             String accessToken = null;
                             String refreshToken = null;
 
-                            if (mp.ContainsKey("password")) {
-                                password = (String)mp["password"];
+                            if (response.ContainsKey("password")) {
+                                password = (String)response["password"];
                             }
-                            if (mp.ContainsKey("accessToken")) {
-                                accessToken = (String)mp["accessToken"];
+                            if (response.ContainsKey("accessToken")) {
+                                accessToken = (String)response["accessToken"];
                             }
-                            if (mp.ContainsKey("refreshToken")) {
-                                refreshToken = (String)mp["refreshToken"];
+                            if (response.ContainsKey("refreshToken")) {
+                                refreshToken = (String)response["refreshToken"];
                             }
 
                             EmailAddress address = DataCache.emails.getById(id);
@@ -971,13 +958,13 @@ namespace Welvera.WSClient {
                                     Pools.addEmail(address);
                                     DataCache.emails.add(address);
 
-                                    if (t == null) {
-                                        t = () => {
+                                    if (scanThreadStart == null) {
+                                        scanThreadStart = () => {
                                             ImapOperations imapOperations = new ImapOperations();
                                             imapOperations.scan_synchronous(address);
                                         };
                                     }
-                                    new System.Threading.Thread(t) { IsBackground = true }.Start();
+                                    new System.Threading.Thread(scanThreadStart) { IsBackground = true }.Start();
                                 }
                             }
                         }
@@ -988,7 +975,7 @@ namespace Welvera.WSClient {
                             if (!fullScanStarted) {
                                 fullScanStarted = true;
 
-                                var thread = new System.Threading.Thread(() =>
+                                var fullScanThread = new System.Threading.Thread(() =>
                                 {
                                     // A fixed 100-second wait, checked every second so exit is not
                                     // delayed.
@@ -1047,15 +1034,15 @@ namespace Welvera.WSClient {
                                 });
                                 // This thread is not marked background, so the process does not
                                 // end while it runs.
-                                thread.Start();
+                                fullScanThread.Start();
                             }
                         }
                     } else if (wsRes.action == ActionType.SET_MAILBOX_PASS) {
-                        Action af = null;
+                        Action scanAction = null;
                         {
-                            Dictionary<String, Object> mp = wsRes.response;
+                            Dictionary<String, Object> response = wsRes.response;
                             // A missing "id" key throws here before the empty check.
-                            String id = (String)mp["id"];
+                            String id = (String)response["id"];
                             if (String.IsNullOrEmpty(id)) {
                                 return;
                             }
@@ -1068,13 +1055,13 @@ namespace Welvera.WSClient {
                                 Pools.addEmail(address);
                                 DataCache.emails.add(address);
 
-                                if (af == null) {
-                                    af = () => {
+                                if (scanAction == null) {
+                                    scanAction = () => {
                                         ImapOperations imapOperations = new ImapOperations();
                                         imapOperations.scan_synchronous(address);
                                     };
                                 }
-                                System.Threading.Tasks.Task.Factory.StartNew(af);
+                                System.Threading.Tasks.Task.Factory.StartNew(scanAction);
                             }
                         }
                         // Set whenever the status is "00", even when no matching mailbox was
@@ -1083,21 +1070,21 @@ namespace Welvera.WSClient {
                     } else if (wsRes.action == ActionType.GET_FOLDER) {
                         JObject folders = (JObject)wsRes.response["folders"];
 
-                        foreach (KeyValuePair<String, JToken> a in folders) {
+                        foreach (KeyValuePair<String, JToken> mailboxFolders in folders) {
                             // Each key's value is a list of folders stored under that key.
-                            List<Folder> foldersInput = JSONUtils.decode<List<Folder>>("" + a.Value);
-                            DataCache.folders.addAll(a.Key, foldersInput);
+                            List<Folder> foldersInput = JSONUtils.decode<List<Folder>>("" + mailboxFolders.Value);
+                            DataCache.folders.addAll(mailboxFolders.Key, foldersInput);
                         }
                         LOGGER.Debug(folders);
                     } else if (wsRes.action == ActionType.GET_EMAIL_PROTOCOL) {
                         JArray protocols = (JArray)wsRes.response["servers"];
 
                         foreach (JObject row in protocols) {
-                            EmailProtocol address = JSONUtils.decode<EmailProtocol>("" + row);
-                            DataCache.protocols.add(address);
+                            EmailProtocol protocol = JSONUtils.decode<EmailProtocol>("" + row);
+                            DataCache.protocols.add(protocol);
                         }
                     } else if (wsRes.action == ActionType.GET_FILES) {
-                        GetFiles processGetFiles = new GetFiles(this);
+                        GetFiles getFiles = new GetFiles(this);
                         // This relies on ACCESS_TOKEN having already created
                         // iconStateSyncingAfterConnect. GET_FILES is only requested from that
                         // branch and from this one.
@@ -1107,7 +1094,7 @@ namespace Welvera.WSClient {
                             Program.appIcon.UpdateState_oneOfStatesUpdatedSoUpdateIcon();
                         }
 
-                        List<Attachment> filesInput = (List<Attachment>)processGetFiles.processResponse(wsRes);
+                        List<Attachment> filesInput = (List<Attachment>)getFiles.processResponse(wsRes);
                         
                         if (filesInput != null) {
                             if (!Program.preferences.firstFullSynchronizationOfGetFilesWasMade) {
@@ -1156,7 +1143,7 @@ namespace Welvera.WSClient {
             // Each message is handled on a thread-pool task so the socket's receive thread is not
             // blocked. Messages can therefore be handled concurrently and in a different order
             // than they arrived.
-            System.Threading.Tasks.Task.Factory.StartNew(code);
+            System.Threading.Tasks.Task.Factory.StartNew(handleMessage);
         }
 
         /// <summary>
