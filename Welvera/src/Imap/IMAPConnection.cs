@@ -74,7 +74,7 @@ namespace Welvera.Imap
                     imap.Ssl = email.ssl;
                     if (email.imapPort != -1)
                     {
-                        imap.Port = (int)email.imapPort;
+                        imap.Port = email.imapPort;
                     }
                     success = imap.Connect(email.imapName);
                     if (success != true)
