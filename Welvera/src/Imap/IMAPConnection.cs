@@ -135,27 +135,27 @@ namespace Welvera.Imap
                                 }
                             }
 
-                            string ims = "";
+                            string imapState = "";
                             if (imap == null)
                             {
-                                ims = "null";
+                                imapState = "null";
                             }
                             else
                             {
-                                ims = "not null";
+                                imapState = "not null";
                             }
 
                             if (invalidPasswordError)
                             {
-                                LOGGER.Info("Login using " + email.email + " failed - invalid credentials. Imap variable is " + ims);
+                                LOGGER.Info("Login using " + email.email + " failed - invalid credentials. Imap variable is " + imapState);
                             }
                             else if (noSocketForSending)
                             {
-                                LOGGER.Info("Login using " + email.email + " failed - no sockeet for sending!!. Imap variable is " + ims);
+                                LOGGER.Info("Login using " + email.email + " failed - no sockeet for sending!!. Imap variable is " + imapState);
                             }
                             else
                             {
-                                LOGGER.Info("Login using " + email.email + " failed - too many connections - thats say IMAP server to us!!. Imap variable is " + ims);
+                                LOGGER.Info("Login using " + email.email + " failed - too many connections - thats say IMAP server to us!!. Imap variable is " + imapState);
                             }
                             
 
@@ -185,8 +185,8 @@ namespace Welvera.Imap
                         success = imap.SelectMailbox(this.folder);
                         if (success)
                         {
-                            bool success2 = imap.IdleStart();
-                            if (success2 != true)
+                            bool idleStarted = imap.IdleStart();
+                            if (idleStarted != true)
                             {
                                 LOGGER.Info("IMAPConnection: Error starting IdleStart(), Error string: " + imap.LastErrorText);
                                 imap.Disconnect();
