@@ -443,8 +443,8 @@ namespace Welvera.Imap
                     if (set.Count == 0)
                     {
                         imap.close();
-                        bool alreadyConnected;
-                        bool success = imap.Connect(false, out alreadyConnected);
+                        bool invalidPasswordError;
+                        bool success = imap.Connect(false, out invalidPasswordError);
                         if (success)
                         {
                             if (!setResourceSettingsForSearch(file, attachments, imap, true))
