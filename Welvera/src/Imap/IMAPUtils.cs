@@ -330,8 +330,8 @@ namespace Welvera.Imap
             IMAPPool pool = Pools.getPool(type);
             ObjectPool conns = pool.getConnection(file.parent.emailId.ToString());
 
-            IMAPPool pool2 = Pools.getPool(Pools.PoolType.download);
-            ObjectPool conns2 = pool2.getConnection(file.parent.emailId.ToString());
+            IMAPPool downloadPool = Pools.getPool(Pools.PoolType.download);
+            ObjectPool downloadConns = downloadPool.getConnection(file.parent.emailId.ToString());
 
             IMAPConnection imap = null;
             try
@@ -340,9 +340,9 @@ namespace Welvera.Imap
                 {
                     imap = conns.Get();
                 }
-                else //searchAndDownload => try to reuse opened conn from pool 2
+                else //searchAndDownload => try to reuse opened conn from the download pool
                 {
-                    imap = conns.Get(false, conns2, false);
+                    imap = conns.Get(false, downloadConns, false);
                 }
 
                 LOGGER.Debug("searchByMessageID[" + file.parent.AbsolutPath() + "]:" + file.messageId);
@@ -388,7 +388,7 @@ namespace Welvera.Imap
             finally
             {
                 if (conns != null) conns.Release(imap);
-                conns2.Release(imap);
+                downloadConns.Release(imap);
             }
             return null;
         }
@@ -412,8 +412,8 @@ namespace Welvera.Imap
             ObjectPool conns = pool.getConnection(file.parent.emailId.ToString());
             IMAPConnection imap = null;
 
-            IMAPPool pool2 = Pools.getPool(Pools.PoolType.download);
-            ObjectPool conns2 = pool2.getConnection(file.parent.emailId.ToString());
+            IMAPPool downloadPool = Pools.getPool(Pools.PoolType.download);
+            ObjectPool downloadConns = downloadPool.getConnection(file.parent.emailId.ToString());
 
             try
             {
@@ -421,9 +421,9 @@ namespace Welvera.Imap
                 {
                     imap = conns.Get();
                 }
-                else //searchAndDownload => try to reuse opened conn from pool 2
+                else //searchAndDownload => try to reuse opened conn from the download pool
                 {
-                    imap = conns.Get(false, conns2, false);
+                    imap = conns.Get(false, downloadConns, false);
                 }
 
                 LOGGER.Debug("searchByMessageID[" + file.parent.AbsolutPath() + "]:" + file.messageId);
@@ -493,7 +493,7 @@ namespace Welvera.Imap
             finally
             {
                 if (conns != null) conns.Release(imap);
-                conns2.Release(imap);
+                downloadConns.Release(imap);
             }
             return null;
         }
@@ -520,8 +520,8 @@ namespace Welvera.Imap
 
             IMAPPool pool = Pools.getPool(type);
             ObjectPool conns = pool.getConnection(file.parent.emailId.ToString());
-            IMAPPool pool2 = Pools.getPool(Pools.PoolType.download);
-            ObjectPool conns2 = pool2.getConnection(file.parent.emailId.ToString());
+            IMAPPool downloadPool = Pools.getPool(Pools.PoolType.download);
+            ObjectPool downloadConns = downloadPool.getConnection(file.parent.emailId.ToString());
             
             IMAPConnection imap = null;
             try
@@ -530,9 +530,9 @@ namespace Welvera.Imap
                 {
                     imap = conns.Get();
                 }
-                else //searchAndDownload => try to reuse opened conn from pool 2
+                else //searchAndDownload => try to reuse opened conn from the download pool
                 {
-                    imap = conns.Get(false, conns2, false);
+                    imap = conns.Get(false, downloadConns, false);
                 }
 
                 LOGGER.Debug("searchBySubject[" + file.parent.AbsolutPath() + "]:" + file.subject);
@@ -581,7 +581,7 @@ namespace Welvera.Imap
             finally
             {
                 if (conns != null) conns.Release(imap);
-                conns2.Release(imap);
+                downloadConns.Release(imap);
             }
             return null;
         }
@@ -599,8 +599,8 @@ namespace Welvera.Imap
 
             IMAPPool pool = Pools.getPool(type);
             ObjectPool conns = pool.getConnection(file.parent.emailId.ToString());
-            IMAPPool pool2 = Pools.getPool(Pools.PoolType.download);
-            ObjectPool conns2 = pool2.getConnection(file.parent.emailId.ToString());
+            IMAPPool downloadPool = Pools.getPool(Pools.PoolType.download);
+            ObjectPool downloadConns = downloadPool.getConnection(file.parent.emailId.ToString());
 
             IMAPConnection imap = null;
             try
@@ -609,9 +609,9 @@ namespace Welvera.Imap
                 {
                     imap = conns.Get();
                 }
-                else //searchAndDownload => try to reuse opened conn from pool 2
+                else //searchAndDownload => try to reuse opened conn from the download pool
                 {
-                    imap = conns.Get(false, conns2, false);
+                    imap = conns.Get(false, downloadConns, false);
                 }
 
                 LOGGER.Debug("searchByDate[" + file.parent.AbsolutPath() + "]:" + file.emailDate);
@@ -661,7 +661,7 @@ namespace Welvera.Imap
             finally
             {
                 if (conns != null) conns.Release(imap);
-                conns2.Release(imap);
+                downloadConns.Release(imap);
             }
             return null;
         }
@@ -679,8 +679,8 @@ namespace Welvera.Imap
 
             IMAPPool pool = Pools.getPool(type);
             ObjectPool conns = pool.getConnection(file.parent.emailId.ToString());
-            IMAPPool pool2 = Pools.getPool(Pools.PoolType.download);
-            ObjectPool conns2 = pool2.getConnection(file.parent.emailId.ToString());
+            IMAPPool downloadPool = Pools.getPool(Pools.PoolType.download);
+            ObjectPool downloadConns = downloadPool.getConnection(file.parent.emailId.ToString());
 
             IMAPConnection imap = null;
             try
@@ -689,9 +689,9 @@ namespace Welvera.Imap
                 {
                     imap = conns.Get();
                 }
-                else //searchAndDownload => try to reuse opened conn from pool 2
+                else //searchAndDownload => try to reuse opened conn from the download pool
                 {
-                    imap = conns.Get(false, conns2, false);
+                    imap = conns.Get(false, downloadConns, false);
                 }
 
                 LOGGER.Debug("searchByFolder["+file.parent.AbsolutPath()+"]:" + file.emailFolder);
@@ -756,7 +756,7 @@ namespace Welvera.Imap
             finally
             {
                 if (conns != null) conns.Release(imap);
-                conns2.Release(imap);
+                downloadConns.Release(imap);
             }
             return null;
         }
