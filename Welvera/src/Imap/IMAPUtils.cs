@@ -371,10 +371,10 @@ namespace Welvera.Imap
                             //ckx-imap-uid: for the ID of the mesage
                             string uidStr = email.GetHeaderField("ckx-imap-uid");
                             int uid = Convert.ToInt32(uidStr);
-                            Chilkat.Email email2 = imap.imap.FetchSingle(uid, true);
-                            if (email2 != null)
+                            Chilkat.Email fetchedEmail = imap.imap.FetchSingle(uid, true);
+                            if (fetchedEmail != null)
                             {
-                                return email2;
+                                return fetchedEmail;
                             }
                         }
                     }
@@ -476,10 +476,10 @@ namespace Welvera.Imap
                             //ckx-imap-uid: for the ID of the mesage
                             string uidStr = email.GetHeaderField("ckx-imap-uid");
                             int uid = Convert.ToInt32(uidStr);
-                            Chilkat.Email email2 = imap.imap.FetchSingle(uid, true);
-                            if (email2 != null)
+                            Chilkat.Email fetchedEmail = imap.imap.FetchSingle(uid, true);
+                            if (fetchedEmail != null)
                             {
-                                return email2;
+                                return fetchedEmail;
                             }
                         }
                     }
@@ -564,10 +564,10 @@ namespace Welvera.Imap
                             //ckx-imap-uid: for the ID of the mesage
                             string uidStr = email.GetHeaderField("ckx-imap-uid");
                             int uid = Convert.ToInt32(uidStr);
-                            Chilkat.Email email2 = imap.imap.FetchSingle(uid, true);
-                            if (email2 != null)
+                            Chilkat.Email fetchedEmail = imap.imap.FetchSingle(uid, true);
+                            if (fetchedEmail != null)
                             {
-                                return email2;
+                                return fetchedEmail;
                             }
                         }
                     }
@@ -644,10 +644,10 @@ namespace Welvera.Imap
                             //ckx-imap-uid: for the ID of the mesage
                             string uidStr = email.GetHeaderField("ckx-imap-uid");
                             int uid = Convert.ToInt32(uidStr);
-                            Chilkat.Email email2 = imap.imap.FetchSingle(uid, true);
-                            if (email2 != null)
+                            Chilkat.Email fetchedEmail = imap.imap.FetchSingle(uid, true);
+                            if (fetchedEmail != null)
                             {
-                                return email2;
+                                return fetchedEmail;
                             }
                         }
                     }
@@ -721,10 +721,10 @@ namespace Welvera.Imap
                         //ckx-imap-uid: for the ID of the mesage
                         string uidStr = email.GetHeaderField("ckx-imap-uid");
                         int uid = Convert.ToInt32(uidStr);
-                        Chilkat.Email email2 = imap.imap.FetchSingle(uid, true);
-                        if (email2 != null)
+                        Chilkat.Email fetchedEmail = imap.imap.FetchSingle(uid, true);
+                        if (fetchedEmail != null)
                         {
-                            return email2;
+                            return fetchedEmail;
                         }
                     }
                 }
@@ -739,10 +739,10 @@ namespace Welvera.Imap
                             //ckx-imap-uid: for the ID of the mesage
                             string uidStr = email.GetHeaderField("ckx-imap-uid");
                             int uid = Convert.ToInt32(uidStr);
-                            Chilkat.Email email2 = imap.imap.FetchSingle(uid, true);
-                            if (email2 != null)
+                            Chilkat.Email fetchedEmail = imap.imap.FetchSingle(uid, true);
+                            if (fetchedEmail != null)
                             {
-                                return email2;
+                                return fetchedEmail;
                             }
                         }
                     }
