@@ -256,7 +256,7 @@ namespace Welvera.Imap
             return getAllFolders(emailId, "", "*");
         }
 
-        public static Mailboxes getAllFolders(string emailId, string refecence, string wildcard)
+        public static Mailboxes getAllFolders(string emailId, string reference, string wildcard)
         {
             IMAPPool ipool = Pools.getPool();
             ObjectPool conns = ipool.getConnection(emailId);
@@ -266,8 +266,8 @@ namespace Welvera.Imap
                 while (!Program.pleaseExit)
                 {
                     imap = conns.Get();
-                    LOGGER.Debug("getAllFolders[" + emailId + ", " + refecence + ", " + wildcard + "]:" + emailId);
-                    var mb = imap.imap.ListMailboxes(refecence, wildcard);
+                    LOGGER.Debug("getAllFolders[" + emailId + ", " + reference + ", " + wildcard + "]:" + emailId);
+                    var mb = imap.imap.ListMailboxes(reference, wildcard);
                     if (mb == null)
                     {
                         conns.Release(imap);
@@ -888,9 +888,9 @@ namespace Welvera.Imap
                 email.AddTo(recipient.name, recipient.email);
             }
             
-            string activationCode = email.AddFileAttachment(path);
+            string contentType = email.AddFileAttachment(path);
 
-            if (activationCode == null) {
+            if (contentType == null) {
                 LOGGER.Error(email.LastErrorText);
                 return false;
             }
