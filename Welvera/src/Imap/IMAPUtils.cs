@@ -31,9 +31,7 @@ namespace Welvera.Imap
             {
                 return -1;
             }
-            long emailEmailTs = -1;
-            var emailEmailDate = email.EmailDate;
-            emailEmailTs = DateUtil.convertToTimestamp(email.EmailDate);
+            long emailEmailTs = DateUtil.convertToTimestamp(email.EmailDate);
 
             long emailIMAPInternalTs = emailEmailTs;
             try
@@ -353,8 +351,7 @@ namespace Welvera.Imap
                 //From http://buildbot.chilkatsoft.com/chilkatdocs/html/ch_imap.htm
                 //  To search for a message at a specific position in a mailbox use "UID <sequence_num>" Ex: query = "UID 1"
                 //  You MUST use UID. Example UID 2913 or UID 1,2,3,4 where 2913 and 1,2,3,4 are (sequence) message numbers
-                MessageSet set = null;
-                set = imap.imap.Search("UID " + file.messageUid, true);
+                MessageSet set = imap.imap.Search("UID " + file.messageUid, true);
                 Chilkat.EmailBundle messages = imap.imap.FetchHeaders(set);
                 if (messages == null)
                 {
@@ -776,8 +773,7 @@ namespace Welvera.Imap
             }
 
             ///// 1) try using Message UID, then Message-ID
-            Chilkat.Email email = null;
-            email = searchByMessageUID(file, attachments, type);
+            Chilkat.Email email = searchByMessageUID(file, attachments, type);
             if (email != null)
             {
                 return email;
