@@ -196,7 +196,7 @@ namespace Welvera.Tests
         {
             IMAPPoolIdle idle = new IMAPPoolIdle();
             Field<System.Collections.Concurrent.ConcurrentDictionary<string, EmailAddress>>(idle, "emails")[email.id.ToString()] = email;
-            Field<System.Collections.Concurrent.ConcurrentDictionary<string, IMAPConnection>>(idle, "pools")[email.id.ToString()] = watching;
+            Field<System.Collections.Concurrent.ConcurrentDictionary<string, IMAPConnection>>(idle, "connections")[email.id.ToString()] = watching;
             return idle;
         }
 

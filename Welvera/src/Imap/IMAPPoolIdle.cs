@@ -22,7 +22,7 @@ namespace Welvera.Imap
 
         private Timer timer;
         private ConcurrentDictionary<string, EmailAddress> emails = new ConcurrentDictionary<string, EmailAddress>();
-        private ConcurrentDictionary<string, IMAPConnection> pools = new ConcurrentDictionary<string, IMAPConnection>();
+        private ConcurrentDictionary<string, IMAPConnection> connections = new ConcurrentDictionary<string, IMAPConnection>();
 
         /// <summary>
         /// Once Tag reaches maxretries+1 the polling path always continues before IdleCheck. The
@@ -42,16 +42,16 @@ namespace Welvera.Imap
         {
             try
             {
-                IMAPConnection pool = new IMAPConnection(email);
+                IMAPConnection connection = new IMAPConnection(email);
                 bool isAuthInvalid;
-                pool.Connect(true, out isAuthInvalid);
+                connection.Connect(true, out isAuthInvalid);
 
                 // TryAdd keeps the first entry for an id. A second call with the same id leaves
                 // the earlier connection in the dictionary and closes the new one.
                 emails.TryAdd(email.id.ToString(), email);
-                if (!pools.TryAdd(email.id.ToString(), pool))
+                if (!connections.TryAdd(email.id.ToString(), connection))
                 {
-                    pool.close();
+                    connection.close();
                 }
                 //Start the IDLE loop Timer in the requested IMAP.
                 startImapIdle();
@@ -121,12 +121,12 @@ namespace Welvera.Imap
             bool b = false;
             // Not under the ticks' lock, which a tick holds for seconds while exit waits here. A
             // tick puts its reconnected entry back only while the old one is still in the pool.
-            IMAPConnection pool;
+            IMAPConnection connection;
             EmailAddress email;
             emails.TryRemove(emailID, out email);
-            if (pools.TryRemove(emailID, out pool))
+            if (connections.TryRemove(emailID, out connection))
             {
-                b = pool.close();
+                b = connection.close();
             }
 
             return b;
@@ -135,13 +135,13 @@ namespace Welvera.Imap
         public void closeAll()
         {
             LOGGER.Info("ImapPoolIdle: Close all connections.");
-            foreach (KeyValuePair<string, IMAPConnection> entry in pools)
+            foreach (KeyValuePair<string, IMAPConnection> entry in connections)
             {
                 entry.Value.close();
             }
             // Only connections are cleared. emails keeps its addresses, so getEmail still returns
             // them.
-            pools.Clear();
+            connections.Clear();
         }
 
         private void startImapIdle()
@@ -164,7 +164,7 @@ namespace Welvera.Imap
             // Timer ticks can overlap. The lock serialises them, so a slow tick with its sleeps
             // and downloads delays later ones.
             lock (this) {
-                foreach (KeyValuePair<string, IMAPConnection> entry in pools)
+                foreach (KeyValuePair<string, IMAPConnection> entry in connections)
                 {
                     IMAPConnection imap = null;
                     try
@@ -230,7 +230,7 @@ namespace Welvera.Imap
                             imap.Tag3 = lastFetch;
                             // Enumerating a ConcurrentDictionary tolerates this replace under the
                             // same key. An entry that close() took out meanwhile stays out.
-                            if (!pools.TryUpdate(key, imap, entry.Value))
+                            if (!connections.TryUpdate(key, imap, entry.Value))
                             {
                                 continue;
                             }
