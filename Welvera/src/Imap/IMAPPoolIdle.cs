@@ -342,9 +342,9 @@ namespace Welvera.Imap
                         }
 
                         // non-blocking check for any async events.
-                        string ret = imap.imap.IdleCheck(1000);
+                        string idleResponse = imap.imap.IdleCheck(1000);
 
-                        if (string.IsNullOrEmpty(ret))
+                        if (string.IsNullOrEmpty(idleResponse))
                         {
                             continue;
                         }
@@ -355,18 +355,18 @@ namespace Welvera.Imap
                         }
 
 
-                        LOGGER.Debug("Idle Timer[" + imap.email.email + "]: " + ret);
+                        LOGGER.Debug("Idle Timer[" + imap.email.email + "]: " + idleResponse);
                         //gets the resultant xml and parses
-                        if (ret.Length > 15)
+                        if (idleResponse.Length > 15)
                         {
                             XmlDocument doc = new XmlDocument();
-                            doc.LoadXml(ret);
-                            XmlNodeList idFolders = doc.GetElementsByTagName("exists");
-                            foreach (XmlNode id in idFolders)
+                            doc.LoadXml(idleResponse);
+                            XmlNodeList existsNodes = doc.GetElementsByTagName("exists");
+                            foreach (XmlNode exists in existsNodes)
                             {
                                 // Each "exists" value is passed as a number in INBOX with false,
                                 // whereas the polling path passes a UID with true.
-                                int index = Int32.Parse(id.InnerText);
+                                int index = Int32.Parse(exists.InnerText);
                                 ImapOperations op = new ImapOperations();
                                 LOGGER.Info("ImapPoolIdle: Idle Timer[" + imap.email.email + "]: download index " + index + " via IDLE command call");
                                 op.DownloadFile_byIndexFromImapIdleCommand(index, "INBOX", imap.email, false);
