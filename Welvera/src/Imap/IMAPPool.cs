@@ -53,16 +53,16 @@ namespace Welvera.Imap
 
         public bool close(string emailID)
         {
-            bool b = false;
+            bool closed = false;
             ObjectPool pool;
             // Removed first, so only one caller cleans the pool and it is no longer handed out.
             if (pools.TryRemove(emailID, out pool))
             {
                 pool.CleanAll();
-                b = true;
+                closed = true;
             }
 
-            return b;
+            return closed;
         }
 
         /// <summary>
@@ -134,13 +134,13 @@ namespace Welvera.Imap
 
         public List<EmailAddress> getAllEmail()
         {
-            List<EmailAddress> l = new List<EmailAddress>();
+            List<EmailAddress> all = new List<EmailAddress>();
             foreach (KeyValuePair<string, EmailAddress> entry in emails)
             {
-                l.Add(entry.Value);
+                all.Add(entry.Value);
             }
 
-            return l;
+            return all;
         }
 
         public void close()

@@ -101,13 +101,13 @@ namespace Welvera.Imap
 
         public List<EmailAddress> getAllEmail()
         {
-            List<EmailAddress> l = new List<EmailAddress>();
+            List<EmailAddress> all = new List<EmailAddress>();
             foreach (KeyValuePair<string, EmailAddress> entry in emails)
             {
-                l.Add(entry.Value);
+                all.Add(entry.Value);
             }
 
-            return l;
+            return all;
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace Welvera.Imap
         /// <returns></returns>
         public bool close(string emailID)
         {
-            bool b = false;
+            bool closed = false;
             // Not under the ticks' lock, which a tick holds for seconds while exit waits here. A
             // tick puts its reconnected entry back only while the old one is still in the pool.
             IMAPConnection connection;
@@ -126,10 +126,10 @@ namespace Welvera.Imap
             emails.TryRemove(emailID, out email);
             if (connections.TryRemove(emailID, out connection))
             {
-                b = connection.close();
+                closed = connection.close();
             }
 
-            return b;
+            return closed;
         }
 
         public void closeAll()
