@@ -45,7 +45,7 @@ namespace Welvera.Imap
         List<Attachment> primaryListToDownload_useLockForDownloadLists = new List<Attachment>();
         List<Attachment> secondaryListToDownload_useLockForDownloadLists = new List<Attachment>();
 
-        Stopwatch t = new Stopwatch();
+        Stopwatch stopwatch = new Stopwatch();
         /// <summary>
         /// Reset to zero only when a new icon state is created, so the progress text counts across
         /// every batch until GetFilesCallEndedThatsAll releases that state.
@@ -69,8 +69,8 @@ namespace Welvera.Imap
             }
             Task.WaitAll(tasksCopy); 
 
-            t.Stop();
-            double time = t.ElapsedMilliseconds;
+            stopwatch.Stop();
+            double time = stopwatch.ElapsedMilliseconds;
             LOGGER.Debug("GetFilesCallEndedThatsAll[" + total + " files]: Time : " + time + "ms");
             lock (listOfTasks_useLock)
             {
@@ -114,7 +114,7 @@ namespace Welvera.Imap
                     CSharpAnalytics.AutoMeasurement.Client.TrackEvent("Download Attachments via list from Welvera server started", "Websocket events");
 
 
-                        t = Stopwatch.StartNew();
+                        stopwatch = Stopwatch.StartNew();
                         counter = 0;
                         total = 0;
                 }
