@@ -190,7 +190,7 @@ namespace Welvera.Imap
                 listOfTasks_useLock.RemoveAll(x => x.IsCompleted);
                 while (listOfTasks_useLock.Count < maxTasks)
                 {
-                    Task tasky = Task.Factory.StartNew(body);
+                    Task tasky = Task.Factory.StartNew(downloadWorker);
                     listOfTasks_useLock.Add(tasky);
                 }
             }
@@ -201,7 +201,7 @@ namespace Welvera.Imap
         /// queue. It returns when both are empty or Program.pleaseExit is set. The take and remove
         /// happen under one lock, so no item goes to two workers.
         /// </summary>
-        private void body()
+        private void downloadWorker()
         {
                 while (!Program.pleaseExit)
                 {
