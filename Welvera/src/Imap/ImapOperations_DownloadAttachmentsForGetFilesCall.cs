@@ -190,8 +190,7 @@ namespace Welvera.Imap
                 listOfTasks_useLock.RemoveAll(x => x.IsCompleted);
                 while (listOfTasks_useLock.Count < maxTasks)
                 {
-                    Task tasky = Task.Factory.StartNew(downloadWorker);
-                    listOfTasks_useLock.Add(tasky);
+                    listOfTasks_useLock.Add(Task.Factory.StartNew(downloadWorker));
                 }
             }
         }
