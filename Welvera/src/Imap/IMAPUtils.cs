@@ -831,8 +831,7 @@ namespace Welvera.Imap
                 {
                     return false;
                 }
-                bool success = imap.imap.SetMailFlag(msg, "Deleted", 1);
-                return success;
+                return imap.imap.SetMailFlag(msg, "Deleted", 1);
             }
             finally
             {
