@@ -31,9 +31,7 @@ namespace Welvera.Imap
             {
                 return -1;
             }
-            long emailEmailTs = -1;
-            var emailEmailDate = email.EmailDate;
-            emailEmailTs = DateUtil.convertToTimestamp(email.EmailDate);
+            long emailEmailTs = DateUtil.convertToTimestamp(email.EmailDate);
 
             long emailIMAPInternalTs = emailEmailTs;
             try
@@ -256,7 +254,7 @@ namespace Welvera.Imap
             return getAllFolders(emailId, "", "*");
         }
 
-        public static Mailboxes getAllFolders(string emailId, string refecence, string wildcard)
+        public static Mailboxes getAllFolders(string emailId, string reference, string wildcard)
         {
             IMAPPool ipool = Pools.getPool();
             ObjectPool conns = ipool.getConnection(emailId);
@@ -266,8 +264,8 @@ namespace Welvera.Imap
                 while (!Program.pleaseExit)
                 {
                     imap = conns.Get();
-                    LOGGER.Debug("getAllFolders[" + emailId + ", " + refecence + ", " + wildcard + "]:" + emailId);
-                    var mb = imap.imap.ListMailboxes(refecence, wildcard);
+                    LOGGER.Debug("getAllFolders[" + emailId + ", " + reference + ", " + wildcard + "]:" + emailId);
+                    var mb = imap.imap.ListMailboxes(reference, wildcard);
                     if (mb == null)
                     {
                         conns.Release(imap);
@@ -330,8 +328,8 @@ namespace Welvera.Imap
             IMAPPool pool = Pools.getPool(type);
             ObjectPool conns = pool.getConnection(file.parent.emailId.ToString());
 
-            IMAPPool pool2 = Pools.getPool(Pools.PoolType.download);
-            ObjectPool conns2 = pool2.getConnection(file.parent.emailId.ToString());
+            IMAPPool downloadPool = Pools.getPool(Pools.PoolType.download);
+            ObjectPool downloadConns = downloadPool.getConnection(file.parent.emailId.ToString());
 
             IMAPConnection imap = null;
             try
@@ -340,9 +338,9 @@ namespace Welvera.Imap
                 {
                     imap = conns.Get();
                 }
-                else //searchAndDownload => try to reuse opened conn from pool 2
+                else //searchAndDownload => try to reuse opened conn from the download pool
                 {
-                    imap = conns.Get(false, conns2, false);
+                    imap = conns.Get(false, downloadConns, false);
                 }
 
                 LOGGER.Debug("searchByMessageID[" + file.parent.AbsolutPath() + "]:" + file.messageId);
@@ -353,8 +351,7 @@ namespace Welvera.Imap
                 //From http://buildbot.chilkatsoft.com/chilkatdocs/html/ch_imap.htm
                 //  To search for a message at a specific position in a mailbox use "UID <sequence_num>" Ex: query = "UID 1"
                 //  You MUST use UID. Example UID 2913 or UID 1,2,3,4 where 2913 and 1,2,3,4 are (sequence) message numbers
-                MessageSet set = null;
-                set = imap.imap.Search("UID " + file.messageUid, true);
+                MessageSet set = imap.imap.Search("UID " + file.messageUid, true);
                 Chilkat.EmailBundle messages = imap.imap.FetchHeaders(set);
                 if (messages == null)
                 {
@@ -371,10 +368,10 @@ namespace Welvera.Imap
                             //ckx-imap-uid: for the ID of the mesage
                             string uidStr = email.GetHeaderField("ckx-imap-uid");
                             int uid = Convert.ToInt32(uidStr);
-                            Chilkat.Email email2 = imap.imap.FetchSingle(uid, true);
-                            if (email2 != null)
+                            Chilkat.Email fetchedEmail = imap.imap.FetchSingle(uid, true);
+                            if (fetchedEmail != null)
                             {
-                                return email2;
+                                return fetchedEmail;
                             }
                         }
                     }
@@ -388,7 +385,7 @@ namespace Welvera.Imap
             finally
             {
                 if (conns != null) conns.Release(imap);
-                conns2.Release(imap);
+                downloadConns.Release(imap);
             }
             return null;
         }
@@ -412,8 +409,8 @@ namespace Welvera.Imap
             ObjectPool conns = pool.getConnection(file.parent.emailId.ToString());
             IMAPConnection imap = null;
 
-            IMAPPool pool2 = Pools.getPool(Pools.PoolType.download);
-            ObjectPool conns2 = pool2.getConnection(file.parent.emailId.ToString());
+            IMAPPool downloadPool = Pools.getPool(Pools.PoolType.download);
+            ObjectPool downloadConns = downloadPool.getConnection(file.parent.emailId.ToString());
 
             try
             {
@@ -421,9 +418,9 @@ namespace Welvera.Imap
                 {
                     imap = conns.Get();
                 }
-                else //searchAndDownload => try to reuse opened conn from pool 2
+                else //searchAndDownload => try to reuse opened conn from the download pool
                 {
-                    imap = conns.Get(false, conns2, false);
+                    imap = conns.Get(false, downloadConns, false);
                 }
 
                 LOGGER.Debug("searchByMessageID[" + file.parent.AbsolutPath() + "]:" + file.messageId);
@@ -443,8 +440,8 @@ namespace Welvera.Imap
                     if (set.Count == 0)
                     {
                         imap.close();
-                        bool alreadyConnected;
-                        bool success = imap.Connect(false, out alreadyConnected);
+                        bool invalidPasswordError;
+                        bool success = imap.Connect(false, out invalidPasswordError);
                         if (success)
                         {
                             if (!setResourceSettingsForSearch(file, attachments, imap, true))
@@ -476,10 +473,10 @@ namespace Welvera.Imap
                             //ckx-imap-uid: for the ID of the mesage
                             string uidStr = email.GetHeaderField("ckx-imap-uid");
                             int uid = Convert.ToInt32(uidStr);
-                            Chilkat.Email email2 = imap.imap.FetchSingle(uid, true);
-                            if (email2 != null)
+                            Chilkat.Email fetchedEmail = imap.imap.FetchSingle(uid, true);
+                            if (fetchedEmail != null)
                             {
-                                return email2;
+                                return fetchedEmail;
                             }
                         }
                     }
@@ -493,7 +490,7 @@ namespace Welvera.Imap
             finally
             {
                 if (conns != null) conns.Release(imap);
-                conns2.Release(imap);
+                downloadConns.Release(imap);
             }
             return null;
         }
@@ -520,8 +517,8 @@ namespace Welvera.Imap
 
             IMAPPool pool = Pools.getPool(type);
             ObjectPool conns = pool.getConnection(file.parent.emailId.ToString());
-            IMAPPool pool2 = Pools.getPool(Pools.PoolType.download);
-            ObjectPool conns2 = pool2.getConnection(file.parent.emailId.ToString());
+            IMAPPool downloadPool = Pools.getPool(Pools.PoolType.download);
+            ObjectPool downloadConns = downloadPool.getConnection(file.parent.emailId.ToString());
             
             IMAPConnection imap = null;
             try
@@ -530,9 +527,9 @@ namespace Welvera.Imap
                 {
                     imap = conns.Get();
                 }
-                else //searchAndDownload => try to reuse opened conn from pool 2
+                else //searchAndDownload => try to reuse opened conn from the download pool
                 {
-                    imap = conns.Get(false, conns2, false);
+                    imap = conns.Get(false, downloadConns, false);
                 }
 
                 LOGGER.Debug("searchBySubject[" + file.parent.AbsolutPath() + "]:" + file.subject);
@@ -564,10 +561,10 @@ namespace Welvera.Imap
                             //ckx-imap-uid: for the ID of the mesage
                             string uidStr = email.GetHeaderField("ckx-imap-uid");
                             int uid = Convert.ToInt32(uidStr);
-                            Chilkat.Email email2 = imap.imap.FetchSingle(uid, true);
-                            if (email2 != null)
+                            Chilkat.Email fetchedEmail = imap.imap.FetchSingle(uid, true);
+                            if (fetchedEmail != null)
                             {
-                                return email2;
+                                return fetchedEmail;
                             }
                         }
                     }
@@ -581,7 +578,7 @@ namespace Welvera.Imap
             finally
             {
                 if (conns != null) conns.Release(imap);
-                conns2.Release(imap);
+                downloadConns.Release(imap);
             }
             return null;
         }
@@ -599,8 +596,8 @@ namespace Welvera.Imap
 
             IMAPPool pool = Pools.getPool(type);
             ObjectPool conns = pool.getConnection(file.parent.emailId.ToString());
-            IMAPPool pool2 = Pools.getPool(Pools.PoolType.download);
-            ObjectPool conns2 = pool2.getConnection(file.parent.emailId.ToString());
+            IMAPPool downloadPool = Pools.getPool(Pools.PoolType.download);
+            ObjectPool downloadConns = downloadPool.getConnection(file.parent.emailId.ToString());
 
             IMAPConnection imap = null;
             try
@@ -609,9 +606,9 @@ namespace Welvera.Imap
                 {
                     imap = conns.Get();
                 }
-                else //searchAndDownload => try to reuse opened conn from pool 2
+                else //searchAndDownload => try to reuse opened conn from the download pool
                 {
-                    imap = conns.Get(false, conns2, false);
+                    imap = conns.Get(false, downloadConns, false);
                 }
 
                 LOGGER.Debug("searchByDate[" + file.parent.AbsolutPath() + "]:" + file.emailDate);
@@ -644,10 +641,10 @@ namespace Welvera.Imap
                             //ckx-imap-uid: for the ID of the mesage
                             string uidStr = email.GetHeaderField("ckx-imap-uid");
                             int uid = Convert.ToInt32(uidStr);
-                            Chilkat.Email email2 = imap.imap.FetchSingle(uid, true);
-                            if (email2 != null)
+                            Chilkat.Email fetchedEmail = imap.imap.FetchSingle(uid, true);
+                            if (fetchedEmail != null)
                             {
-                                return email2;
+                                return fetchedEmail;
                             }
                         }
                     }
@@ -661,7 +658,7 @@ namespace Welvera.Imap
             finally
             {
                 if (conns != null) conns.Release(imap);
-                conns2.Release(imap);
+                downloadConns.Release(imap);
             }
             return null;
         }
@@ -679,8 +676,8 @@ namespace Welvera.Imap
 
             IMAPPool pool = Pools.getPool(type);
             ObjectPool conns = pool.getConnection(file.parent.emailId.ToString());
-            IMAPPool pool2 = Pools.getPool(Pools.PoolType.download);
-            ObjectPool conns2 = pool2.getConnection(file.parent.emailId.ToString());
+            IMAPPool downloadPool = Pools.getPool(Pools.PoolType.download);
+            ObjectPool downloadConns = downloadPool.getConnection(file.parent.emailId.ToString());
 
             IMAPConnection imap = null;
             try
@@ -689,9 +686,9 @@ namespace Welvera.Imap
                 {
                     imap = conns.Get();
                 }
-                else //searchAndDownload => try to reuse opened conn from pool 2
+                else //searchAndDownload => try to reuse opened conn from the download pool
                 {
-                    imap = conns.Get(false, conns2, false);
+                    imap = conns.Get(false, downloadConns, false);
                 }
 
                 LOGGER.Debug("searchByFolder["+file.parent.AbsolutPath()+"]:" + file.emailFolder);
@@ -721,10 +718,10 @@ namespace Welvera.Imap
                         //ckx-imap-uid: for the ID of the mesage
                         string uidStr = email.GetHeaderField("ckx-imap-uid");
                         int uid = Convert.ToInt32(uidStr);
-                        Chilkat.Email email2 = imap.imap.FetchSingle(uid, true);
-                        if (email2 != null)
+                        Chilkat.Email fetchedEmail = imap.imap.FetchSingle(uid, true);
+                        if (fetchedEmail != null)
                         {
-                            return email2;
+                            return fetchedEmail;
                         }
                     }
                 }
@@ -739,10 +736,10 @@ namespace Welvera.Imap
                             //ckx-imap-uid: for the ID of the mesage
                             string uidStr = email.GetHeaderField("ckx-imap-uid");
                             int uid = Convert.ToInt32(uidStr);
-                            Chilkat.Email email2 = imap.imap.FetchSingle(uid, true);
-                            if (email2 != null)
+                            Chilkat.Email fetchedEmail = imap.imap.FetchSingle(uid, true);
+                            if (fetchedEmail != null)
                             {
-                                return email2;
+                                return fetchedEmail;
                             }
                         }
                     }
@@ -756,7 +753,7 @@ namespace Welvera.Imap
             finally
             {
                 if (conns != null) conns.Release(imap);
-                conns2.Release(imap);
+                downloadConns.Release(imap);
             }
             return null;
         }
@@ -776,8 +773,7 @@ namespace Welvera.Imap
             }
 
             ///// 1) try using Message UID, then Message-ID
-            Chilkat.Email email = null;
-            email = searchByMessageUID(file, attachments, type);
+            Chilkat.Email email = searchByMessageUID(file, attachments, type);
             if (email != null)
             {
                 return email;
@@ -835,8 +831,7 @@ namespace Welvera.Imap
                 {
                     return false;
                 }
-                bool success = imap.imap.SetMailFlag(msg, "Deleted", 1);
-                return success;
+                return imap.imap.SetMailFlag(msg, "Deleted", 1);
             }
             finally
             {
@@ -888,9 +883,9 @@ namespace Welvera.Imap
                 email.AddTo(recipient.name, recipient.email);
             }
             
-            string activationCode = email.AddFileAttachment(path);
+            string contentType = email.AddFileAttachment(path);
 
-            if (activationCode == null) {
+            if (contentType == null) {
                 LOGGER.Error(email.LastErrorText);
                 return false;
             }
