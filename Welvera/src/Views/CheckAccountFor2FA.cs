@@ -17,9 +17,9 @@ namespace Welvera.Views
         /// TwoFARequired: the server wants an application-specific password. NotRequired: it took
         /// the password, or refused it for another reason. Unknown: the server could not be asked.
         /// </summary>
-        public enum Resultz { TwoFARequired, NotRequired, Unknown }
+        public enum Result { TwoFARequired, NotRequired, Unknown }
 
-        public Resultz Mainz(string imapHost, int imapPort, string password, string email)
+        public Result Check(string imapHost, int imapPort, string password, string email)
         {
             try
             {
@@ -28,7 +28,7 @@ namespace Welvera.Views
                 if (!imap.UnlockComponent("YOUR_CHILKAT_UNLOCK_CODE"))
                 {
                     IMAPUtils.displayImapErrors(imap);
-                    return Resultz.Unknown;
+                    return Result.Unknown;
                 }
 
                 imap.Ssl = true;
@@ -36,7 +36,7 @@ namespace Welvera.Views
                 if (!imap.Connect(imapHost))
                 {
                     IMAPUtils.displayImapErrors(imap);
-                    return Resultz.Unknown;
+                    return Result.Unknown;
                 }
 
                 bool loggedIn = imap.Login(email, password);
@@ -44,14 +44,14 @@ namespace Welvera.Views
                 imap.Disconnect();
                 if (!loggedIn && error != null && error.IndexOf("Application-specific password", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
-                    return Resultz.TwoFARequired;
+                    return Result.TwoFARequired;
                 }
-                return Resultz.NotRequired;
+                return Result.NotRequired;
             }
             catch (Exception ex)
             {
                 LOGGER.Error(ex.Message, ex);
-                return Resultz.Unknown;
+                return Result.Unknown;
             }
         }
     }

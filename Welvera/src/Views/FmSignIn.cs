@@ -289,9 +289,9 @@ namespace Welvera.Views {
                     if (chosenProtocol.imap.ToLower().Contains("gmail"))
                     {
                         var checkForDirtyGmail = new CheckAccountFor2FA();
-                        var resultCheck = checkForDirtyGmail.Mainz(chosenProtocol.imap, (int)chosenProtocol.imapPort, emailAddress.password,
+                        var resultCheck = checkForDirtyGmail.Check(chosenProtocol.imap, (int)chosenProtocol.imapPort, emailAddress.password,
                             emailAddress.emailStorage);
-                        if (resultCheck == CheckAccountFor2FA.Resultz.TwoFARequired)
+                        if (resultCheck == CheckAccountFor2FA.Result.TwoFARequired)
                         {
                             // 2fa required
                             Invoke((Action)(() =>
