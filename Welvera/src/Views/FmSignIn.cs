@@ -36,7 +36,7 @@ namespace Welvera.Views {
         private readonly FmTour _fmTour = new FmTour(true);
         private bool _closeMenuProviders = true;
 
-        private delegate void SetdgvAccountsDataSourceCallback(ContextMenuStrip control, ToolStripMenuItem item);
+        private delegate void AddMenuItemCallback(ContextMenuStrip menu, ToolStripMenuItem item);
 
 
         public FmSignIn() {
@@ -125,7 +125,7 @@ namespace Welvera.Views {
                     var item = new ToolStripMenuItem { Text = protocol.name };
                     // This runs on a timer thread, so the item is added on the UI thread. Called
                     // from LoadData, it is already on the UI thread.
-                    Invoke(new SetdgvAccountsDataSourceCallback(SetControlPropertyThreadSafe), cmsProviders, item);
+                    Invoke(new AddMenuItemCallback(AddMenuItem), cmsProviders, item);
                 }
             }
             
@@ -133,9 +133,9 @@ namespace Welvera.Views {
             GUIUtils.ControlInvoke(cmsProviders, () => cmsProviders.Items.Add(Resources.tCustomProviderName));
         }
 
-        public void SetControlPropertyThreadSafe(ContextMenuStrip data, ToolStripMenuItem item)
+        public void AddMenuItem(ContextMenuStrip menu, ToolStripMenuItem item)
         {
-            data.Items.Add(item);
+            menu.Items.Add(item);
             
         }
 
