@@ -240,7 +240,7 @@ namespace Welvera.Views {
                         return;
                     }
 
-                    ThreadStart threadSentOperation = () =>
+                    ThreadStart saveAndStartTour = () =>
                     {
                         // The folder is the user directory plus "Welvera". If
                         // GetCurrentUserDirectory returns D:\home, the folder is D:\home\Welvera.
@@ -255,8 +255,8 @@ namespace Welvera.Views {
                         ContextMenus.TimeoutForExit();
                         Program.Exit();
                     };
-                    Thread threadSend = new Thread(threadSentOperation);
-                    threadSend.Start();
+                    Thread threadStartTour = new Thread(saveAndStartTour);
+                    threadStartTour.Start();
                     return;
                 }
                 if (newUser)
