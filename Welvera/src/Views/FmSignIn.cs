@@ -78,11 +78,9 @@ namespace Welvera.Views {
             // The first callback fires at once and then every 5 seconds on thread-pool threads, so
             // any control change made from callbackProviders must go through Invoke or
             // ControlInvoke.
-            Action action = ()=> {
+            Task.Factory.StartNew(()=> {
                 timerProtocols = new System.Threading.Timer(callbackProviders, null, TimeSpan.Zero, TimeSpan.FromSeconds(5));
-            };
-
-            Task.Factory.StartNew(action);
+            });
 
         }
 
@@ -415,7 +413,6 @@ namespace Welvera.Views {
                     try
                     {
                         var address = new MailAddress(tbEmail.Text);
-                        string user = address.User;
 
                         string host = address.Host;
                         string domain = host;
@@ -423,11 +420,9 @@ namespace Welvera.Views {
                         {
                             domain = host.Substring(0, host.IndexOf('.'));
                         }
-                        var protocol = DataCache.protocols.getByQuery(domain, "." + host.ToLower());
-                        
                         // A failed lookup sets chosenProtocol to null and overrides any earlier
                         // manual choice.
-                        chosenProtocol = protocol;
+                        chosenProtocol = DataCache.protocols.getByQuery(domain, "." + host.ToLower());
 
                         if (chosenProtocol != null)
                         {
