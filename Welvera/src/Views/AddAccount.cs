@@ -82,14 +82,14 @@ namespace Welvera.Views
 
             protocols = DataCache.protocols.getAll();
 
-            foreach (EmailProtocol keyPair in protocols)
+            foreach (EmailProtocol protocol in protocols)
             {
                 // Entries that are null or have no name are skipped, so every combo item maps to a
                 // name getByName can look up.
-                if (keyPair != null && !string.IsNullOrEmpty(keyPair.name))
+                if (protocol != null && !string.IsNullOrEmpty(protocol.name))
                     GUIUtils.ControlInvoke(comboBoxImap, () =>
                     {
-                        comboBoxImap.Items.Add(keyPair.name);
+                        comboBoxImap.Items.Add(protocol.name);
                     });
             }
         }
