@@ -287,13 +287,13 @@ namespace Welvera.Views
                     });
                 }
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
                 DialogResult = DialogResult.No;
 
                 activateButtons(true);
 
-                LOGGER.Error(ex1.Message, ex1);
+                LOGGER.Error(ex.Message, ex);
 
                 // Buttons are restored so the form does not stay locked.
                 return;
@@ -338,13 +338,13 @@ namespace Welvera.Views
                     Close();
                 });
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
                 DialogResult = DialogResult.No;
 
                 activateButtons(true);
 
-                LOGGER.Error(ex1.Message, ex1);
+                LOGGER.Error(ex.Message, ex);
             }
         }
 
