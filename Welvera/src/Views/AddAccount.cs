@@ -235,7 +235,7 @@ namespace Welvera.Views
                     bodySave_email.imapId = imap.id;
                 }
 
-                if ((bodySave_email.password == ""))
+                if (bodySave_email.password == "")
                 {
                     activateButtons(true);
 
@@ -388,8 +388,7 @@ namespace Welvera.Views
                     sub = domain.Substring(0, domain.IndexOf('.'));
                 }
 
-                EmailProtocol protocol = DataCache.protocols.getByQuery(sub, "." + domain.ToLower());
-                chosenProtocol = protocol;
+                chosenProtocol = DataCache.protocols.getByQuery(sub, "." + domain.ToLower());
                 if (chosenProtocol != null)
                 {
                     comboBoxImap.Text = chosenProtocol.name;
