@@ -143,7 +143,7 @@ namespace Welvera
                         //now, show the screen.
                         using (FormPreferences formPreferences = new FormPreferences())
                         {
-                            formPreferences.MySetAddressToEdit(addressToEdit_orNull);
+                            formPreferences.SetAddressToEdit(addressToEdit_orNull);
                             // FormClosed also clears the flag and disposes the form. The second
                             // Dispose from the using block does nothing more.
                             formPreferences.FormClosed += new FormClosedEventHandler(formPreferences_FormClosed);

@@ -865,7 +865,7 @@ namespace Welvera.Views
         /// A null address is ignored. Otherwise a UI-thread timer checks every second until the
         /// grid holds a matching row, then opens it for editing.
         /// </summary>
-        internal void MySetAddressToEdit(Welvera.Models.EmailAddress addressToEdit_orNull)
+        internal void SetAddressToEdit(Welvera.Models.EmailAddress addressToEdit_orNull)
         {
             if (addressToEdit_orNull == null)
                 return;
