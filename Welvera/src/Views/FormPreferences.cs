@@ -858,7 +858,7 @@ namespace Welvera.Views
 
 
         private Welvera.Models.EmailAddress addressToEdit_orNull;
-        private System.Windows.Forms.Timer t;
+        private System.Windows.Forms.Timer timerAddressToEdit;
 
 
         /// <summary>
@@ -872,14 +872,14 @@ namespace Welvera.Views
 
             this.addressToEdit_orNull = addressToEdit_orNull;
 
-            t = new System.Windows.Forms.Timer();
-            t.Interval = 1000;
-            t.Tick += this.t_Tick;
-            t.Start();
+            timerAddressToEdit = new System.Windows.Forms.Timer();
+            timerAddressToEdit.Interval = 1000;
+            timerAddressToEdit.Tick += this.timerAddressToEdit_Tick;
+            timerAddressToEdit.Start();
 
         }
 
-        void t_Tick(object sender, EventArgs e)
+        void timerAddressToEdit_Tick(object sender, EventArgs e)
         {
             foreach(DataGridViewRow row in dgvAccounts.Rows)
             {
@@ -889,7 +889,7 @@ namespace Welvera.Views
                 {
                     // Stopped before the modal dialog opens. ShowDialog keeps pumping messages, so
                     // a running timer would tick again and open a second dialog.
-                    this.t.Stop();
+                    this.timerAddressToEdit.Stop();
                     EditEmailAcc(email);
                     break;
                 }
