@@ -744,7 +744,7 @@ namespace Welvera.Views
         /// as an error. On error the flags are swapped back, the message is shown, and the error is
         /// cleared and the signal reset before returning.
         /// </summary>
-        private void markPrimaryMenuItem(object a, EventArgs e)
+        private void markPrimaryMenuItem(object sender, EventArgs e)
         {
             var email = dgvAccounts.CurrentRow.DataBoundItem as EMailAccount;
             if (email != null)
@@ -826,8 +826,8 @@ namespace Welvera.Views
                 // The new primary's subfolder files come up to the root, and then the subfolder is
                 // deleted once empty (a file whose name is taken at the root stays in it).
                 var src = System.IO.Path.Combine(Program.preferences.folderLocation, acc.email);
-                String[] v = Directory.Exists(src) ? Directory.GetFiles(src) : new String[0];
-                foreach (var filePath in v)
+                String[] srcFiles = Directory.Exists(src) ? Directory.GetFiles(src) : new String[0];
+                foreach (var filePath in srcFiles)
                 {
                     FileInfo fi = new FileInfo(filePath);
                     if (!new FileInfo(Program.preferences.folderLocation + @"\" + fi.Name).Exists)
