@@ -82,14 +82,14 @@ namespace Welvera.Views
 
             protocols = DataCache.protocols.getAll();
 
-            foreach (EmailProtocol keyPair in protocols)
+            foreach (EmailProtocol protocol in protocols)
             {
                 // Entries that are null or have no name are skipped, so every combo item maps to a
                 // name getByName can look up.
-                if (keyPair != null && !string.IsNullOrEmpty(keyPair.name))
+                if (protocol != null && !string.IsNullOrEmpty(protocol.name))
                     GUIUtils.ControlInvoke(comboBoxImap, () =>
                     {
-                        comboBoxImap.Items.Add(keyPair.name);
+                        comboBoxImap.Items.Add(protocol.name);
                     });
             }
         }
@@ -235,7 +235,7 @@ namespace Welvera.Views
                     bodySave_email.imapId = imap.id;
                 }
 
-                if ((bodySave_email.password == ""))
+                if (bodySave_email.password == "")
                 {
                     activateButtons(true);
 
@@ -287,13 +287,13 @@ namespace Welvera.Views
                     });
                 }
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
                 DialogResult = DialogResult.No;
 
                 activateButtons(true);
 
-                LOGGER.Error(ex1.Message, ex1);
+                LOGGER.Error(ex.Message, ex);
 
                 // Buttons are restored so the form does not stay locked.
                 return;
@@ -338,13 +338,13 @@ namespace Welvera.Views
                     Close();
                 });
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
                 DialogResult = DialogResult.No;
 
                 activateButtons(true);
 
-                LOGGER.Error(ex1.Message, ex1);
+                LOGGER.Error(ex.Message, ex);
             }
         }
 
@@ -388,8 +388,7 @@ namespace Welvera.Views
                     sub = domain.Substring(0, domain.IndexOf('.'));
                 }
 
-                EmailProtocol protocol = DataCache.protocols.getByQuery(sub, "." + domain.ToLower());
-                chosenProtocol = protocol;
+                chosenProtocol = DataCache.protocols.getByQuery(sub, "." + domain.ToLower());
                 if (chosenProtocol != null)
                 {
                     comboBoxImap.Text = chosenProtocol.name;

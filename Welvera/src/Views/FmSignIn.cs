@@ -36,7 +36,7 @@ namespace Welvera.Views {
         private readonly FmTour _fmTour = new FmTour(true);
         private bool _closeMenuProviders = true;
 
-        private delegate void SetdgvAccountsDataSourceCallback(ContextMenuStrip control, ToolStripMenuItem item);
+        private delegate void AddMenuItemCallback(ContextMenuStrip menu, ToolStripMenuItem item);
 
 
         public FmSignIn() {
@@ -78,11 +78,9 @@ namespace Welvera.Views {
             // The first callback fires at once and then every 5 seconds on thread-pool threads, so
             // any control change made from callbackProviders must go through Invoke or
             // ControlInvoke.
-            Action action = ()=> {
+            Task.Factory.StartNew(()=> {
                 timerProtocols = new System.Threading.Timer(callbackProviders, null, TimeSpan.Zero, TimeSpan.FromSeconds(5));
-            };
-
-            Task.Factory.StartNew(action);
+            });
 
         }
 
@@ -125,7 +123,7 @@ namespace Welvera.Views {
                     var item = new ToolStripMenuItem { Text = protocol.name };
                     // This runs on a timer thread, so the item is added on the UI thread. Called
                     // from LoadData, it is already on the UI thread.
-                    Invoke(new SetdgvAccountsDataSourceCallback(SetControlPropertyThreadSafe), cmsProviders, item);
+                    Invoke(new AddMenuItemCallback(AddMenuItem), cmsProviders, item);
                 }
             }
             
@@ -133,9 +131,9 @@ namespace Welvera.Views {
             GUIUtils.ControlInvoke(cmsProviders, () => cmsProviders.Items.Add(Resources.tCustomProviderName));
         }
 
-        public void SetControlPropertyThreadSafe(ContextMenuStrip data, ToolStripMenuItem item)
+        public void AddMenuItem(ContextMenuStrip menu, ToolStripMenuItem item)
         {
-            data.Items.Add(item);
+            menu.Items.Add(item);
             
         }
 
@@ -240,7 +238,7 @@ namespace Welvera.Views {
                         return;
                     }
 
-                    ThreadStart threadSentOperation = () =>
+                    ThreadStart saveAndStartTour = () =>
                     {
                         // The folder is the user directory plus "Welvera". If
                         // GetCurrentUserDirectory returns D:\home, the folder is D:\home\Welvera.
@@ -255,8 +253,8 @@ namespace Welvera.Views {
                         ContextMenus.TimeoutForExit();
                         Program.Exit();
                     };
-                    Thread threadSend = new Thread(threadSentOperation);
-                    threadSend.Start();
+                    Thread threadStartTour = new Thread(saveAndStartTour);
+                    threadStartTour.Start();
                     return;
                 }
                 if (newUser)
@@ -289,9 +287,9 @@ namespace Welvera.Views {
                     if (chosenProtocol.imap.ToLower().Contains("gmail"))
                     {
                         var checkForDirtyGmail = new CheckAccountFor2FA();
-                        var resultCheck = checkForDirtyGmail.Mainz(chosenProtocol.imap, (int)chosenProtocol.imapPort, emailAddress.password,
+                        var resultCheck = checkForDirtyGmail.Check(chosenProtocol.imap, (int)chosenProtocol.imapPort, emailAddress.password,
                             emailAddress.emailStorage);
-                        if (resultCheck == CheckAccountFor2FA.Resultz.TwoFARequired)
+                        if (resultCheck == CheckAccountFor2FA.Result.TwoFARequired)
                         {
                             // 2fa required
                             Invoke((Action)(() =>
@@ -415,7 +413,6 @@ namespace Welvera.Views {
                     try
                     {
                         var address = new MailAddress(tbEmail.Text);
-                        string user = address.User;
 
                         string host = address.Host;
                         string domain = host;
@@ -423,11 +420,9 @@ namespace Welvera.Views {
                         {
                             domain = host.Substring(0, host.IndexOf('.'));
                         }
-                        var protocol = DataCache.protocols.getByQuery(domain, "." + host.ToLower());
-                        
                         // A failed lookup sets chosenProtocol to null and overrides any earlier
                         // manual choice.
-                        chosenProtocol = protocol;
+                        chosenProtocol = DataCache.protocols.getByQuery(domain, "." + host.ToLower());
 
                         if (chosenProtocol != null)
                         {

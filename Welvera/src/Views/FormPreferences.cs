@@ -692,7 +692,7 @@ namespace Welvera.Views
         /// Makes the row under the pointer the only selected row and the current one (a right click
         /// leaves the current row as it was), so the context menu refers to it.
         /// </summary>
-        private void dataGridVidew_MouseClick_AdditionalFunc1(int currentMouseOverRow)
+        private void selectRowUnderPointer(int currentMouseOverRow)
         {
             if (!dgvAccounts.Rows[currentMouseOverRow].Selected)
             {
@@ -717,7 +717,7 @@ namespace Welvera.Views
 
             if (e.Button == MouseButtons.Right)
             {
-                dataGridVidew_MouseClick_AdditionalFunc1(row);
+                selectRowUnderPointer(row);
 
                 string title = "Select as Primary Account";
 
@@ -744,7 +744,7 @@ namespace Welvera.Views
         /// as an error. On error the flags are swapped back, the message is shown, and the error is
         /// cleared and the signal reset before returning.
         /// </summary>
-        private void markPrimaryMenuItem(object a, EventArgs e)
+        private void markPrimaryMenuItem(object sender, EventArgs e)
         {
             var email = dgvAccounts.CurrentRow.DataBoundItem as EMailAccount;
             if (email != null)
@@ -826,8 +826,8 @@ namespace Welvera.Views
                 // The new primary's subfolder files come up to the root, and then the subfolder is
                 // deleted once empty (a file whose name is taken at the root stays in it).
                 var src = System.IO.Path.Combine(Program.preferences.folderLocation, acc.email);
-                String[] v = Directory.Exists(src) ? Directory.GetFiles(src) : new String[0];
-                foreach (var filePath in v)
+                String[] srcFiles = Directory.Exists(src) ? Directory.GetFiles(src) : new String[0];
+                foreach (var filePath in srcFiles)
                 {
                     FileInfo fi = new FileInfo(filePath);
                     if (!new FileInfo(Program.preferences.folderLocation + @"\" + fi.Name).Exists)
@@ -858,28 +858,28 @@ namespace Welvera.Views
 
 
         private Welvera.Models.EmailAddress addressToEdit_orNull;
-        private System.Windows.Forms.Timer t;
+        private System.Windows.Forms.Timer timerAddressToEdit;
 
 
         /// <summary>
         /// A null address is ignored. Otherwise a UI-thread timer checks every second until the
         /// grid holds a matching row, then opens it for editing.
         /// </summary>
-        internal void MySetAddressToEdit(Welvera.Models.EmailAddress addressToEdit_orNull)
+        internal void SetAddressToEdit(Welvera.Models.EmailAddress addressToEdit_orNull)
         {
             if (addressToEdit_orNull == null)
                 return;
 
             this.addressToEdit_orNull = addressToEdit_orNull;
 
-            t = new System.Windows.Forms.Timer();
-            t.Interval = 1000;
-            t.Tick += this.t_Tick;
-            t.Start();
+            timerAddressToEdit = new System.Windows.Forms.Timer();
+            timerAddressToEdit.Interval = 1000;
+            timerAddressToEdit.Tick += this.timerAddressToEdit_Tick;
+            timerAddressToEdit.Start();
 
         }
 
-        void t_Tick(object sender, EventArgs e)
+        void timerAddressToEdit_Tick(object sender, EventArgs e)
         {
             foreach(DataGridViewRow row in dgvAccounts.Rows)
             {
@@ -889,7 +889,7 @@ namespace Welvera.Views
                 {
                     // Stopped before the modal dialog opens. ShowDialog keeps pumping messages, so
                     // a running timer would tick again and open a second dialog.
-                    this.t.Stop();
+                    this.timerAddressToEdit.Stop();
                     EditEmailAcc(email);
                     break;
                 }
