@@ -260,7 +260,7 @@ namespace Welvera.Tests
             Assert.Equal(User, DataCache.emails.getPrimary().email);
 
             // The row's right click, as its handler makes it before the menu.
-            typeof(FormPreferences).GetMethod("selectRowUnderPointer", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { Grid.Rows.Cast<DataGridViewRow>().Single(r => ((FormPreferences.EMailAccount)r.DataBoundItem).Email == Archive).Index });
+            typeof(FormPreferences).GetMethod("selectClickedRow", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { Grid.Rows.Cast<DataGridViewRow>().Single(r => ((FormPreferences.EMailAccount)r.DataBoundItem).Email == Archive).Index });
             markPrimary.Invoke(form, new object[] { null, EventArgs.Empty });
             Assert.True(File.Exists(Path.Combine(folder, User, "old.txt")));
             Assert.Equal(Archive, DataCache.emails.getPrimary().email);

@@ -692,7 +692,7 @@ namespace Welvera.Views
         /// Makes the row under the pointer the only selected row and the current one (a right click
         /// leaves the current row as it was), so the context menu refers to it.
         /// </summary>
-        private void selectRowUnderPointer(int currentMouseOverRow)
+        private void selectClickedRow(int currentMouseOverRow)
         {
             if (!dgvAccounts.Rows[currentMouseOverRow].Selected)
             {
@@ -717,7 +717,7 @@ namespace Welvera.Views
 
             if (e.Button == MouseButtons.Right)
             {
-                selectRowUnderPointer(row);
+                selectClickedRow(row);
 
                 string title = "Select as Primary Account";
 
