@@ -105,7 +105,7 @@ namespace Welvera.Tests
             Attachment att = NewAttachment(13, 41, "a.pdf", (13, "<a@x>", "INBOX"));
             DataCache.files.add(att, false);
             Assert.Same(att, DataCache.files.getByPath(att.AbsolutPath()));
-            Assert.Same(att, DataCache.files.getByPath_2("a.pdf", att.AbsolutPath(), 41));
+            Assert.Same(att, DataCache.files.getByAbsolutePath("a.pdf", att.AbsolutPath(), 41));
         }
 
         [Fact]

@@ -343,7 +343,7 @@ namespace Welvera.Cache
         /// First throws when nothing matches; that is caught, logged as an error and returned as
         /// null. Name comparison is case-sensitive, path comparison is not.
         /// </summary>
-        public Attachment getByPath_1(string name, string path, long emailId)
+        public Attachment getByNameAndPath(string name, string path, long emailId)
         {
             try
             {
@@ -367,7 +367,7 @@ namespace Welvera.Cache
         /// With a full path, only email id and absolute path are compared, ignoring case; the name
         /// is used only when the path is empty.
         /// </summary>
-        public Attachment getByPath_2(string name, string fullPathToFile, long emailId)
+        public Attachment getByAbsolutePath(string name, string fullPathToFile, long emailId)
         {
             try
             {
