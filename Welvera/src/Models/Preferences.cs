@@ -98,7 +98,7 @@ namespace Welvera.Models
                 // find the file leave it as it is.
                 LOGGER.Info("No preferences file found. File path: " + ConfigFullFileName 
                     + " . Perhaps this is normal, if app booted first time. Default settings will be used.");
-                CreateOrRemoteAutostartupShortcut(true);
+                CreateOrRemoveAutostartupShortcut(true);
                 return;
             }
 		}
@@ -263,7 +263,7 @@ namespace Welvera.Models
         /// File.Exists returns false for null, so an unresolved Startup folder reads as no
         /// shortcut.
         /// </summary>
-        public static bool CreateOrRemoteAutostartupShortcut_IsExists() {
+        public static bool CreateOrRemoveAutostartupShortcut_IsExists() {
             return File.Exists(PathToStartupShortcut());
         }
 
@@ -272,7 +272,7 @@ namespace Welvera.Models
         /// executable. With create false, it deletes that file if it exists. Failures are logged
         /// and return false.
         /// </summary>
-        public static bool CreateOrRemoteAutostartupShortcut(bool create)
+        public static bool CreateOrRemoveAutostartupShortcut(bool create)
         {
             string pathToStartupShortcut = PathToStartupShortcut();
             if (pathToStartupShortcut == null) {

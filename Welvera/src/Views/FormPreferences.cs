@@ -235,7 +235,7 @@ namespace Welvera.Views
                 // thread so the window does not block.
                 FileUtils.writeToXML(pref.getEncryptedData(), Preferences.ConfigFullFileName);
 
-                Preferences.CreateOrRemoteAutostartupShortcut(checkBoxLaunchAtStartup.Checked);
+                Preferences.CreateOrRemoveAutostartupShortcut(checkBoxLaunchAtStartup.Checked);
 
                 // Load system auth
 
@@ -327,7 +327,7 @@ namespace Welvera.Views
                         }
                     });
 
-                    checkBoxLaunchAtStartup.ControlInvoke(() => checkBoxLaunchAtStartup.Checked = Preferences.CreateOrRemoteAutostartupShortcut_IsExists());
+                    checkBoxLaunchAtStartup.ControlInvoke(() => checkBoxLaunchAtStartup.Checked = Preferences.CreateOrRemoveAutostartupShortcut_IsExists());
                 
                 } catch (Exception ex)
                 {
