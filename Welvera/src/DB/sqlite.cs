@@ -112,22 +112,22 @@ namespace Welvera.DB
 
         public DataTable GetDataTable(string sql)
         {
-            return GetDataTable(sql, /*newWay:*/false);
+            return GetDataTable(sql, /*useSharedConnection:*/false);
         }
 
         /// <summary>
         /// Never throws and never returns null. On any error the table is logged and returned empty
-        /// or partly filled, so callers' null checks always pass. newWay = true reuses
+        /// or partly filled, so callers' null checks always pass. useSharedConnection = true reuses
         /// openedConnection; false uses a connection for this call only.
         /// </summary>
-        public DataTable GetDataTable(string sql, bool newWay)
+        public DataTable GetDataTable(string sql, bool useSharedConnection)
         {
             DataTable dt = new DataTable();
             SQLiteConnection connectionToClose = null;
 
             try
             {
-                if (newWay)
+                if (useSharedConnection)
                 {
                     lock (this)
                     {
@@ -166,7 +166,7 @@ namespace Welvera.DB
             {
                 // Only the per-call connection is closed. The shared one stays open for later
                 // calls.
-                if (!newWay && connectionToClose != null)
+                if (!useSharedConnection && connectionToClose != null)
                     connectionToClose.Close();
             }
 

@@ -185,7 +185,7 @@ namespace Welvera.DB
                             if (db == null) db = new SQLiteDatabase();
 
                             string sqlGetAllRows = "SELECT * FROM " + tableName;
-                            DataTable dt = db.GetDataTable(sqlGetAllRows, /*newWay:*/true);
+                            DataTable dt = db.GetDataTable(sqlGetAllRows, /*useSharedConnection:*/true);
                             if (dt != null && dt.Rows.Count > 0)
                             {
                                 specialFileName_cache.Clear();
