@@ -133,7 +133,7 @@ namespace Welvera.DB
 
                     // Insert to cache
                     {
-                        SpecialFileNameEntry specialFileNameKey = SpecialFileName_CreaeteFromAttachment(attachment, newFileName);
+                        SpecialFileNameEntry specialFileNameKey = SpecialFileName_CreateFromAttachment(attachment, newFileName);
 
                         lock (specialFileName_cache)
                         {
@@ -218,7 +218,7 @@ namespace Welvera.DB
             {
                 SpecialFileName_CheckIfNotLoadedFromDbToCacheYetAndLoad();
 
-                SpecialFileNameEntry specialFileNameKey = SpecialFileName_CreaeteFromAttachment(attachment, null/*no new name*/);
+                SpecialFileNameEntry specialFileNameKey = SpecialFileName_CreateFromAttachment(attachment, null/*no new name*/);
 
                 lock (specialFileName_cache)
                 {
@@ -233,7 +233,7 @@ namespace Welvera.DB
                 }
             }
 
-            private SpecialFileNameEntry SpecialFileName_CreaeteFromAttachment(Attachment attachment, string newFileName)
+            private SpecialFileNameEntry SpecialFileName_CreateFromAttachment(Attachment attachment, string newFileName)
             {
                 return new SpecialFileNameEntry()
                 {
@@ -251,7 +251,7 @@ namespace Welvera.DB
             /// </summary>
             internal void SpecialFileName_Remove(Attachment att, string fileName)
             {
-                SpecialFileNameEntry specialFileNameKey = SpecialFileName_CreaeteFromAttachment(att, fileName);
+                SpecialFileNameEntry specialFileNameKey = SpecialFileName_CreateFromAttachment(att, fileName);
 
                 lock (specialFileName_cache)
                 {
@@ -264,9 +264,9 @@ namespace Welvera.DB
 
                         string conditions = SpecialFileName_ConditionsString(att);
 
-                        string getRows = "DELETE FROM " + tableName + " where " + conditions;
+                        string deleteRows = "DELETE FROM " + tableName + " where " + conditions;
 
-                        db.ExecuteNonQuery(getRows);
+                        db.ExecuteNonQuery(deleteRows);
                     }
                 }
             }
@@ -401,14 +401,14 @@ namespace Welvera.DB
         /// Exact, case-sensitive match on name and messageId. A read error gives an empty table,
         /// not null, because GetDataTable does not throw.
         /// </summary>
-        public static DataTable checkAttachmentExists(String fileName, String emailT)
+        public static DataTable checkAttachmentExists(String fileName, String messageId)
         {
             try
             {
 
                 db = new SQLiteDatabase();
                 String select = "SELECT * FROM attachment_version";
-                select += " WHERE name='" + db.escape(fileName) + "' AND messageId='" + db.escape(emailT) + "'";
+                select += " WHERE name='" + db.escape(fileName) + "' AND messageId='" + db.escape(messageId) + "'";
 
                 DataTable dt = db.GetDataTable(select);
                 return dt;
@@ -420,13 +420,13 @@ namespace Welvera.DB
             }
         }
 
-        public static bool isAttachmentExisted(String fileName, String emailT)
+        public static bool isAttachmentExisted(String fileName, String messageId)
         {
             try
             {
                 db = new SQLiteDatabase();
                 String select = "SELECT 1 FROM attachment_version";
-                select += " WHERE name='" + db.escape(fileName) + "' AND messageId='" + db.escape(emailT) + "'";
+                select += " WHERE name='" + db.escape(fileName) + "' AND messageId='" + db.escape(messageId) + "'";
 
                 // "SELECT 1" yields "1" when at least one row matches and "" when none do.
                 return !String.IsNullOrEmpty(db.ExecuteScalar(select));
@@ -536,14 +536,14 @@ namespace Welvera.DB
 
 
         /// <summary>
-        /// attId here is the attachment version's id.
+        /// versionId is the attachment version's id.
         /// </summary>
-        public static List<AttachmentAddress> getAllAddresses(Int64 attId, AttachmentVersion parentAttachmentVersion)
+        public static List<AttachmentAddress> getAllAddresses(Int64 versionId, AttachmentVersion parentAttachmentVersion)
         {
             List<AttachmentAddress> addresses = new List<AttachmentAddress>();
             db = new SQLiteDatabase();
 
-            String select = "SELECT * FROM attachment_address where attachmentVersionId='" + attId + "'";
+            String select = "SELECT * FROM attachment_address where attachmentVersionId='" + versionId + "'";
 
             DataTable dt = db.GetDataTable(select);
             if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
@@ -819,12 +819,12 @@ namespace Welvera.DB
         /// <summary>
         /// Insert-or-replace, so an existing row with the same key is overwritten.
         /// </summary>
-        public static void insertAttachmentVersion(Models.AttachmentVersion attachment)
+        public static void insertAttachmentVersion(Models.AttachmentVersion version)
         {
             db = new SQLiteDatabase();
             try
             {
-                db.Insert("attachment_version", attachment.getSQLiteData());
+                db.Insert("attachment_version", version.getSQLiteData());
             }
             catch (Exception e)
             {
@@ -832,12 +832,12 @@ namespace Welvera.DB
             }
         }
 
-        public static void updateAttachmentVersion(Models.AttachmentVersion attachment)
+        public static void updateAttachmentVersion(Models.AttachmentVersion version)
         {
             db = new SQLiteDatabase();
             try
             {
-                db.Update("attachment_version", attachment.getSQLiteData(), "id ='" + attachment.id + "'");
+                db.Update("attachment_version", version.getSQLiteData(), "id ='" + version.id + "'");
             }
             catch (Exception e)
             {
