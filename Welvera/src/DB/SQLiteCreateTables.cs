@@ -17,7 +17,7 @@ namespace Welvera.DB {
         /// <summary>
         /// Records, per table, whether refresh has already rebuilt it in this process.
         /// </summary>
-        private static Dictionary<string, bool> refreshDB = new Dictionary<string, bool>();
+        private static Dictionary<string, bool> refreshedTables = new Dictionary<string, bool>();
         private static Dictionary<string, string> createTableStr = new Dictionary<string, string>();
 
         public static SQLiteDatabase db;
@@ -30,17 +30,17 @@ namespace Welvera.DB {
         /// </summary>
         private SQLiteCreateTables() {
             try {
-                refreshDB.Add("email", false);
-                refreshDB.Add("attachment", false);
-                refreshDB.Add("attachment_version", false);
-                refreshDB.Add("attachment_address", false);
-                refreshDB.Add("file_link", false);
-                refreshDB.Add("history", false);
-                refreshDB.Add("scanner", false);
-                refreshDB.Add("recipient", false);
-                refreshDB.Add("email_protocol", false);
-                refreshDB.Add("doublicateFileNames", false);
-                refreshDB.Add("doublicateFavoriteFileNames", false);
+                refreshedTables.Add("email", false);
+                refreshedTables.Add("attachment", false);
+                refreshedTables.Add("attachment_version", false);
+                refreshedTables.Add("attachment_address", false);
+                refreshedTables.Add("file_link", false);
+                refreshedTables.Add("history", false);
+                refreshedTables.Add("scanner", false);
+                refreshedTables.Add("recipient", false);
+                refreshedTables.Add("email_protocol", false);
+                refreshedTables.Add("doublicateFileNames", false);
+                refreshedTables.Add("doublicateFavoriteFileNames", false);
 
                 createTableStr.Add("email", emailTableStr());
                 createTableStr.Add("attachment", attachmentTableStr());
@@ -122,17 +122,17 @@ namespace Welvera.DB {
 
         /// <summary>
         /// Drops and recreates a table at most once per process, and later calls for the same table
-        /// do nothing. The name must be a key of refreshDB, or the lookup throws
+        /// do nothing. The name must be a key of refreshedTables, or the lookup throws
         /// KeyNotFoundException. The flag is set before the create runs, so a failed create is not
         /// retried.
         /// </summary>
         public void refresh(string table) {
-            if (!refreshDB[table]) {
+            if (!refreshedTables[table]) {
                 // The name is concatenated into the SQL text, so only the fixed keys above should
                 // reach this point.
                 string dropTableQuery = "DROP TABLE " + table;
                 execute(dropTableQuery);
-                refreshDB[table] = true;
+                refreshedTables[table] = true;
                 execute(getCreateString(table));
             }
         }
