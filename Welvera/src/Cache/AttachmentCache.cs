@@ -302,13 +302,13 @@ namespace Welvera.Cache
         /// The argument is compared against each version's fileChecksum; the first match in list
         /// order wins.
         /// </summary>
-        public AttachmentVersion getByChecksum(String msgID)
+        public AttachmentVersion getByChecksum(String checksum)
         {
             lock (files)
             {
                 foreach (Attachment file in files)
                 {
-                    AttachmentVersion version = file.versions.FirstOrDefault(atv => (atv.fileChecksum.Equals(msgID)));
+                    AttachmentVersion version = file.versions.FirstOrDefault(atv => (atv.fileChecksum.Equals(checksum)));
                     if (version != null)
                     {
                         return version;
@@ -485,12 +485,12 @@ namespace Welvera.Cache
                 lock (files)
                 {
                     List<Attachment> ret = new List<Attachment>();
-                    string tmp;
+                    string absolutePath;
                     foreach (Attachment at in files)
                     {
-                        tmp = at.AbsolutPath();
+                        absolutePath = at.AbsolutPath();
                         // Attachments without an absolute path are skipped.
-                        if (tmp != null && tmp.ToLower() == filePath)
+                        if (absolutePath != null && absolutePath.ToLower() == filePath)
                         {
                             ret.Add(at);
                         }
@@ -510,9 +510,9 @@ namespace Welvera.Cache
         /// or has no versions. The path must not be empty, since getByPathAll then returns null;
         /// the given attachment needs at least one version.
         /// </summary>
-        internal bool isSuchLocalPathBelongsToSomeAttachmentExceptThis(string tmpPathOrig, Attachment a)
+        internal bool isSuchLocalPathBelongsToSomeAttachmentExceptThis(string filePath, Attachment a)
         {
-            List<Attachment> ats = getByPathAll(tmpPathOrig);
+            List<Attachment> ats = getByPathAll(filePath);
             foreach (Attachment att in ats)
             {
                 if (att.emailId != a.emailId ||

@@ -27,15 +27,15 @@ namespace Welvera.Cache
         /// <summary>
         /// A rule whose id is already present replaces the earlier entry.
         /// </summary>
-        public void add(AttachmentRule em)
+        public void add(AttachmentRule rule)
         {
             lock (rules)
             {
-                if (rules.ContainsKey(em.id.ToString()))
+                if (rules.ContainsKey(rule.id.ToString()))
                 {
-                    rules.Remove(em.id.ToString());
+                    rules.Remove(rule.id.ToString());
                 }
-                rules.Add(em.id.ToString(), em);
+                rules.Add(rule.id.ToString(), rule);
             }
         }
 

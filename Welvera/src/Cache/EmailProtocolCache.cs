@@ -33,17 +33,17 @@ namespace Welvera.Cache {
             }
         }
 
-        public void add(EmailProtocol imap) {
+        public void add(EmailProtocol protocol) {
             lock (protocols) {
                 // An entry with the same id is replaced rather than added again, so ids stay
                 // unique in the list. The record is written to the database in both cases.
-                int indx = protocols.FindIndex(x => x.id == imap.id);
-                if (indx >= 0 && indx < protocols.Count) {
-                    protocols[indx] = imap;
+                int index = protocols.FindIndex(x => x.id == protocol.id);
+                if (index >= 0 && index < protocols.Count) {
+                    protocols[index] = protocol;
                 } else {
-                    protocols.Add(imap);
+                    protocols.Add(protocol);
                 }
-                SQLiteUtils.insertEmailProtocol(imap);
+                SQLiteUtils.insertEmailProtocol(protocol);
             }
         }
 

@@ -26,9 +26,9 @@ namespace Welvera.Cache {
             public Bitmap image;
             public bool isDefault;
 
-            public ThumbnailElement(Bitmap img, bool isD) {
-                image = img;
-                isDefault = isD;
+            public ThumbnailElement(Bitmap image, bool isDefault) {
+                this.image = image;
+                this.isDefault = isDefault;
             }
         }
 
