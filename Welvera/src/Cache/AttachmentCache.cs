@@ -144,7 +144,7 @@ namespace Welvera.Cache
         {
             lock (files)
             {
-                return (long)files.Count;
+                return files.Count;
             }
         }
 
@@ -534,7 +534,7 @@ namespace Welvera.Cache
                 int index = GetIndex(name, messageId, emailId);
                 if (index >= 0)
                 {
-                    return files[index] as Attachment;
+                    return files[index];
                 }
                 return null;
             }

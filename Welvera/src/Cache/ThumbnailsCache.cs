@@ -145,7 +145,7 @@ namespace Welvera.Cache {
                     if (extension.StartsWith(".")) {
                         extension = extension.Substring(1);
                     }
-                    thumbnail = (Bitmap)addText((Bitmap)thumbnail, extension);
+                    thumbnail = addText((Bitmap)thumbnail, extension);
                     if (thumbnail != null) {
                         // When the extension counts as an image, the element is marked default, so
                         // a later get rebuilds it.

@@ -238,8 +238,8 @@ namespace Welvera.DB
                         if (val.Key != null && val.Value != null)
                         {
                             vals += String.Format(" `{0}` = '{1}',",
-                                val.Key.ToString(),
-                                escape(val.Value.ToString()));
+                                val.Key,
+                                escape(val.Value));
                         }
                     }
 
@@ -310,7 +310,7 @@ namespace Welvera.DB
                 String value;
                 foreach (KeyValuePair<String, String> val in data)
                 {
-                    columns += String.Format(" `{0}`,", val.Key.ToString());
+                    columns += String.Format(" `{0}`,", val.Key);
 
                     value = escape(val.Value);
                     values += String.Format(" '{0}',", value);
