@@ -48,7 +48,7 @@ namespace Welvera.DB
         /// </summary>
         public Dictionary<string, string> getData()
         {
-            Dictionary<string, string> data = new Dictionary<string, string>()
+            return new Dictionary<string, string>()
             {
                 { "email_ref", this.emailRef },
                 { "message_id", this.messageId },
@@ -61,8 +61,6 @@ namespace Welvera.DB
                 { "folder", this.folder },
                 { "messageUid", this.messageUid.ToString() }
             };
-
-            return data;
         }
     }
 
@@ -86,10 +84,8 @@ namespace Welvera.DB
                     Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                     "Welvera", "data.s3db");
 
-                string conn = "Data Source="
+                return "Data Source="
                     + dbFile + ";Version=3;";
-
-                return conn;
             }
         }
 
@@ -289,8 +285,7 @@ namespace Welvera.DB
                 return null;
             }
 
-            String newstr = str.Replace("'", "''");
-            return newstr;
+            return str.Replace("'", "''");
         }
 
         /// <summary>

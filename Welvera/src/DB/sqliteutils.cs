@@ -162,10 +162,9 @@ namespace Welvera.DB
             /// </summary>
             private string SpecialFileName_ConditionsString(Attachment attachment)
             {
-                string conditions = "emailId=" + attachment.emailId
+                return "emailId=" + attachment.emailId
                                     + " AND messageId='" + db.escape(attachment.getCurrentVersion().messageId) + "'"
                                     + " AND name='" + db.escape(attachment.name) + "'";
-                return conditions;
             }
 
             /// <summary>
@@ -392,9 +391,7 @@ namespace Welvera.DB
         /// </summary>
         public static Int64 getLastInsertedId(SQLiteDatabase db)
         {
-            Int64 id = db.lastInsertRowId;
-
-            return id;
+            return db.lastInsertRowId;
         }
 
         /// <summary>
@@ -410,8 +407,7 @@ namespace Welvera.DB
                 String select = "SELECT * FROM attachment_version";
                 select += " WHERE name='" + db.escape(fileName) + "' AND messageId='" + db.escape(messageId) + "'";
 
-                DataTable dt = db.GetDataTable(select);
-                return dt;
+                return db.GetDataTable(select);
             }
             catch (Exception e)
             {
@@ -593,9 +589,7 @@ namespace Welvera.DB
                 db = new SQLiteDatabase();
 
                 String select = "SELECT * FROM history";
-                DataTable dt = db.GetDataTable(select);
-
-                return dt;
+                return db.GetDataTable(select);
             }
             catch (Exception e)
             {

@@ -236,8 +236,7 @@ namespace Welvera.Models
         /// that file is missing.
         /// </summary>
         public static string PathToExecutable() {
-            string pathToTrayApplication = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Welvera.exe");
-            return pathToTrayApplication;
+            return Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Welvera.exe");
         }
 
         /// <summary>
@@ -255,8 +254,7 @@ namespace Welvera.Models
                 LOGGER.Error(ex.Message, ex);
                 return null;
             }
-            string pathToStartupShortcut = Path.Combine(pathOfStartupFolder, "Welvera.lnk");
-            return pathToStartupShortcut;
+            return Path.Combine(pathOfStartupFolder, "Welvera.lnk");
         }
 
         /// <summary>
