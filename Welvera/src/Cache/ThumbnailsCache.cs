@@ -26,9 +26,9 @@ namespace Welvera.Cache {
             public Bitmap image;
             public bool isDefault;
 
-            public ThumbnailElement(Bitmap img, bool isD) {
-                image = img;
-                isDefault = isD;
+            public ThumbnailElement(Bitmap image, bool isDefault) {
+                this.image = image;
+                this.isDefault = isDefault;
             }
         }
 
@@ -145,7 +145,7 @@ namespace Welvera.Cache {
                     if (extension.StartsWith(".")) {
                         extension = extension.Substring(1);
                     }
-                    thumbnail = (Bitmap)addText((Bitmap)thumbnail, extension);
+                    thumbnail = addText((Bitmap)thumbnail, extension);
                     if (thumbnail != null) {
                         // When the extension counts as an image, the element is marked default, so
                         // a later get rebuilds it.

@@ -48,7 +48,7 @@ namespace Welvera.DB
         /// </summary>
         public Dictionary<string, string> getData()
         {
-            Dictionary<string, string> data = new Dictionary<string, string>()
+            return new Dictionary<string, string>()
             {
                 { "email_ref", this.emailRef },
                 { "message_id", this.messageId },
@@ -61,8 +61,6 @@ namespace Welvera.DB
                 { "folder", this.folder },
                 { "messageUid", this.messageUid.ToString() }
             };
-
-            return data;
         }
     }
 
@@ -86,10 +84,8 @@ namespace Welvera.DB
                     Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                     "Welvera", "data.s3db");
 
-                string conn = "Data Source="
+                return "Data Source="
                     + dbFile + ";Version=3;";
-
-                return conn;
             }
         }
 
@@ -112,22 +108,22 @@ namespace Welvera.DB
 
         public DataTable GetDataTable(string sql)
         {
-            return GetDataTable(sql, /*newWay:*/false);
+            return GetDataTable(sql, /*useSharedConnection:*/false);
         }
 
         /// <summary>
         /// Never throws and never returns null. On any error the table is logged and returned empty
-        /// or partly filled, so callers' null checks always pass. newWay = true reuses
+        /// or partly filled, so callers' null checks always pass. useSharedConnection = true reuses
         /// openedConnection; false uses a connection for this call only.
         /// </summary>
-        public DataTable GetDataTable(string sql, bool newWay)
+        public DataTable GetDataTable(string sql, bool useSharedConnection)
         {
             DataTable dt = new DataTable();
             SQLiteConnection connectionToClose = null;
 
             try
             {
-                if (newWay)
+                if (useSharedConnection)
                 {
                     lock (this)
                     {
@@ -166,7 +162,7 @@ namespace Welvera.DB
             {
                 // Only the per-call connection is closed. The shared one stays open for later
                 // calls.
-                if (!newWay && connectionToClose != null)
+                if (!useSharedConnection && connectionToClose != null)
                     connectionToClose.Close();
             }
 
@@ -238,8 +234,8 @@ namespace Welvera.DB
                         if (val.Key != null && val.Value != null)
                         {
                             vals += String.Format(" `{0}` = '{1}',",
-                                val.Key.ToString(),
-                                escape(val.Value.ToString()));
+                                val.Key,
+                                escape(val.Value));
                         }
                     }
 
@@ -289,8 +285,7 @@ namespace Welvera.DB
                 return null;
             }
 
-            String newstr = str.Replace("'", "''");
-            return newstr;
+            return str.Replace("'", "''");
         }
 
         /// <summary>
@@ -310,7 +305,7 @@ namespace Welvera.DB
                 String value;
                 foreach (KeyValuePair<String, String> val in data)
                 {
-                    columns += String.Format(" `{0}`,", val.Key.ToString());
+                    columns += String.Format(" `{0}`,", val.Key);
 
                     value = escape(val.Value);
                     values += String.Format(" '{0}',", value);

@@ -98,7 +98,7 @@ namespace Welvera.Models
                 // find the file leave it as it is.
                 LOGGER.Info("No preferences file found. File path: " + ConfigFullFileName 
                     + " . Perhaps this is normal, if app booted first time. Default settings will be used.");
-                CreateOrRemoteAutostartupShortcut(true);
+                CreateOrRemoveAutostartupShortcut(true);
                 return;
             }
 		}
@@ -236,8 +236,7 @@ namespace Welvera.Models
         /// that file is missing.
         /// </summary>
         public static string PathToExecutable() {
-            string pathToTrayApplication = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Welvera.exe");
-            return pathToTrayApplication;
+            return Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Welvera.exe");
         }
 
         /// <summary>
@@ -255,15 +254,14 @@ namespace Welvera.Models
                 LOGGER.Error(ex.Message, ex);
                 return null;
             }
-            string pathToStartupShortcut = Path.Combine(pathOfStartupFolder, "Welvera.lnk");
-            return pathToStartupShortcut;
+            return Path.Combine(pathOfStartupFolder, "Welvera.lnk");
         }
 
         /// <summary>
         /// File.Exists returns false for null, so an unresolved Startup folder reads as no
         /// shortcut.
         /// </summary>
-        public static bool CreateOrRemoteAutostartupShortcut_IsExists() {
+        public static bool CreateOrRemoveAutostartupShortcut_IsExists() {
             return File.Exists(PathToStartupShortcut());
         }
 
@@ -272,7 +270,7 @@ namespace Welvera.Models
         /// executable. With create false, it deletes that file if it exists. Failures are logged
         /// and return false.
         /// </summary>
-        public static bool CreateOrRemoteAutostartupShortcut(bool create)
+        public static bool CreateOrRemoveAutostartupShortcut(bool create)
         {
             string pathToStartupShortcut = PathToStartupShortcut();
             if (pathToStartupShortcut == null) {
