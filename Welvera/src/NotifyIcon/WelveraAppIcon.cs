@@ -88,7 +88,7 @@ namespace Welvera.NotifyIcon
 
             if (stateInformScreen != null)
             {
-                MouseDown2();
+                HandleClickOnStates();
              
             }
         }
@@ -122,7 +122,7 @@ namespace Welvera.NotifyIcon
         {
             if (e.Button == MouseButtons.Left)
             {
-                Boolean isFeatureLogicUsingLeftButtonClick = MouseDown2();
+                Boolean isFeatureLogicUsingLeftButtonClick = HandleClickOnStates();
 
                 // A click taken by a pending state neither opens the folder nor starts the timer.
                 if (isFeatureLogicUsingLeftButtonClick) return;
@@ -157,9 +157,9 @@ namespace Welvera.NotifyIcon
 
         /**
          * Prio between mouseDown handlers:
-         * 1. MouseDown2
+         * 1. HandleClickOnStates
          */
-        private Boolean MouseDown2()
+        private Boolean HandleClickOnStates()
         {
             // The top state is read before auto-remove states are cleared, so the password prompt
             // still sees an InvalidCredential state that this same click may remove.
