@@ -84,9 +84,9 @@ namespace Welvera.NotifyIcon
         /// </summary>
         private void _notification_BalloonTipClicked(object sender, EventArgs e)
         {
-            IconState stateInformScreen = GetTopMostIconState();
+            IconState topIconState = GetTopMostIconState();
 
-            if (stateInformScreen != null)
+            if (topIconState != null)
             {
                 HandleClickOnStates();
              
@@ -195,18 +195,18 @@ namespace Welvera.NotifyIcon
             {
                 //Lets get rid of all states where we are supposed to auto-clear them when user clicks on the notification icon.
                 //Create new list to do that without having modify an array that loops (collection was modified, enumeration operation may not execute)
-                List<IconState> out_model1_tmp_only_containing_states_that_shall_be_removed_when_clicked = new List<IconState>();
+                List<IconState> statesToRemove = new List<IconState>();
 
                 foreach (IconState currentState in iconStatesList_useLock)
                 {
                     if (currentState.autoRemoveThisStateWhenMouseClicked)
                     {
-                        out_model1_tmp_only_containing_states_that_shall_be_removed_when_clicked.Add(currentState);
+                        statesToRemove.Add(currentState);
                     }
                 }
 
                 //Release the marked states.
-                foreach (IconState currentState in out_model1_tmp_only_containing_states_that_shall_be_removed_when_clicked)
+                foreach (IconState currentState in statesToRemove)
                 {
                     ReleaseState(currentState);
                 }                
