@@ -79,7 +79,7 @@ namespace Welvera
              if (!isRecentFilesLoaded) {
                 // Set before the thread starts, so a second quick click finds it set.
                 isRecentFilesLoaded = true;
-                ThreadStart loadFileActivity = (ThreadStart)(() =>
+                ThreadStart loadFileActivity = () =>
                 {
                     try
                     {
@@ -95,7 +95,7 @@ namespace Welvera
                         LOGGER.Error(ex.Message, ex);
                     }
                         
-                });
+                };
                 Thread loadFileActivity_thread = new Thread(loadFileActivity);
                 loadFileActivity_thread.IsBackground = true;
                 loadFileActivity_thread.SetApartmentState(ApartmentState.STA);
@@ -121,7 +121,7 @@ namespace Welvera
             {
                 // Set before the thread starts, so a second quick click finds it set.
                 isPreferencesLoaded = true;
-                ThreadStart preferencesPanel = (ThreadStart)(() =>
+                ThreadStart preferencesPanel = () =>
                 {
                     try
                     {
@@ -157,7 +157,7 @@ namespace Welvera
                         isPreferencesLoaded = false;
                         LOGGER.Error(ex.Message, ex);
                     }
-                });
+                };
                 Thread loadPreferences = new Thread(preferencesPanel);
                 loadPreferences.IsBackground = true;
                 loadPreferences.SetApartmentState(ApartmentState.STA);
