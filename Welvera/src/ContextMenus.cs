@@ -128,8 +128,7 @@ namespace Welvera
                         // A minimized owner with no taskbar button gives the modal dialog a
                         // parent. Setting TopMost on and then off brings it to the front once
                         // without pinning it above other windows.
-                        Form parentFormWhichIsNotVisible = null;
-                        parentFormWhichIsNotVisible = new Form()
+                        Form parentFormWhichIsNotVisible = new Form()
                         {
                             ShowInTaskbar = false,
                             WindowState = FormWindowState.Minimized,
@@ -172,8 +171,7 @@ namespace Welvera
 		{
             try
             {
-                Form sndr = (Form)sender;
-                sndr.Dispose();
+                ((Form)sender).Dispose();
             }
             catch { }
             isPreferencesLoaded = false;
@@ -199,8 +197,7 @@ namespace Welvera
 		private void About_Click(object sender, System.EventArgs e)
 		{
             if (!isAboutLoaded) {
-                Form parentFormWhichIsNotVisible = null;
-                parentFormWhichIsNotVisible = new Form()
+                Form parentFormWhichIsNotVisible = new Form()
                 {
                     ShowInTaskbar = false,
                     WindowState = FormWindowState.Minimized,
