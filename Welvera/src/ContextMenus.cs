@@ -28,46 +28,46 @@ namespace Welvera
 
         public ContextMenuStrip Create() 
         {
-            ContextMenuStrip m = new ContextMenuStrip();
+            ContextMenuStrip menu = new ContextMenuStrip();
 			
             ToolStripMenuItem miOpenFolder = new ToolStripMenuItem();
             miOpenFolder.Text = "Open Welvera folder";
             miOpenFolder.Click += new EventHandler(OpenFolder_Click);
             miOpenFolder.Font = new Font(miOpenFolder.Font, FontStyle.Bold);
-            m.Items.Add(miOpenFolder);
+            menu.Items.Add(miOpenFolder);
 
             ToolStripMenuItem miFileActivity = new ToolStripMenuItem();
             miFileActivity.Text = "Recently Received Files";
             miFileActivity.Click += new EventHandler(miFileActivityClick);
-            m.Items.Add(miFileActivity);
+            menu.Items.Add(miFileActivity);
 
             ToolStripSeparator hr1 = new ToolStripSeparator();
-            m.Items.Add(hr1);
+            menu.Items.Add(hr1);
 
             ToolStripMenuItem miPreferences = new ToolStripMenuItem();
             miPreferences.Text = "Preferences...";
             miPreferences.Click += new EventHandler(Preferences_Click);
-            m.Items.Add(miPreferences);
+            menu.Items.Add(miPreferences);
             
             hr1 = new ToolStripSeparator();
-            m.Items.Add(hr1);
+            menu.Items.Add(hr1);
 
             ToolStripMenuItem miChangeUser = new ToolStripMenuItem();
             miChangeUser.Text = "Change User";
             miChangeUser.Click += new EventHandler(ChangeUserClick);
-            m.Items.Add(miChangeUser);
+            menu.Items.Add(miChangeUser);
 
             ToolStripMenuItem miAbout = new ToolStripMenuItem();
             miAbout.Text = "About";
             miAbout.Click += new EventHandler(About_Click);
-            m.Items.Add(miAbout);
+            menu.Items.Add(miAbout);
 
             ToolStripMenuItem miExit = new ToolStripMenuItem();
             miExit.Text = "Exit";
             miExit.Click += new EventHandler(Exit_Click);
-            m.Items.Add(miExit);
+            menu.Items.Add(miExit);
 
-            return m;
+            return menu;
 		}
 
         /// <summary>
