@@ -28,21 +28,21 @@ namespace Welvera
                 //test/text.txt
                 //09090
 
-                string[] all = File.ReadAllLines(@"C:\welveraVirtualItemsTest.txt");
+                string[] lines = File.ReadAllLines(@"C:\welveraVirtualItemsTest.txt");
 
                 try
                 {
                     // Reads three lines per item: URL, name, id. A trailing incomplete group, or a
                     // name or URL whose quote or backslash breaks the JSON, throws. The empty
                     // catch then stops the loop and keeps the items already added.
-                    for (int i = 0; i < all.Length; i++)
+                    for (int i = 0; i < lines.Length; i++)
                     {
                         // Get vars
-                        string urlToDownloadFileFromRemoteService = all[i];
+                        string urlToDownloadFileFromRemoteService = lines[i];
                         i++;
-                        string name = all[i];
+                        string name = lines[i];
                         i++;
-                        string id = long.Parse(all[i]).ToString();
+                        string id = long.Parse(lines[i]).ToString();
 
                         #region Do some changes
                         // Extension
@@ -66,9 +66,9 @@ namespace Welvera
                         {
                             // id is read as a number, so "09090" gives 9090, and spliced in
                             // unquoted. It fills attachmentId, id and size.
-                            string dummyApp = "{\"folderId\": 123,\"notificationAction\": \"create\",\"attachmentId\": " + id + ",\"fileChecksum\": \"d8ec950ef314639b1c449c725e953ecc\",\"created\": 1399188553132,\"extension\": \"" + ext + "\",\"deleted\": false,\"favorite\": false,\"size\": " + id + ",\"path\": \"none\",\"id\": " + id + ",\"notificationDate\": 1399188553,\"webFile\": \"0\",\"emailId\": 608,\"emailDate\": 1399188396,\"lastModified\": 1399188396,\"name\": \"" + name + "\",\"urlToDownloadFileFromRemoteService\": \"" + urlToDownloadFileFromRemoteService + "\" }";
+                            string itemJson = "{\"folderId\": 123,\"notificationAction\": \"create\",\"attachmentId\": " + id + ",\"fileChecksum\": \"d8ec950ef314639b1c449c725e953ecc\",\"created\": 1399188553132,\"extension\": \"" + ext + "\",\"deleted\": false,\"favorite\": false,\"size\": " + id + ",\"path\": \"none\",\"id\": " + id + ",\"notificationDate\": 1399188553,\"webFile\": \"0\",\"emailId\": 608,\"emailDate\": 1399188396,\"lastModified\": 1399188396,\"name\": \"" + name + "\",\"urlToDownloadFileFromRemoteService\": \"" + urlToDownloadFileFromRemoteService + "\" }";
 
-                            JObject node = JObject.Parse(dummyApp);
+                            JObject node = JObject.Parse(itemJson);
 
                             res.Add(node);
                         }
@@ -90,11 +90,11 @@ namespace Welvera
         /// </summary>
         public static string GetUrlViaFileSize_insteadOfId(string fileSize)
         {
-            List<JObject> all = FakeVirtualItems.createFakeItems();
-            foreach(JObject node in all)
+            List<JObject> items = FakeVirtualItems.createFakeItems();
+            foreach(JObject node in items)
             {
-                string sz = (string)node["size"];
-                if(sz == fileSize)
+                string size = (string)node["size"];
+                if(size == fileSize)
                 {
                     string url = (string)node["urlToDownloadFileFromRemoteService"];
                     return url;
