@@ -96,8 +96,7 @@ namespace Welvera
                 string size = (string)node["size"];
                 if(size == fileSize)
                 {
-                    string url = (string)node["urlToDownloadFileFromRemoteService"];
-                    return url;
+                    return (string)node["urlToDownloadFileFromRemoteService"];
                 }
             }
 
