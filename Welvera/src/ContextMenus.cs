@@ -28,46 +28,46 @@ namespace Welvera
 
         public ContextMenuStrip Create() 
         {
-            ContextMenuStrip m = new ContextMenuStrip();
+            ContextMenuStrip menu = new ContextMenuStrip();
 			
             ToolStripMenuItem miOpenFolder = new ToolStripMenuItem();
             miOpenFolder.Text = "Open Welvera folder";
             miOpenFolder.Click += new EventHandler(OpenFolder_Click);
             miOpenFolder.Font = new Font(miOpenFolder.Font, FontStyle.Bold);
-            m.Items.Add(miOpenFolder);
+            menu.Items.Add(miOpenFolder);
 
             ToolStripMenuItem miFileActivity = new ToolStripMenuItem();
             miFileActivity.Text = "Recently Received Files";
             miFileActivity.Click += new EventHandler(miFileActivityClick);
-            m.Items.Add(miFileActivity);
+            menu.Items.Add(miFileActivity);
 
             ToolStripSeparator hr1 = new ToolStripSeparator();
-            m.Items.Add(hr1);
+            menu.Items.Add(hr1);
 
             ToolStripMenuItem miPreferences = new ToolStripMenuItem();
             miPreferences.Text = "Preferences...";
             miPreferences.Click += new EventHandler(Preferences_Click);
-            m.Items.Add(miPreferences);
+            menu.Items.Add(miPreferences);
             
             hr1 = new ToolStripSeparator();
-            m.Items.Add(hr1);
+            menu.Items.Add(hr1);
 
             ToolStripMenuItem miChangeUser = new ToolStripMenuItem();
             miChangeUser.Text = "Change User";
             miChangeUser.Click += new EventHandler(ChangeUserClick);
-            m.Items.Add(miChangeUser);
+            menu.Items.Add(miChangeUser);
 
             ToolStripMenuItem miAbout = new ToolStripMenuItem();
             miAbout.Text = "About";
             miAbout.Click += new EventHandler(About_Click);
-            m.Items.Add(miAbout);
+            menu.Items.Add(miAbout);
 
             ToolStripMenuItem miExit = new ToolStripMenuItem();
             miExit.Text = "Exit";
             miExit.Click += new EventHandler(Exit_Click);
-            m.Items.Add(miExit);
+            menu.Items.Add(miExit);
 
-            return m;
+            return menu;
 		}
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace Welvera
              if (!isRecentFilesLoaded) {
                 // Set before the thread starts, so a second quick click finds it set.
                 isRecentFilesLoaded = true;
-                ThreadStart loadFileActivity = (ThreadStart)(() =>
+                ThreadStart loadFileActivity = () =>
                 {
                     try
                     {
@@ -95,7 +95,7 @@ namespace Welvera
                         LOGGER.Error(ex.Message, ex);
                     }
                         
-                });
+                };
                 Thread loadFileActivity_thread = new Thread(loadFileActivity);
                 loadFileActivity_thread.IsBackground = true;
                 loadFileActivity_thread.SetApartmentState(ApartmentState.STA);
@@ -121,15 +121,14 @@ namespace Welvera
             {
                 // Set before the thread starts, so a second quick click finds it set.
                 isPreferencesLoaded = true;
-                ThreadStart preferencesPanel = (ThreadStart)(() =>
+                ThreadStart preferencesPanel = () =>
                 {
                     try
                     {
                         // A minimized owner with no taskbar button gives the modal dialog a
                         // parent. Setting TopMost on and then off brings it to the front once
                         // without pinning it above other windows.
-                        Form parentFormWhichIsNotVisible = null;
-                        parentFormWhichIsNotVisible = new Form()
+                        Form parentFormWhichIsNotVisible = new Form()
                         {
                             ShowInTaskbar = false,
                             WindowState = FormWindowState.Minimized,
@@ -157,7 +156,7 @@ namespace Welvera
                         isPreferencesLoaded = false;
                         LOGGER.Error(ex.Message, ex);
                     }
-                });
+                };
                 Thread loadPreferences = new Thread(preferencesPanel);
                 loadPreferences.IsBackground = true;
                 loadPreferences.SetApartmentState(ApartmentState.STA);
@@ -172,8 +171,7 @@ namespace Welvera
 		{
             try
             {
-                Form sndr = (Form)sender;
-                sndr.Dispose();
+                ((Form)sender).Dispose();
             }
             catch { }
             isPreferencesLoaded = false;
@@ -199,8 +197,7 @@ namespace Welvera
 		private void About_Click(object sender, System.EventArgs e)
 		{
             if (!isAboutLoaded) {
-                Form parentFormWhichIsNotVisible = null;
-                parentFormWhichIsNotVisible = new Form()
+                Form parentFormWhichIsNotVisible = new Form()
                 {
                     ShowInTaskbar = false,
                     WindowState = FormWindowState.Minimized,
