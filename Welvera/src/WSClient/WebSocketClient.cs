@@ -151,11 +151,16 @@ namespace Welvera.WSClient {
 
                 try {
                     try {
-                        // Send does not report failure, so the socket's state is checked after it.
-                        // Only a "not connected" failure closes the socket.
-                        webSocketClient.Send(str);
-                        if (!webSocketClient.IsAlive) {
-                            throw new Exception("The socket is not connected");
+                        // Send reports failure by throwing when the connection is not open; only
+                        // then is the socket asked whether it is alive, as a ping answered late
+                        // under load would read as dead. Only a "not connected" failure closes the
+                        // socket.
+                        try {
+                            webSocketClient.Send(str);
+                        } catch (InvalidOperationException) {
+                            if (!webSocketClient.IsAlive) {
+                                throw new Exception("The socket is not connected");
+                            }
                         }
                     } catch (Exception ex) {
                         String exStr = "The socket is not connected";
