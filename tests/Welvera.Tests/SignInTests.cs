@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Welvera.Cache;
 using Welvera.DB;
+using Welvera.Imap;
 using Welvera.Models;
 using Welvera.Utils;
 using Welvera.Views;
@@ -153,12 +154,53 @@ namespace Welvera.Tests
         [Fact]
         public void ChangeUserEndsTheProgramAndStartsItAgainInTheSignIn()
         {
-            string root = StoredUser(out string data, out string home);
-            string bin = Driver(root);
-            Process old = Start("mono", "SignInDriver.exe --change-user", bin, data, home), restarted = null;
+            EndsAndStartsAgainWithoutTheStoredUser("--change-user");
+        }
+
+        /// <summary>
+        /// Log Out in Preferences, answered Yes on the window's own thread: the tray icon of the main
+        /// thread is let go, the stored user forgotten, and the program started again.
+        /// </summary>
+        [Fact]
+        public void LogOutInPreferencesEndsTheProgramAndStartsItAgainInTheSignIn()
+        {
+            EndsAndStartsAgainWithoutTheStoredUser("--log-out");
+        }
+
+        /// <summary>
+        /// Exit or Change User cuts the first sync's file list off: it is not recorded as finished,
+        /// so the preferences file the Change User deleted is not written again.
+        /// </summary>
+        [Fact]
+        public void AFileListCutOffByTheExitDoesNotSaveThePreferencesAgain()
+        {
+            Program.preferences = new Preferences();
+            File.Delete(Preferences.ConfigFullFileName);
+            PropertyInfo appIcon = typeof(Program).GetProperty("appIcon");
+            appIcon.SetValue(null, Activator.CreateInstance(appIcon.PropertyType));
+            Program.pleaseExit = true;
             try
             {
-                TestWindows.Pump(() => (restarted = Started(data, "--change-user", old.Id)) != null, "program started again", 60);
+                new ImapOperations_DownloadAttachmentsForGetFilesCall().GetFilesCallEndedThatsAll(1700000000);
+                Assert.False(File.Exists(Preferences.ConfigFullFileName));
+            }
+            finally
+            {
+                Program.pleaseExit = false;
+                ((IDisposable)appIcon.GetValue(null)).Dispose();
+                appIcon.SetValue(null, null);
+            }
+        }
+
+        /// <summary>The driver started with the argument, the user stored: it ends, and the program starts again with none.</summary>
+        private static void EndsAndStartsAgainWithoutTheStoredUser(string argument)
+        {
+            string root = StoredUser(out string data, out string home);
+            string bin = Driver(root);
+            Process old = Start("mono", "SignInDriver.exe " + argument, bin, data, home), restarted = null;
+            try
+            {
+                TestWindows.Pump(() => (restarted = Started(data, argument, old.Id)) != null, "program started again", 60);
                 Assert.True(old.WaitForExit(30000), "the old program ended");
                 Assert.False(File.Exists(Path.Combine(data, "Welvera", "data.xml")));
             }
@@ -247,7 +289,7 @@ namespace Welvera.Tests
         /// <summary>
         /// Starts Program.Main. With "--change-user": once the tray is there, a single click on it
         /// opens Recently Received Files and, from there, the tray menu's Change User is answered
-        /// Yes; with "openVirtualItem …": that start, its window's Cancel pressed (Download with a
+        /// Yes; with "--log-out": the tray menu's Preferences, its Log Out answered Yes; with "openVirtualItem …": that start, its window's Cancel pressed (Download with a
         /// fourth argument); else the sign-in window gets the user and password given.
         /// </summary>
         private const string DriverSource = @"
@@ -269,10 +311,16 @@ class SignInDriver {
             if (icon == null) return;
             timer.Stop();
             When(""DlgQuestion"", question => ((Button)question.AcceptButton).PerformClick());
-            When(""FmReceivedFiles"", files => ((NotifyIcon)Field(icon, ""_notification"")).ContextMenuStrip.Items.Cast<ToolStripItem>().First(i => i.Text == ""Change User"").PerformClick());
+            ToolStripItemCollection tray = ((NotifyIcon)Field(icon, ""_notification"")).ContextMenuStrip.Items;
+            if (args[0] == ""--log-out"") {
+                When(""FormPreferences"", preferences => ((Button)Field(preferences, ""bChangeUser"")).PerformClick());
+                tray.Cast<ToolStripItem>().First(i => i.Text == ""Preferences..."").PerformClick();
+                return;
+            }
+            When(""FmReceivedFiles"", files => tray.Cast<ToolStripItem>().First(i => i.Text == ""Change User"").PerformClick());
             icon.GetType().GetMethod(""_notification_MouseDown"", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(icon, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
         };
-        if (args[0] == ""--change-user"") timer.Start();
+        if (args[0].StartsWith(""--"")) timer.Start();
         else if (args[0] == ""openVirtualItem"") When(""FmOpenOrDownloadVirtualAttachment"", item => ((Button)(args.Length > 3 ? item.AcceptButton : item.CancelButton)).PerformClick());
         else new Thread(() => {
             Form form = null;

@@ -86,6 +86,12 @@ namespace Welvera.Imap
                 CSharpAnalytics.AutoMeasurement.Client.TrackEvent("Download Attachments via list from Welvera server finished", "Websocket events", "Count", total);
             }
             catch { }
+            // A list cut off by an exit has not finished: nothing is recorded or saved, so the
+            // preferences file a Change User deleted stays deleted.
+            if (Program.pleaseExit)
+            {
+                return;
+            }
             // Stores the start time passed in, not the time the call finished.
             Program.preferences.unixDateTimeWhenLastGetFilesWasFinishedFully = dateStartedGetFiles_unixTime;
             Program.preferences.firstFullSynchronizationOfGetFilesWasMade = true;

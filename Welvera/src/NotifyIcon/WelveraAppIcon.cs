@@ -442,6 +442,11 @@ namespace Welvera.NotifyIcon
         }
         public void Dispose()
         {
+            if (uiThread.InvokeRequired)
+            {
+                uiThread.Invoke((Action)Dispose);
+                return;
+            }
             _notification.Dispose();
             timerForClick.Dispose();
         }
